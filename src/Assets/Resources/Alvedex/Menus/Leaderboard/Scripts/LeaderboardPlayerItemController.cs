@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+using Alvedex;
+using AlreDex.Utils;
+using AlreDex;
+
+public class LeaderboardPlayerItemController : MonoBehaviour
+{
+    public ImageLoader profileImageLoader;
+    public Text rankText;
+    public Text nameText;
+    public Text pointsText;
+}

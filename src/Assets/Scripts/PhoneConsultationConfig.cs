@@ -1,0 +1,4 @@
+public class PhoneConsultationConfig
+{
+    public string PhoneConsultationBookingDateFormat = "yyyy-MM-dd";
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using AlreDex.Utils;
+
+public class RegisterReportLanguageUIController : RegisterOptionsFieldController
+{
+    private AppLanguage selectedLanguage;
+}

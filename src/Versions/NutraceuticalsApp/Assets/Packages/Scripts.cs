@@ -1,0 +1,110 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using AlreDex.Utils;
+
+public class RegisterSelectorUIController : MonoBehaviour
+{
+public event Action<List<System.Object>> userDidSelected;
+public event Action userDidCancel;
+public bool canMultipleSelect;
+[HideInInspector]
+private RegisterOptionsItemController[] options;
+private bool isInited;
+[HideInInspector]
+public List<System.Object> selectedValue = new List<System.Object>();
+public virtual void show()
+{
+gameObject.SetActive(true);
+}
+public virtual void hide()
+{
+gameObject.SetActive(false);
+}
+public virtual void selectOptions()
+{
+selectedValue.Clear();
+for (int i = 0; i < options.Length; ++i)
+{
+if (options[i].isSelected)
+{
+selectedValue.Add(options[i].value);
+}
+}
+fireUserDidSelectEvent(selectedValue);
+}
+protected void fireUserDidSelectEvent(List<System.Object> objs)
+{
+if (userDidSelected != null)
+{
+userDidSelected(objs);
+}
+}
+}
+public class RegisterUserNameUIController : RegisterInputFieldController
+{
+public bool isEmail = false;
+bool validateString()
+{
+string s = getValue() as string;
+bool valid = false;
+if (s != null)
+{
+valid = true;
+if (isEmail)
+{
+if (s.Contains("@") && s.Contains(".") && base.localValidationSuccess())
+{
+valid = true;
+}
+else
+{
+valid = false;
+}
+}
+}
+return valid;
+}
+public override void validate(ValidationCallback callback)
+{
+base.validate(delegate (RegisterBaseFieldController controller, bool isValid, string errMsg) {
+if (!isValid)
+{
+callback(controller, isValid, errMsg);
+}
+else
+{
+if (!validateString())
+{
+callback(this, false, Singleton<LocalizationManager>.I.getVal("Not_Valid_Data"));
+return;
+}
+Singleton<API>.I.getRequest((success, response) => {
+try
+{
+BaseResponse r = JsonUtility.FromJson<BaseResponse>(response);
+if (success)
+{
+if (r.statusCode == 200)
+{
+callback(this, true, null);
+}
+else
+{
+callback(this, false, Singleton<LocalizationManager>.I.getVal(r.statusMessage));
+}
+}
+else
+{
+callback(this, false, Singleton<LocalizationManager>.I.getVal(r.statusMessage));
+}
+}
+catch (Exception)
+{
+callback(this, false, Singleton<LocalizationManager>.I.getVal(response));
+}
+}, "Account?account=" + inputField.text, APIHost.Register, null);
+}
+});
+}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+using AlreDex;
+using AlreDex.Utils;
+using AlreDex.APIData;
+using TaldeDor;
+using UnityEngine.SceneManagement;
+
+
+public class SelfieSceneManager : CameraSceneManager
+{
+    public SelfieSceneManager() { }
+}

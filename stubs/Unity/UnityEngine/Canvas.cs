@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine's Canvas and CanvasGroup (state only; nothing is drawn).
+namespace UnityEngine
+{
+    public sealed class Canvas : Behaviour
+    {
+        public float scaleFactor { get; set; } = 1f;
+        public int sortingOrder { get; set; }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+    }
+}

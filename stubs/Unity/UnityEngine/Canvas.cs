@@ -5,6 +5,8 @@ namespace UnityEngine
     {
         public float scaleFactor { get; set; } = 1f;
         public int sortingOrder { get; set; }
+        public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour

@@ -236,7 +236,11 @@ namespace UnityEngine
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
     }
 
-    public class RenderTexture : Texture { }
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public static RenderTexture active { get; set; }
+    }
 
     public sealed class Sprite : Object
     {
@@ -245,7 +249,7 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
-    public class Font : Object { }
+    public partial class Font : Object { }
     public class Material : Object { }
 
     public class TextAsset : Object
@@ -274,6 +278,7 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public static Camera main => Object.FindObjectOfType<Camera>();
+        public RenderTexture targetTexture { get; set; }
     }
 
     public struct NetworkPlayer { public string ipAddress => "127.0.0.1"; }

@@ -8,8 +8,13 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        /// <summary>The Java classes that the stand-ins provide, by full Java name.</summary>
-        public static readonly Dictionary<string, Type> javaClasses = new Dictionary<string, Type>();
+        /// <summary>The Java classes that the stand-ins provide, by full Java name ([JavaClass] on each).</summary>
+        static readonly Dictionary<string, Type> javaClasses = new Dictionary<string, Type>();
+        static AndroidJavaObject()
+        {
+            foreach (var t in typeof(AndroidJavaObject).Assembly.GetTypes())
+                foreach (JavaClassAttribute a in t.GetCustomAttributes(typeof(JavaClassAttribute), false)) javaClasses[a.name] = t;
+        }
         internal readonly Type type;
         readonly object instance;
 
@@ -34,6 +39,14 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args) => Run(type, null, methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) => (T)Run(type, null, methodName, args);
         public void Dispose() { }
+    }
+
+    /// <summary>Marks a stand-in for a Java class of the native plug-in with its full Java name.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class JavaClassAttribute : Attribute
+    {
+        public readonly string name;
+        public JavaClassAttribute(string name) { this.name = name; }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

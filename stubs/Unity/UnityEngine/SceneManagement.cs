@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
@@ -41,8 +42,8 @@ namespace UnityEngine.SceneManagement
         /// <summary>The player's scene table.</summary>
         public static ISceneTable table;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
 
         internal static int HandleForNewObject() => building != 0 ? building : active;
         internal static bool IsBuilding => building != 0;

@@ -4,7 +4,9 @@ using System.Reflection;
 using BestHTTP;
 using BestHTTP.Authentication;
 using BestHTTP.Forms;
+using AlreDex;
 using AlreDex.Utils;
+using AlreDex.Model;
 using UnityEngine;
 
 public class BookingManager : MonoBehaviour

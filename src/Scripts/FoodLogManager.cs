@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using BestHTTP.Forms;
+using AlreDex;
 using AlreDex.Utils;
+using AlreDex.Model;
 using UnityEngine;
 using BestHTTP.Authentication;
 
@@ -231,7 +233,7 @@ public class FoodLogManager : Singleton<FoodLogManager>
                 if (FoodLogDidLoaded != null)
                     FoodLogDidLoaded(false, msg, null);
             }
-        }), "FoodLog?action=history&limit=10000");
+        }), "FoodLog?action=history&limit=10000", APIHost.Alvedex);
     }
     public void SubmitFoodLog(string foodTitle, Texture2D image, APICallback callback)
     {
@@ -264,14 +266,14 @@ public class FoodLogManager : Singleton<FoodLogManager>
     {
         SetFoodlogReadParam param = new SetFoodlogReadParam();
         param.id = foodlogId;
-        API.I.putRequest(callback, "FoodLog", param);
+        API.I.putRequest(callback, "FoodLog", param, APIHost.Alvedex);
     }
 
     public void deleteFoodLog(int foodlogId, APICallback callback)
     {
         FoodLogParam param = new FoodLogParam();
         param.foodLogId = foodlogId;
-        API.I.deleteRequest(callback, "FoodLog", param);
+        API.I.deleteRequest(callback, "FoodLog", param, APIHost.Alvedex);
     }
     void saveFoodLogHistroy()
     {

@@ -26,6 +26,8 @@ public class MakerApi
         r.Add("Skytree", "GET", "userHealthData", UserHealthData);
         r.Add("Skytree", "POST", "submitHealthData", SubmitHealthData);
         r.Add("Skytree", "POST", "submitDebugData", q => Out.Ok());
+        r.Add("Skytree", "GET", "assetBundles", q => Out.Ok(new JsonObject { ["assetBundles"] = s.AssetBundles.DeepClone() }));
+        r.Add("Skytree", "POST", "assetBundles", q => Out.Ok(new JsonObject { ["assetBundles"] = s.AssetBundles.DeepClone() }));
 
         // Register
         r.Add("Register", "GET", "Account", AccountAvailable);
@@ -180,11 +182,20 @@ public class MakerApi
         if (eth.HasValue) a.Ethnicity = (int)eth.Value;
     }
 
+    /// <summary>The Alvedex host as the app reaches it: the test host's port 90 in a debug build, else svcapi.</summary>
+    static string AlvedexOrigin(Req q)
+    {
+        if (q.Host.StartsWith("service.testing.dnaservice.example", StringComparison.OrdinalIgnoreCase))
+            return "http://service.testing.dnaservice.example:90";
+        if (q.Host.EndsWith(".dnaservice.example", StringComparison.OrdinalIgnoreCase)) return "https://svcapi.dnaservice.example";
+        return q.Origin;
+    }
+
     string ProfileImageUrl(Req q, Account a) =>
-        q.Origin + "/v1/ProfileImage/" + a.ServiceAccount + "?v=" + a.ProfileImageVersion;
+        AlvedexOrigin(q) + "/v1/ProfileImage/" + a.ServiceAccount + "?v=" + a.ProfileImageVersion;
 
     string CoachImageUrl(Req q, string coachServiceAccount) =>
-        q.Origin + "/v1/ProfileImage/" + coachServiceAccount;
+        AlvedexOrigin(q) + "/v1/ProfileImage/" + coachServiceAccount;
 
     static JsonArray SampleStatus(Account a)
     {
@@ -556,6 +567,8 @@ public class MakerApi
         var a = Auth(q);
         if (a == null) return Unauthorized();
         var f = new Dictionary<string, string>(q.Form, StringComparer.OrdinalIgnoreCase);
+        var w = Num(Get(f, "weight"));
+        if (w.HasValue && (w <= 0 || w >= 1000)) return Out.Fail(400, "invalidWeight");
 
         if (Get(f, "newPwd") != null)
         {
@@ -598,10 +611,7 @@ public class MakerApi
         else if (q.Path.Equals("UserProfileImage", StringComparison.OrdinalIgnoreCase))
             return Out.Fail(400, "updateProfilePicFail");
 
-        var w = Num(Get(f, "weight"));
-        if (w.HasValue && (w <= 0 || w >= 1000)) return Out.Fail(400, "invalidWeight");
-        ApplyPersonal(a, f);
-        if (w.HasValue) a.Weights[Store.Now] = w.Value;
+        ApplyPersonal(a, f);   // the weight history grows through Skytree submitHealthData
         return Out.Ok(Profile(q, a));
     }
 
@@ -665,7 +675,7 @@ public class MakerApi
             ["calories"] = f.Calories,
             ["hasUpdated"] = f.HasUpdated,
             ["isClosed"] = f.IsClosed,
-            ["pictureUrl"] = q.Origin + "/v1/FoodLogImage/" + f.Id,
+            ["pictureUrl"] = AlvedexOrigin(q) + "/v1/FoodLogImage/" + f.Id,
             ["bld"] = f.Title,
             ["comments"] = comments,
             ["tags"] = new JsonArray(f.Tags.Select(t => (JsonNode)t).ToArray()),

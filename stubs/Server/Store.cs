@@ -131,6 +131,14 @@ public class Store
         return stored == given || Md5(given) == stored.ToLowerInvariant() || Md5(stored) == given.ToLowerInvariant();
     }
 
+    /// <summary>A hash that is the same in every run (string.GetHashCode is not).</summary>
+    public static int StableHash(string text)
+    {
+        uint h = 2166136261;
+        foreach (char c in text ?? "") h = (h ^ c) * 16777619;
+        return (int)(h & 0x7fffffff);
+    }
+
     public static string NewToken() => Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 
     public Account ByServiceAccount(string sa)
@@ -219,7 +227,7 @@ public class Store
         for (int i = 0; i < states.Count; i++) a.KitStatus.Add((states[i], Unix(created.AddHours(10 + 24 * i))));
 
         // A steady history: steps and weight for each past day, the H score a few times.
-        var rnd = new Random(a.ServiceAccount.GetHashCode() & 0x7fffffff);
+        var rnd = new Random(StableHash(a.ServiceAccount));
         for (int d = historyDays; d >= 1; d--)
         {
             var day = DateTime.Today.AddDays(-d);

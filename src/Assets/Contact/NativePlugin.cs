@@ -7,6 +7,7 @@ namespace TaldeDor
     using Debug = UnityEngine.Debug;
     using Color32 = UnityEngine.Color32;
     using UnityEngine;
+    using AlreDex;
 
     public class NativePlugin : MonoBehaviour
     {
@@ -125,7 +126,7 @@ namespace TaldeDor
                     API.I.postRequest((success, msg1) =>
                     {
                         Debug.Log("MD-605 bug log submitted");
-                    }, "submitDebugData", param);
+                    }, "submitDebugData", param, APIHost.Skytree, null);
                 };
 
 

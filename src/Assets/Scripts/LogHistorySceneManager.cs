@@ -6,8 +6,6 @@ using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
 using AlreDex.Utils;
-using AlvedexSDK;
-using WordPressAPIResponseSDK;
 
 public class LogHistorySelectionBarController : MonoBehaviour
 {

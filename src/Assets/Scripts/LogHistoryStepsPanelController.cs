@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
 using DG.Tweening;
-using WordPressAPIResponseSDK;
-using AlvedexSDK;
 using AlreDex.Utils;
 
 public class LogHistoryStepsPanelController : BasePanelController

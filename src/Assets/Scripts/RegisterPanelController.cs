@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using AlreDex;
 using AlreDex.Utils;
+using AlreDex.Model;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

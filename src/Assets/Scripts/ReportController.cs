@@ -1,6 +1,7 @@
 using System;
 using BestHTTP;
 using DG.Tweening;
+using AlreDex;
 using AlreDex.Utils;
 using TaldeDor;
 using UnityEngine.SceneManagement;

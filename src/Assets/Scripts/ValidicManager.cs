@@ -3,9 +3,8 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using DG.Tweening;
+using AlreDex;
 using AlreDex.Utils;
-using AlvedexPD;
-using Alvedex.AnalyticsV2;
 
 
 public class ValidicManager : MonoBehaviour

@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
+using AlreDex;
 using AlreDex.Utils;
+using AlreDex.Model;
 using BestHTTP.Authentication;
 
 public class RegisterBarcodeUIController : RegisterInputFieldController

@@ -1,5 +1,4 @@
 using System;
-using Alvedex;
 using AlreDex;
 using UnityEngine;
 using UnityEngine.SceneManagement;

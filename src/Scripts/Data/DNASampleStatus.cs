@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using TMPro;
 using AlreDex;
 using AlreDex.Utils;
-using AlvedexPD;
-using Alvedex;
 
 public class DNASampleStatus
 {

@@ -1,10 +1,8 @@
 using Intercom;
 using AlreDex.Utils;
-using AlvedexPD;
 using System;
 using UnityEngine;
 using AlreDex;
-using Alvedex.DataCore;
 
 public class IntercomData
 {

@@ -3,8 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
 using AlreDex.Utils;
-using AlvedexPD;
-using Alvedex;
 
 public class PhoneConsultation
 {

@@ -795,6 +795,7 @@ namespace AlreDex
                         return registerHostTest.Replace("{version}", version.ToString());
                     case APIHost.Alvedex:
                         return alvedexHostTest.Replace("{version}", version.ToString());
+                    case APIHost.Renvivel:
                     case APIHost.Skytree:
                         return skytreeHostTest;
                     case APIHost.CheckFront:
@@ -817,6 +818,7 @@ namespace AlreDex
                         return registerHost.Replace("{version}", version.ToString());
                     case APIHost.Alvedex:
                         return alvedexHost.Replace("{version}", version.ToString());
+                    case APIHost.Renvivel:
                     case APIHost.Skytree:
                         return skytreeHost;
                     case APIHost.CheckFront:

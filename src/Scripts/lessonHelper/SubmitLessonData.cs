@@ -1,4 +1,5 @@
 using UnityEngine;
+using AlreDex.Model;
 
 [System.Serializable]
 public class SubmitLessonDataParam: BaseParam

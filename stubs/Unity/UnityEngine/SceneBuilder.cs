@@ -135,6 +135,9 @@ namespace UnityEngine.SceneManagement
             if (type == typeof(Transform) || type == typeof(RectTransform)) return Create(fieldName, owner.transform).transform;
             if (typeof(Component).IsAssignableFrom(type))
             {
+                // an abstract engine type gets the component a finished scene most often holds there
+                if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic)) type = typeof(UI.Image);
+                else if (type == typeof(Behaviour) || type == typeof(Component) || type == typeof(MonoBehaviour)) return null;
                 if (type.IsAbstract) return null;
                 // the app's own types: an object of that type above it or named by the scene table (a manager, a panel, a prefab)
                 if (type.Assembly != engine) { var existing = Existing(type, owner); if (existing != null) return existing; }
@@ -144,7 +147,9 @@ namespace UnityEngine.SceneManagement
                 foreach (var cc in child.components.ToArray()) Fill(cc, depth + 1);
                 return comp;
             }
+            if (type == typeof(Texture)) type = typeof(Texture2D);
             if (type.IsAbstract) return null;
+            if (type == typeof(Texture2D)) return new Texture2D(1, 1) { name = fieldName };
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = fieldName;
             return asset;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AlreDex.Model;
 using AlreDex.Utils;
 using UnityEngine;
 

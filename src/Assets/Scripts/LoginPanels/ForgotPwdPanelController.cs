@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+using AlreDex;
 using AlreDex.Utils;
+using AlreDex.Model;
 
 public class ForgotPwdPanelController : BasePanelController {
 

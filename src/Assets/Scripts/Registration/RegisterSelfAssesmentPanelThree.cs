@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using BestHTTP;
 using DG.Tweening;
+using AlreDex;
 using AlreDex.Utils;
+using AlreDex.Model;
 using TaldeDor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -297,7 +299,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
             Debug.Log(item + " => " + (item == "pwd" ? "***" : submitParameter[item].ToString()));
         }
         //enddebug code
-        Singleton<API>.I.postRequest(formPostHandler, "Account", submitParameter, APIHost.Register);
+        Singleton<API>.I.postRequest(formPostHandler, "Account", submitParameter, APIHost.Register, null);
     }
 
     void formPostHandler(bool success, String response)

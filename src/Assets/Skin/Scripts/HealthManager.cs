@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using AlreDex;
 
 public class HealthManager : MonoBehaviour {
     public enum HealthDataType {

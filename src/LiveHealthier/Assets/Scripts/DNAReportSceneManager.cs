@@ -4,6 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
 using BestHTTP;
+using AlreDex;
 
 public class DNAReportSceneManager : BaseSceneManager
 {

@@ -8,7 +8,6 @@ using AlreDex;
 using AlreDex.Utils;
 
 using DG.Tweening;
-using IWT.User.Home;
 using AlreDex.UI;
 using UnityEngine.SceneManagement;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using IWT.Utils;
 using AlreDex;
 
 [RequireComponent (typeof (RectTransform))]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alvedex;
 using AlreDex;
 using System.Collections.Generic;
 using BestHTTP;

@@ -2,8 +2,6 @@ using System;
 
 using DG.Tweening;
 
-using Alvedex;
-using Alvedex.Lessons;
 
 using AlreDex;
 
@@ -498,7 +496,7 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
         if (User.I.shouldShowTutorPanel)
         {
             walkThroughPanelController.init(this);
-            walkThroughPanelController.showPanel();
+            walkThroughPanelController.showPanel(null);
         }
         else
         {
@@ -668,13 +666,13 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
             }
             else
             {
-                panelTransiteSeq.Append(targetPanel.showPanel());
+                panelTransiteSeq.Append(targetPanel.showPanel(null));
                 panelTransiteSeq.OnComplete(() =>
                     {
                         this.onPanelDidAppear(targetPanel);
                         panelTransiteSeq = null;
                     });
-                panelTransiteSeq.Append(targetChartPanel.showPanel());
+                panelTransiteSeq.Append(targetChartPanel.showPanel(null));
                 panelTransiteSeq.OnComplete(() =>
                     {
                         this.onPanelDidAppear(targetChartPanel);

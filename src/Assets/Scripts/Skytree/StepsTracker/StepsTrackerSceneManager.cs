@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using AlreDex.Utils;
 using UnityEngine.UI;
-using AlvedexAPICalls;
 using DG.Tweening;
 
 using UnityEngine.SceneManagement;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using DG.Tweening;
 using AlreDex.Utils;
-using AlvedexAPICalls;
 
 public class ViewInsightsDetailPanelController : BasePanelController {
 	ViewInsightsSceneManager _manager;

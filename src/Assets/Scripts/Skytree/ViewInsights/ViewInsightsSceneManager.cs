@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using AlreDex.Utils;
 using System;
 using System.Collections.Generic;
-using AlvedexAPICalls;
 using AlreDex;
 using DG.Tweening;
 

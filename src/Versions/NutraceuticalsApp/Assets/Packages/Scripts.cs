@@ -1,7 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using AlreDex;
 using AlreDex.Utils;
+using AlreDex.Model;
 
 public class RegisterSelectorUIController : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Alvedex;
 using AlreDex.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;

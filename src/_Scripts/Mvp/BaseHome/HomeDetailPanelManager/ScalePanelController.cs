@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Alvedex;
 using AlreDex;
 using AlreDex.Utils;
 using TaldeDor;

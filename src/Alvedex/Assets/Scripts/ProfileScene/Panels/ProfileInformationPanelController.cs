@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.Events;
-using Alvedex;
 using AlreDex;
 using AlreDex;
 using AlreDex.Utils;

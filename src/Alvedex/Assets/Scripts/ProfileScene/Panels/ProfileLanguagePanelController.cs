@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using AlreDex;
 using AlreDex.Utils;
-using Alvedex;
 using AlreDex;
 
 public class ProfileLanguagePanelController : BasePanelController

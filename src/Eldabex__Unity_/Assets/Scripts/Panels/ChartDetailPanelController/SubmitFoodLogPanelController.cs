@@ -78,7 +78,7 @@ public class SubmitFoodLogPanelController : BasePanelController
                                     {
                                         NativePlugin.I.track("food_submitted_for_rating");
                                         // commit to renvivel host
-                                        HealthManager.I.SubmitFoodLogRenvivel((success1, errMsg1) =>
+                                        HealthManager.I.SubmitFoodLogSkytree((success1, errMsg1) =>
                                         {
                                             if (success1)
                                             {

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using AlreDex;
 using AlreDex.Utils;
 using UnityEngine;
 
@@ -46,7 +47,7 @@ public class SystemConfigManager : Singleton<SystemConfigManager>
             if (onSystemConfigLoaded != null)
                 onSystemConfigLoaded(success, responseText);
 
-        }, "appConfiguration", appConfigParam);
+        }, "appConfiguration", appConfigParam, APIHost.Skytree);
     }
 
     string getIPAddress()

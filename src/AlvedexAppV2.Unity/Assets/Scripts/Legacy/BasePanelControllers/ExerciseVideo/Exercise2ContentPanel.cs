@@ -6,8 +6,8 @@ public class Exercise2ContentPanel : ExerciseBasePanel
 {
     public CustomButton backButton;
     public CustomButton playButton;
-    public AlreDex.LocalizeText title;
-    public AlreDex.LocalizeText content;
+    public LocalizeText title;
+    public LocalizeText content;
     public Image image;
     public List<RectTransform> tags;
 

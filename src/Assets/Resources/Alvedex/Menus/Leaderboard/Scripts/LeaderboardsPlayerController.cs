@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Alvedex;
 using AlreDex.Utils;
 using AlreDex;
 using System;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using TaldeDor;
 using DG.Tweening;
-using TaldeDor.UI;
-using Renvivel.AvatarEditor;
 using UnityEngine.EventSystems;
 
 public class HomeSceneSummaryPanelController : MonoBehaviour, IDragHandler {

@@ -6,8 +6,6 @@ using UnityEngine.UI.Extensions;
 using TMPro;
 using TaldeDor;
 using DG.Tweening;
-using TaldeDor.UI;
-using Renvivel.AvatarEditor;
 
 public class HomeTutorPanelController : BasePanelController {
 	public List<GameObject> tutorPanels;

@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 using TaldeDor;
 using DG.Tweening;
-using TaldeDor.UI;
-using Renvivel.AvatarEditor;
 using UnityEngine.UI.Extensions;
 using AlreDex;
 

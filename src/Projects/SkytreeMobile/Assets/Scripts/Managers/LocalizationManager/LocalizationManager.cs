@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using UnityEngine;
+using AlreDex;
 using AlreDex.Utils;
 
 public class LocalizationManager : Singleton<LocalizationManager>

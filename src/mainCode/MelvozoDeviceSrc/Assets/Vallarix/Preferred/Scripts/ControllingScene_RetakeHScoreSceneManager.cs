@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using TaldeDor;
 using DG.Tweening;
 using AlreDex.Utils;
-using AlreDex.APIData;
 using UnityEngine.SceneManagement;
 
 public class RetakeHScoreSceneManager : BaseSceneManager

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using AlreDex;
 using AlreDex.Utils;
-using AlreDex.APIData;
 using TaldeDor;
 using UnityEngine.SceneManagement;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using AlreDex.Utils;
-using AlreDex.APIData;
 using AlreDex;
 using TaldeDor;
 using UnityEngine.SceneManagement;

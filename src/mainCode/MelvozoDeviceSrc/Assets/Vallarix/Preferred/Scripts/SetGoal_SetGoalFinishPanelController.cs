@@ -3,7 +3,6 @@ using UnityEngine;
 using TaldeDor;
 using DG.Tweening;
 using UnityEngine.UI;
-using AlreDex.APIData;
 using AlreDex.Utils;
 using UnityEngine.SceneManagement;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using TaldeDor;
 using DG.Tweening;
 using UnityEngine.UI;
-using AlreDex.APIData;
 using AlreDex.Utils;
 
 public class SetGoalLiveHealthierPanelController : BasePanelController

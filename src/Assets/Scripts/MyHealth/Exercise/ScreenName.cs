@@ -1,0 +1,5 @@
+// Scene names, used through nameof.
+public enum ScreenName
+{
+    StepsTrackerScene
+}

@@ -1,0 +1,6 @@
+// The report a ReportController loads.
+public enum ReportType
+{
+    DNAReport,
+    HScoreReport
+}

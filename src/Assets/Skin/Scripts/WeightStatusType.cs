@@ -1,0 +1,9 @@
+// Result of HealthManager.getWeightStatus.
+public enum WeightStatusType
+{
+    None,
+    Underweight,
+    Healthy,
+    Overweight,
+    Obese
+}

@@ -1,0 +1,151 @@
+// The player's side of the device: what the user sees (screen) and does (tap, type, call, dialog),
+// on the objects of the loaded scenes. Used by the player's commands and by the tests.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Device
+    {
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        static IEnumerable<GameObject> Roots()
+        {
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+                foreach (var r in SceneManager.GetSceneAt(i).GetRootGameObjects()) yield return r;
+            foreach (var r in Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject).Distinct())
+                if (r.scene.name == "DontDestroyOnLoad") yield return r;
+        }
+
+        static IEnumerable<GameObject> Active(GameObject go)
+        {
+            if (!go.activeInHierarchy) yield break;
+            yield return go;
+            foreach (Transform c in go.transform) foreach (var d in Active(c.gameObject)) yield return d;
+        }
+
+        /// <summary>The active objects whose path is PATH or ends with "/PATH".</summary>
+        public static GameObject Find(string path)
+        {
+            path = path.Trim('/');
+            foreach (var root in Roots().ToList())
+                foreach (var go in Active(root))
+                {
+                    var p = PathOf(go.transform);
+                    if (p == path || p.EndsWith("/" + path)) return go;
+                }
+            return null;
+        }
+
+        static bool Hidden(GameObject go)
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+                foreach (var g in t.gameObject.GetComponents<CanvasGroup>()) if (g.alpha <= 0.01f) return true;
+            return false;
+        }
+
+        static string Describe(GameObject go)
+        {
+            var parts = new List<string>();
+            foreach (var c in go.GetComponents<Component>())
+            {
+                switch (c)
+                {
+                    case InputField f: parts.Add("[input] \"" + f.text + "\"" + (f.IsInteractable() ? "" : " (disabled)")); break;
+                    case Toggle t: parts.Add("[toggle " + (t.isOn ? "on" : "off") + "]"); break;
+                    case Dropdown d: parts.Add("[dropdown] " + (d.options.Count > d.value ? "\"" + d.options[d.value].text + "\"" : "") + " of " + d.options.Count); break;
+                    case Slider s: parts.Add("[slider " + s.value.ToString(CultureInfo.InvariantCulture) + "]"); break;
+                    case Button b: parts.Add("[button]" + (b.IsInteractable() ? "" : " (disabled)")); break;
+                    case Text t when t.text.Length > 0 && go.GetComponentInParent<InputField>() == null: parts.Add("\"" + t.text.Replace("\n", "\\n") + "\""); break;
+                }
+                var textProperty = c.GetType().Namespace == "TMPro" ? c.GetType().GetProperty("text") : null;
+                if (textProperty != null && textProperty.GetValue(c) is string s2 && s2.Length > 0) parts.Add("\"" + s2.Replace("\n", "\\n") + "\"");
+                if (c.GetType().Name == "UniWebView") parts.Add("[web view]");
+            }
+            return string.Join(" ", parts);
+        }
+
+        /// <summary>The active objects of the loaded scenes that show something, with their paths, and the open dialog.</summary>
+        public static string Screen()
+        {
+            var sb = new StringBuilder();
+            for (int i = 0; i < SceneManager.sceneCount; i++) sb.Append(i == 0 ? "scenes: " : ", ").Append(SceneManager.GetSceneAt(i).name);
+            sb.AppendLine();
+            foreach (var root in Roots().ToList())
+                foreach (var go in Active(root))
+                {
+                    if (Hidden(go)) continue;
+                    var d = Describe(go);
+                    if (d.Length > 0) sb.Append(PathOf(go.transform)).Append("  ").AppendLine(d);
+                }
+            foreach (var line in OpenDialogs()) sb.AppendLine(line);
+            return sb.ToString();
+        }
+
+        /// <summary>The native alerts that wait for an answer (from the native plug-in stand-in).</summary>
+        static IEnumerable<string> OpenDialogs() => AndroidPlugin.Dialog.Open.Select(d => "dialog: " + d);
+
+        public static string Tap(string path)
+        {
+            var go = Find(path);
+            if (go == null) return "no active object at " + path;
+            return Pointer.Tap(go) ? "tapped " + PathOf(go.transform) : "nothing to tap at " + PathOf(go.transform);
+        }
+
+        public static string Type(string path, string text)
+        {
+            var go = Find(path);
+            var field = go == null ? null : go.GetComponent<InputField>() ?? go.GetComponentInChildren<InputField>();
+            if (field == null) return "no input at " + path;
+            if (!field.IsInteractable()) return "the input at " + path + " is disabled";
+            field.Type(text);
+            return "typed into " + PathOf(field.transform);
+        }
+
+        /// <summary>Raises a handler that the finished scene wires in the Inspector: Component.method with one optional argument.</summary>
+        public static string Call(string path, string target, string arg)
+        {
+            var go = Find(path);
+            if (go == null) return "no active object at " + path;
+            int dot = target.LastIndexOf('.');
+            if (dot < 0) return "say Component.method";
+            string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+            var comp = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName);
+            if (comp == null) return "no " + typeName + " on " + PathOf(go.transform);
+            var methods = new List<MethodInfo>();
+            for (var t = comp.GetType(); t != null; t = t.BaseType)
+                methods.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(m => m.Name == methodName));
+            var method = methods.FirstOrDefault(m => m.GetParameters().Length == (arg == null ? 0 : 1))
+                ?? methods.FirstOrDefault(m => m.GetParameters().All(p => p.HasDefaultValue));
+            if (method == null) return "no method " + methodName + " on " + typeName;
+            var ps = method.GetParameters();
+            var args = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType) : ps[i].DefaultValue;
+            try { method.Invoke(comp, args); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            return "called " + typeName + "." + methodName;
+        }
+
+        static object Convert(string arg, System.Type type)
+        {
+            if (type == typeof(string)) return arg;
+            if (type == typeof(bool)) return arg == "true" || arg == "1";
+            if (type.IsEnum) return Enum.Parse(type, arg, true);
+            if (type.IsPrimitive) return System.Convert.ChangeType(double.Parse(arg, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
+            var go = Find(arg);
+            if (go == null) return null;
+            if (type == typeof(GameObject)) return go;
+            return go.GetComponent(type);
+        }
+
+        public static string Dialog(string button) => AndroidPlugin.Dialog.Answer(button) ? "pressed " + button : "no open dialog has " + button;
+    }
+}

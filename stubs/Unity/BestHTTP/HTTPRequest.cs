@@ -17,6 +17,7 @@ namespace BestHTTP
 {
     /// <summary>Called on the frame loop when a request ends, however it ends; response is null unless State is Finished.</summary>
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
+    public delegate void OnDownloadProgressDelegate(HTTPRequest originalRequest, long downloaded, long downloadLength);
 
     public sealed class HTTPRequest
     {
@@ -52,6 +53,8 @@ namespace BestHTTP
         public Uri Uri { get; }
         public HTTPMethods MethodType { get; }
         public object Tag { get; set; }
+        /// <summary>Told how much of the body has arrived (here: once, when the whole body is in).</summary>
+        public OnDownloadProgressDelegate OnProgress { get; set; }
         public Credentials Credentials { get; set; }
         public HTTPFormUsage FormUsage { get; set; } = HTTPFormUsage.Automatic;
         /// <summary>A raw body; when set it is sent instead of the fields.</summary>
@@ -108,6 +111,8 @@ namespace BestHTTP
             try
             {
                 var reply = await HttpGate.SendAsync(message, linked.Token).ConfigureAwait(false);
+                var progress = OnProgress;
+                if (progress != null) UnityLoop.Post(() => progress(this, reply.body.Length, reply.body.Length));
                 Complete(id, HTTPRequestStates.Finished, new HTTPResponse(reply.statusCode, reply.reason, reply.body), null);
             }
             catch (Exception e)

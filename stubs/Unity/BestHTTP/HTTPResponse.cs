@@ -20,6 +20,9 @@ namespace BestHTTP
 
         public int StatusCode { get; }
 
+        /// <summary>The body as it came.</summary>
+        public byte[] Data => data;
+
         /// <summary>The body read as UTF-8 text.</summary>
         public string DataAsText => text ??= Encoding.UTF8.GetString(data);
 

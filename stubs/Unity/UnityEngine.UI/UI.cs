@@ -56,6 +56,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject, null);
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -138,6 +139,8 @@ namespace UnityEngine.UI
         public bool isFocused { get; private set; }
 
         public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isFocused = true; }
+        public void ActivateInputField() => isFocused = true;
+        public void DeactivateInputField() => isFocused = false;
 
         /// <summary>What typing on the device does: focus, the new text, then the end of the edit.</summary>
         public void Type(string newText)

@@ -83,9 +83,16 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
         public Vector2 size => new Vector2(width, height);
         public Vector2 center => new Vector2(x + width / 2, y + height / 2);
         public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
+        public bool Contains(Vector2 p, bool allowInverse)
+        {
+            if (!allowInverse) return Contains(p);
+            float x0 = Math.Min(x, x + width), y0 = Math.Min(y, y + height);
+            return p.x >= x0 && p.x < x0 + Math.Abs(width) && p.y >= y0 && p.y < y0 + Math.Abs(height);
+        }
         public float xMin => x;
         public float yMin => y;
         public float xMax => x + width;

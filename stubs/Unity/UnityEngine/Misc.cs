@@ -51,3 +51,44 @@ namespace UnityEngine
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>An asset bundle: its assets are the prefabs of the player's table, found by name.</summary>
+    public class AssetBundle : Object
+    {
+        /// <summary>The player's prefabs: asset name and type to object (null when it has none).</summary>
+        public static Func<string, Type, Object> assets;
+
+        public static AssetBundle LoadFromMemory(byte[] binary) => binary == null || binary.Length == 0 ? null : new AssetBundle();
+        public T LoadAsset<T>(string name) where T : Object => assets?.Invoke(name, typeof(T)) as T;
+    }
+
+    /// <summary>The device camera: its picture is the file that the setting DEVICE_CAMERA_PICTURE names.</summary>
+    public class WebCamTexture : Texture
+    {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Color32[], byte[]> frames = new System.Runtime.CompilerServices.ConditionalWeakTable<Color32[], byte[]>();
+        byte[] picture = new byte[0];
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            var path = Environment.GetEnvironmentVariable("DEVICE_CAMERA_PICTURE");
+            picture = !string.IsNullOrEmpty(path) && System.IO.File.Exists(path) ? System.IO.File.ReadAllBytes(path) : Texture2D.BlankPng;
+            var t = new Texture2D(1, 1);
+            t.LoadImage(picture);
+            width = t.width; height = t.height;
+            isPlaying = true;
+        }
+        public void Stop() { isPlaying = false; }
+
+        /// <summary>The current frame; a Texture2D given it by SetPixels32 holds the camera's picture.</summary>
+        public Color32[] GetPixels32()
+        {
+            var pixels = new Color32[Math.Max(1, width * height)];
+            frames.AddOrUpdate(pixels, picture);
+            return pixels;
+        }
+        internal static byte[] PictureOf(Color32[] pixels) => frames.TryGetValue(pixels, out var p) ? p : null;
+    }
+}

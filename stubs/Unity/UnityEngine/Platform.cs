@@ -227,6 +227,7 @@ namespace UnityEngine
             return false;
         }
         public void ReadPixels(Rect source, int destX, int destY) { }
+        public void SetPixels32(Color32[] colors) { var p = WebCamTexture.PictureOf(colors); if (p != null) LoadImage(p); }
         public void Apply() { }
         /// <summary>The picture as it was loaded (a blank 1x1 PNG when nothing was).</summary>
         public byte[] EncodeToPNG() => data.Length > 0 ? data : BlankPng;

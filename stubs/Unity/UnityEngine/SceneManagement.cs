@@ -23,7 +23,7 @@ namespace UnityEngine.SceneManagement
         internal const int DontDestroyOnLoadHandle = -1;
         internal readonly int handle;
         internal Scene(int handle) { this.handle = handle; }
-        public string name { get { int h = handle; return SceneManager.loaded.FirstOrDefault(s => s.handle == h)?.name ?? (h == DontDestroyOnLoadHandle ? "DontDestroyOnLoad" : null); } }
+        public string name => SceneManager.names.TryGetValue(handle, out var n) ? n : null;
         public bool isLoaded { get { int h = handle; return SceneManager.loaded.Any(s => s.handle == h); } }
         public bool IsValid() => handle != 0;
         public GameObject[] GetRootGameObjects() { int h = handle; return GameObject.all.Where(g => !g.destroyed && g.transform.parent == null && g.sceneHandle == h).ToArray(); }
@@ -37,6 +37,7 @@ namespace UnityEngine.SceneManagement
     {
         internal class Loaded { public int handle; public string name; }
         internal static readonly List<Loaded> loaded = new List<Loaded>();
+        internal static readonly Dictionary<int, string> names = new Dictionary<int, string> { [Scene.DontDestroyOnLoadHandle] = "DontDestroyOnLoad" };
         static int nextHandle = 1, building, active;
 
         /// <summary>The player's scene table.</summary>
@@ -75,6 +76,7 @@ namespace UnityEngine.SceneManagement
                 foreach (var s in loaded.ToList()) Unload(s);
             var scene = new Loaded { handle = nextHandle++, name = sceneName };
             loaded.Add(scene);
+            names[scene.handle] = sceneName;
             if (mode == LoadSceneMode.Single || active == 0) active = scene.handle;
             building = scene.handle;
             Lifecycle.suspended++;

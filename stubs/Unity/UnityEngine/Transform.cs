@@ -28,6 +28,7 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => localRotation.euler; set => localRotation = Quaternion.Euler(value); }
         public void Rotate(float x, float y, float z) => localRotation = Quaternion.Euler(localRotation.euler + new Vector3(x, y, z));
         public void Rotate(Vector3 e) => Rotate(e.x, e.y, e.z);
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis * angle);
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// One picture of the images album in the today's kcal panel (TodayKCALPanelController scales it in).
+/// </summary>
+public class ImagesAlbumItem : MonoBehaviour {
+}

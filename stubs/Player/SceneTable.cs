@@ -1,0 +1,83 @@
+// The player's scene table: for each scene name that the code loads, what the finished scene holds —
+// its scene manager and panel objects in order, the labelled buttons wired in the Inspector, and the
+// prefabs that the code instantiates. Fields left unassigned here are filled as Unity's loader would.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public class SceneTable : ISceneTable
+    {
+        readonly Dictionary<string, Action> scenes;
+
+        public SceneTable()
+        {
+            scenes = new Dictionary<string, Action>
+            {
+                ["LaunchScene"] = LaunchScene,
+                ["LoginScene"] = LoginScene,
+            };
+        }
+
+        public bool Has(string sceneName) => scenes.ContainsKey(sceneName);
+        public void Build(string sceneName) => scenes[sceneName]();
+
+        // ---- the plainest building blocks ----
+
+        static Transform Canvas() => SceneBuilder.Create("Canvas", null, typeof(Canvas), typeof(CanvasScaler)).transform;
+
+        static T Add<T>(string name, Transform parent) where T : Component
+            => SceneBuilder.Create(name, parent, typeof(T)).GetComponent<T>();
+
+        /// <summary>A button with a localized label, its click wired to a handler as the Inspector wires it.</summary>
+        static T Button<T>(string name, Transform parent, string labelKey, UnityAction onClick) where T : Button
+        {
+            var button = Add<T>(name, parent);
+            Label(button.transform, labelKey);
+            if (onClick != null) button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        static Text Label(Transform parent, string key)
+        {
+            var text = SceneBuilder.Create("Text", parent, typeof(Text), typeof(LocalizeText)).GetComponent<Text>();
+            text.GetComponent<LocalizeText>().key = key;
+            return text;
+        }
+
+        // ---- scenes ----
+
+        void LaunchScene()
+        {
+            var canvas = Canvas();
+            Add<LaunchSceneManager>("LaunchSceneManager", canvas);
+        }
+
+        void LoginScene()
+        {
+            var canvas = Canvas();
+            var manager = Add<LoginSceneManager>("LoginSceneManager", canvas);
+
+            var activate = Add<ActivatePanelController>("ActivatePanel", manager.transform);
+            Button<Button>("registerButton", activate.transform, "register", activate.toRegisterScene);
+            Button<Button>("signInButton", activate.transform, "signIn", activate.toLoginPanel);
+
+            var login = Add<LoginPanelController>("LoginPanel", manager.transform);
+            login.signinButton = Button<CustomButton>("signinButton", login.transform, "signIn", login.didClickSignInButton);
+            login.forgetPwdButton = Button<CustomButton>("forgetPwdButton", login.transform, "forgotPassword", login.toForgotPwdPannel);
+
+            var forgot = Add<ForgotPwdPanelController>("ForgotPwdPanel", manager.transform);
+            forgot.resetPwdButton = Button<CustomButton>("resetPwdButton", forgot.transform, "resetPassword", forgot.didClickResetPwdButton);
+
+            var sent = Add<EmailSentPanelController>("EmailSentPanel", manager.transform);
+            Button<Button>("backToHomeButton", sent.transform, "backToHome", sent.didClickBackToHomeButton);
+
+            manager.panelControllers = new List<BasePanelController> { activate, login, forgot, sent };
+            manager.emailSentPanelController = sent;
+        }
+    }
+}

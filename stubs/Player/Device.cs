@@ -10,11 +10,32 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
+using Pointer = UnityEngine.EventSystems.Pointer;
 
 namespace Player
 {
     public static class Device
     {
+        static Dictionary<FieldInfo, object> appStatics;
+
+        /// <summary>Starts the app as the device does: LaunchScene from the scene table. A second start in the
+        /// same process first ends the running app and puts the app's static fields back as they were.</summary>
+        public static void StartApp()
+        {
+            var fields = typeof(LaunchSceneManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly);
+            if (appStatics == null) appStatics = fields.ToDictionary(f => f, f => f.GetValue(null));
+            else
+            {
+                UnityLoop.Reset();
+                foreach (var kv in appStatics) kv.Key.SetValue(null, kv.Value);
+            }
+            SceneManager.table = new SceneTable();
+            SceneManager.Load("LaunchScene", LoadSceneMode.Single);
+        }
+
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
         static IEnumerable<GameObject> Roots()
@@ -64,14 +85,17 @@ namespace Player
                     case Dropdown d: parts.Add("[dropdown] " + (d.options.Count > d.value ? "\"" + d.options[d.value].text + "\"" : "") + " of " + d.options.Count); break;
                     case Slider s: parts.Add("[slider " + s.value.ToString(CultureInfo.InvariantCulture) + "]"); break;
                     case Button b: parts.Add("[button]" + (b.IsInteractable() ? "" : " (disabled)")); break;
-                    case Text t when t.text.Length > 0 && go.GetComponentInParent<InputField>() == null: parts.Add("\"" + t.text.Replace("\n", "\\n") + "\""); break;
+                    case Text t when t.text.Length > 0 && go.GetComponentInParent<InputField>() == null: parts.Add("\"" + Plain(t.text) + "\""); break;
                 }
                 var textProperty = c.GetType().Namespace == "TMPro" ? c.GetType().GetProperty("text") : null;
-                if (textProperty != null && textProperty.GetValue(c) is string s2 && s2.Length > 0) parts.Add("\"" + s2.Replace("\n", "\\n") + "\"");
+                if (textProperty != null && textProperty.GetValue(c) is string s2 && s2.Length > 0) parts.Add("\"" + Plain(s2) + "\"");
                 if (c.GetType().Name == "UniWebView") parts.Add("[web view]");
             }
             return string.Join(" ", parts);
         }
+
+        /// <summary>A text as the user reads it: rich-text tags left out, one line.</summary>
+        static string Plain(string text) => System.Text.RegularExpressions.Regex.Replace(text, "<[^>]*>", "").Replace("\n", "\\n");
 
         /// <summary>The active objects of the loaded scenes that show something, with their paths, and the open dialog.</summary>
         public static string Screen()

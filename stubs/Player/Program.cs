@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
 
 namespace Player
@@ -36,8 +35,7 @@ namespace Player
                 commands.Add("quit");
             }) { IsBackground = true }.Start();
 
-            SceneManager.table = new SceneTable();
-            SceneManager.Load("LaunchScene", LoadSceneMode.Single);
+            Device.StartApp();
             var clock = Stopwatch.StartNew();
             double last = 0, busyUntil = 0;
             while (!Application.quitRequested)

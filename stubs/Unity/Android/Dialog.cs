@@ -36,6 +36,8 @@ namespace AndroidPlugin
 
         /// <summary>The user presses the button with that text (any case) on the alert on top: the alert closes and the
         /// plug-in answers its request with the button's text. False when no alert is open or it has no such button.</summary>
+        internal static void Reset() { lock (open) open.Clear(); }
+
         public static bool Answer(string button)
         {
             Alert top; string pressed;

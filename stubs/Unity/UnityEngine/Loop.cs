@@ -123,6 +123,19 @@ namespace UnityEngine
         internal static void Schedule(float delay, Action action) => timers.Add(new Timer { at = Time.time + delay, action = action });
         internal static void QueueDestroy(Object o) { if (!destroyQueue.Contains(o)) destroyQueue.Add(o); }
 
+        /// <summary>Ends the running app, as closing it does: every object is destroyed and no pending work is left.
+        /// Used by tests before each start; PlayerPrefs are read again from their file.</summary>
+        public static void Reset()
+        {
+            foreach (var go in GameObject.all.ToArray()) if (!go.destroyed && go.transform.parent == null) Object.DestroyImmediate(go);
+            DG.Tweening.DOTween.KillAll(false);
+            while (posted.TryDequeue(out _)) { }
+            behaviours.Clear(); coroutines.Clear(); timers.Clear(); destroyQueue.Clear();
+            SceneManagement.SceneManager.Reset();
+            AndroidPlugin.Dialog.Reset();
+            PlayerPrefs.Reload();
+        }
+
         /// <summary>Runs one frame of dt seconds.</summary>
         public static void Tick(float dt)
         {

@@ -49,6 +49,8 @@ namespace UnityEngine.SceneManagement
         internal static int HandleForNewObject() => building != 0 ? building : active;
         internal static bool IsBuilding => building != 0;
 
+        internal static void Reset() { loaded.Clear(); active = building = 0; }
+
         public static int sceneCount => loaded.Count;
         public static Scene GetSceneAt(int index) => new Scene(loaded[index].handle);
         public static Scene GetActiveScene() => new Scene(active);

@@ -69,6 +69,18 @@ namespace Tests
 
         public string Screen => Device.Screen();
 
+        /// <summary>Signs in from the landing panel of LoginScene, as the user does.</summary>
+        public void SignIn(string account = "demo@example.com", string password = "Demo1234!")
+        {
+            WaitForScene("LoginScene");
+            Run(1);
+            Device.Call("ActivatePanel", "ActivatePanelController.toLoginPanel", null);
+            Run(1);
+            Device.Type("LoginPanel/usernameInput", account);
+            Device.Type("LoginPanel/pwdInput", password);
+            Device.Tap("LoginPanel/signinButton");
+        }
+
         public void Dispose() { }
     }
 }

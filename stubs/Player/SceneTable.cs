@@ -3,6 +3,7 @@
 // prefabs that the code instantiates. Fields left unassigned here are filled as Unity's loader would.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -10,21 +11,20 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    public class SceneTable : ISceneTable
-    {
-        readonly Dictionary<string, Action> scenes;
+    /// <summary>Marks a method of the table that builds the scene of its name (one partial file per group of scenes).</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    class SceneAttribute : Attribute { }
 
-        public SceneTable()
+    public partial class SceneTable : ISceneTable
+    {
+        MethodInfo Scene(string sceneName)
         {
-            scenes = new Dictionary<string, Action>
-            {
-                ["LaunchScene"] = LaunchScene,
-                ["LoginScene"] = LoginScene,
-            };
+            var m = GetType().GetMethod(sceneName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            return m != null && m.IsDefined(typeof(SceneAttribute), false) ? m : null;
         }
 
-        public bool Has(string sceneName) => scenes.ContainsKey(sceneName);
-        public void Build(string sceneName) => scenes[sceneName]();
+        public bool Has(string sceneName) => Scene(sceneName) != null;
+        public void Build(string sceneName) => Scene(sceneName).Invoke(this, null);
 
         // ---- the plainest building blocks ----
 
@@ -51,12 +51,14 @@ namespace Player
 
         // ---- scenes ----
 
+        [Scene]
         void LaunchScene()
         {
             var canvas = Canvas();
             Add<LaunchSceneManager>("LaunchSceneManager", canvas);
         }
 
+        [Scene]
         void LoginScene()
         {
             var canvas = Canvas();

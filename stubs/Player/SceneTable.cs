@@ -55,7 +55,28 @@ namespace Player
         void LaunchScene()
         {
             var canvas = Canvas();
-            Add<LaunchSceneManager>("LaunchSceneManager", canvas);
+            var manager = Add<LaunchSceneManager>("LaunchSceneManager", canvas);
+            manager.debugCanvasPrefab = DebugCanvasPrefab();
+
+            // the language pop-up: its labels are the languages' own names (the strings load only after this screen)
+            var language = Add<LaunchSceneLanguageSelectController>("LanguageSelect", canvas);
+            Button TextButton(string name, Transform parent, string label, UnityAction onClick)
+            {
+                var button = Add<Button>(name, parent);
+                Add<Text>("Text", button.transform).text = label;
+                button.onClick.AddListener(onClick);
+                return button;
+            }
+            language.buttonText = TextButton("languageButton", language.transform, "", language.showPopup).GetComponentInChildren<Text>();
+            language.selectedColor = LaunchSceneManager.BackgroundColor;
+            language.langPopupPage = SceneBuilder.Create("langPopupPage", language.transform);
+            language.langButtons = new[]
+            {
+                TextButton("englishButton", language.langPopupPage.transform, "English", () => language.changeLanguage(0)),
+                TextButton("traditionalChineseButton", language.langPopupPage.transform, "繁體中文", () => language.changeLanguage(1)),
+                TextButton("simplifiedChineseButton", language.langPopupPage.transform, "简体中文", () => language.changeLanguage(2)),
+            };
+            TextButton("dismissButton", language.langPopupPage.transform, "×", language.dismiss);
         }
 
         [Scene]

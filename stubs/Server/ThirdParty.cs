@@ -42,6 +42,7 @@ public class ThirdParty
         r.Add("Assets", "GET", "assetbundles/{platform}/manifest.json", (q, a) => Out.Json(s.AssetBundles.DeepClone()));
         r.Add("Assets", "GET", "assetbundles/{platform}/{key}", AssetBundle);
         r.Add("Assets", "GET", "assetbundles/{platform}/{version}/{key}", AssetBundle);
+        r.Add("Assets", "GET", "videotest/{name}", VideoTest);
     }
 
     // ================= Validic =================
@@ -403,6 +404,14 @@ public class ThirdParty
         s.Pushes.Add(body);
         return Out.Json(new JsonObject { ["success"] = true, ["id"] = id, ["info"] = new JsonObject { ["devices"] = targets.Count } });
     }
+
+    // ================= the video test stream =================
+
+    /// <summary>The developers' test stream (VideoPlayerController): a blank placeholder clip (10 s, 300 frames, no pictures).</summary>
+    IResult VideoTest(Req q, Dictionary<string, string> a) =>
+        a["name"].EndsWith(".mp4", StringComparison.OrdinalIgnoreCase)
+            ? Out.Bytes(File.ReadAllBytes(Path.Combine(s.DataDir, "placeholder.mp4")), "video/mp4")
+            : Out.Text("not found", status: 404);
 
     // ================= asset bundles =================
 

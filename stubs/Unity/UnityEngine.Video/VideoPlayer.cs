@@ -31,6 +31,7 @@ namespace UnityEngine.Video
         public string url { get => address; set { address = value ?? ""; prepared = false; } }
         public bool skipOnDrop { get; set; } = true;
         public ulong frameCount { get; private set; }
+        public bool isPrepared => prepared;
         public bool isPlaying { get; private set; }
         public double time { get; private set; }
 

@@ -13,6 +13,13 @@ namespace UnityEngine.Events
         protected readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
         public int GetListenerCount() => listeners.Count;
+        /// <summary>For Instantiate: a copy whose listeners (the Inspector's, here the scene table's) call the clone's objects.</summary>
+        internal UnityEventBase CopyWith(Func<Delegate, Delegate> rebind)
+        {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (var l in listeners) copy.listeners.Add(rebind(l));
+            return copy;
+        }
         protected void Raise(params object[] args)
         {
             foreach (var l in listeners.ToArray())

@@ -134,6 +134,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.Reset();
             AndroidPlugin.Dialog.Reset();
             PlayerPrefs.Reload();
+            Application.DropAppLogHandlers();
         }
 
         /// <summary>Runs one frame of dt seconds.</summary>

@@ -36,6 +36,12 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         internal static void RaiseLog(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
+        /// <summary>An app restart drops the handlers of the app's objects (the player's own stay).</summary>
+        internal static void DropAppLogHandlers()
+        {
+            foreach (var d in logMessageReceived?.GetInvocationList() ?? new Delegate[0])
+                if (d.Target is Object) logMessageReceived -= (LogCallback)d;
+        }
 
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;

@@ -230,6 +230,20 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A listener wired in the Inspector calls the clone's own objects: its target, or the objects a lambda captured, remapped.</summary>
+        static Delegate Rebind(Delegate d, Dictionary<Object, Object> map)
+        {
+            object target = d.Target;
+            if (target is Object o) target = map.TryGetValue(o, out var m) ? m : o;
+            else if (target != null && target.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+            {
+                target = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(d.Target.GetType());
+                foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    f.SetValue(target, f.GetValue(d.Target) is Object fo && map.TryGetValue(fo, out var fm) ? fm : f.GetValue(d.Target));
+            }
+            return target == d.Target ? d : Delegate.CreateDelegate(d.GetType(), target, d.Method);
+        }
+
         static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
         {
             switch (v)
@@ -238,7 +252,7 @@ namespace UnityEngine
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
                 case string _: return v;
                 case Delegate _: return null;
-                case Events.UnityEventBase e: return Activator.CreateInstance(e.GetType());
+                case Events.UnityEventBase e: return e.CopyWith(d => Rebind(d, map));
             }
             var type = v.GetType();
             if (type.IsValueType || depth > 8) return v;

@@ -65,7 +65,7 @@ public class VideoPlayerController : MonoBehaviour
 	    {
 		    text.text = ((int)videoPlayer.time) + " s";
 	    }
-	    else
+	    else if (videoPlayer.isPrepared)
 	    {
 		    text.text = "paused (" + ((int)videoPlayer.time) + " s)";
 	    }

@@ -99,6 +99,7 @@ namespace Player
             var sent = Add<EmailSentPanelController>("EmailSentPanel", manager.transform);
             Button<Button>("backToHomeButton", sent.transform, "backToHome", sent.didClickBackToHomeButton);
 
+            manager.backButton = Button<Button>("backButton", manager.transform, "back", manager.backClicked);
             manager.panelControllers = new List<BasePanelController> { activate, login, forgot, sent };
             manager.emailSentPanelController = sent;
         }

@@ -80,11 +80,12 @@ namespace Player
                         return Device.Call(p[0], p[1], p.Length > 2 ? p[2] : null);
                     }
                 case "dialog": return Device.Dialog(rest);
+                case "push": return AndroidPlugin.PushyMe.Receive(rest) ? "pushed " + rest : "say push {JSON}";
                 case "wait":
                     wait = double.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : 1;
                     return "";
                 case "quit": return null;
-                default: return "commands: screen, tap PATH, type PATH TEXT, call PATH Component.method [ARG], dialog BUTTON, wait SECONDS, quit";
+                default: return "commands: screen, tap PATH, type PATH TEXT, call PATH Component.method [ARG], dialog BUTTON, push {JSON}, wait SECONDS, quit";
             }
         }
     }

@@ -319,6 +319,8 @@ public class MakerApi
                 break;
             case "weight":
                 if (data <= 0 || data >= 1000) return Out.Fail(400, "invalidWeight");
+                // one weight a day: today's reading replaces an earlier one of today
+                foreach (var t in a.Weights.Keys.Where(t => Store.Day(Store.Local(t)) == Store.Day(DateTime.Today)).ToList()) a.Weights.Remove(t);
                 a.Weights[Store.Now] = Math.Round(data, 2);
                 a.Weight = Math.Round(data, 2);
                 break;

@@ -198,7 +198,7 @@ public class MenuPanelController : BasePanelController {
         Sequence navSeq = DOTween.Sequence();
 
         if(selectedMenuIndex != -1){
-            Button[] navButtons = navigationItemsContainer.GetComponentsInChildren<Button>();
+            Button[] navButtons = navigationItemsContainer.GetComponentsInChildren<Button>(true);
             for(int i = 0; i < navButtons.Length; i++){
                 if(i != selectedMenuIndex){
                     RectTransform btnRectTransform = navButtons[i].GetComponent<RectTransform>();

@@ -169,6 +169,7 @@ namespace Player
             var foodCard = food.foodLogPrefab.GetComponent<FoodLogHistoryUIController>();
             Button<Button>("shareButton", foodCard.transform, "share", foodCard.OnShareButtonClicked);
             Button<Button>("detailsButton", foodCard.transform, "details", foodCard.didClickForDetails);
+            Button<Button>("deleteButton", foodCard.transform, "delete", foodCard.deleteButtonDidPressed);
             (food.foodHistoryLogTitlePrefab, food.foodHistoryLogContentPrefab) = ListPrefabs("FoodList");
 
             var exercise = Add<ExercisePanelController>("ExercisePanel", details);

@@ -239,7 +239,7 @@ public class FitChartController : MonoBehaviour
                         for (int j = 0; j < consecutiveDaysWithoutData; ++j)
                         {
                             dataPoints.Add(new Vector2(i + 1 - (consecutiveDaysWithoutData - j), prevVal + (j + 1) * (processedValues[i] - prevVal) / (consecutiveDaysWithoutData + 1)));
-                            numberOfManualAddData.Add(i + 1 - (consecutiveDaysWithoutData - j));
+                            numberOfManualAddData.Add(dataPoints.Count);
                         }
                         consecutiveDaysWithoutData = 0;
                     }

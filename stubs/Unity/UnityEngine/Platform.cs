@@ -267,12 +267,13 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>Reads a file from a Resources/ folder copied beside the app (Resources/name.*).</summary>
+        /// <summary>Reads a file from any Resources/ folder copied beside the app (src/**/Resources/ keep their
+        /// relative paths in the output), as Unity merges every Resources folder: .../Resources/name.*</summary>
         public static Object Load(string path, Type type)
         {
-            var dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
-            if (!Directory.Exists(dir)) return null;
-            var file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault();
+            var file = Directory.GetDirectories(AppContext.BaseDirectory, "Resources", SearchOption.AllDirectories)
+                .Select(r => Path.Combine(r, Path.GetDirectoryName(path) ?? "")).Where(Directory.Exists)
+                .SelectMany(d => Directory.GetFiles(d, Path.GetFileName(path) + ".*")).FirstOrDefault();
             if (file == null) return null;
             if (typeof(TextAsset).IsAssignableFrom(type)) return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
             var tex = new Texture2D(1, 1) { name = Path.GetFileName(path) };

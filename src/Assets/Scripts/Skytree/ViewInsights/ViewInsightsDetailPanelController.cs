@@ -39,7 +39,6 @@ public class ViewInsightsDetailPanelController : BasePanelController {
 
 	void Manager_FoodLogDidLoad (List<FoodLog> obj)
 	{
-		foodLogs.Clear ();
 		foodLogs = obj;
 
 		showingFoodLogs.Clear ();

@@ -82,7 +82,7 @@ namespace Tests
             var app = SignedIn();
             LoadFoodLogs(app);
             Open(app, "FoodHistoryScene");
-            var lines = app.Screen.Split('\n').Where(l => l.Contains("foodLogContainer/") && (l.Contains("/Text ") || l.Contains("/title "))).Select(l => l.Substring(l.IndexOf("  ") + 2).Trim()).ToList();
+            var lines = app.Screen.Split('\n').Where(l => l.Contains("DayTitle(Clone)/Text ") || l.Contains("FoodLogCard(Clone)/title ")).Select(l => l.Substring(l.IndexOf("  ") + 2).Trim()).ToList();
             Assert.Equal(new[] { "\"Today\"", "\"Oatmeal with berries\"", "\"Yesterday\"", "\"Chicken salad\"" }, lines);
         }
 
@@ -162,6 +162,12 @@ namespace Tests
             app.Run(2);
             Assert.Contains("ViewInsightsDetailPanel/foodLogStatContainer/FoodLogCard(Clone)/title  \"Chicken salad\"", app.Screen);
             Assert.DoesNotContain("Oatmeal with berries", app.Screen);
+            Device.Tap("foodLogStatContainer/FoodLogCard(Clone)");
+            app.RunUntil(() => SceneManager.GetSceneByName("FoodDetailScene").isLoaded, 20, "FoodDetailScene");
+            app.Run(1);
+            Assert.Contains("FoodDetailSceneManager/FoodLog/title  \"Chicken salad\"", app.Screen);
+            Device.Tap("FoodDetailSceneManager/backButton");
+            app.Run(1);
             Device.Tap("ViewInsightsSceneManager/backButton");
             app.Run(2);
             Device.Tap("star5Button");

@@ -17,7 +17,14 @@ namespace Player
             return ui;
         }
 
-        static GameObject FoodLogCardPrefab() => FoodLogCard(SceneBuilder.Prefab("FoodLogCard", typeof(FoodLogHistoryUIController))).gameObject;
+        /// <summary>A card of a list: tapping it opens the meal's detail; its delete button asks to delete the meal.</summary>
+        static GameObject FoodLogCardPrefab()
+        {
+            var card = FoodLogCard(SceneBuilder.Prefab("FoodLogCard", typeof(FoodLogHistoryUIController), typeof(CustomButton)));
+            card.GetComponent<CustomButton>().onClick.AddListener(card.didClickForDetails);
+            Button<Button>("deleteButton", card.transform, "delete", card.deleteButtonDidPressed);
+            return card.gameObject;
+        }
 
         /// <summary>A day header of a food-log list: its Text is set by the code.</summary>
         static GameObject FoodLogDayTitlePrefab()

@@ -218,12 +218,12 @@ namespace Tests
             var app = SignedIn();
             LoadFoodLogs(app);
             Open(app, "FoodHistoryScene");
-            UnityEngine.Object.FindObjectsOfType<FoodLogHistoryUIController>().First(c => c.foodLog.title == "Beef burger").deleteButtonDidPressed();
+            UnityEngine.Object.FindObjectsOfType<FoodLogHistoryUIController>().First(c => c.foodLog?.title == "Beef burger").deleteButtonDidPressed();
             app.Run(1);
             Device.Dialog("Cancel");
             app.Run(2);
             Assert.Contains(meal, Demo.FoodLogs);
-            UnityEngine.Object.FindObjectsOfType<FoodLogHistoryUIController>().First(c => c.foodLog.title == "Beef burger").deleteButtonDidPressed();
+            UnityEngine.Object.FindObjectsOfType<FoodLogHistoryUIController>().First(c => c.foodLog?.title == "Beef burger").deleteButtonDidPressed();
             app.Run(1);
             Device.Dialog("Confirm");
             app.RunUntil(() => !app.Screen.Contains("Beef burger"), 20, "the card to go");

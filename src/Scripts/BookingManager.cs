@@ -466,7 +466,7 @@ public class BookingManager : MonoBehaviour
                 {
                     Debug.Log("createBookingSession not success: " + sessionMsg);
                     if (createBookingCallback != null)
-                        createBookingCallback(success, msg);
+                        createBookingCallback(isSuccess, sessionMsg);
 
                     createBookingCallback = null;
                 }

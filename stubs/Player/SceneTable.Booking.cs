@@ -78,6 +78,7 @@ namespace Player
             calendar.rightArrow.onClick.AddListener(calendar.didChangeToNextMonth);
             calendar.DateContent = SceneBuilder.Create("DateContent", calendar.transform);
             var week = Add<KCalendarWeek>("WeekTemplate", calendar.DateContent.transform);
+            week.dates = new List<KCalendarDate>();
             foreach (var day in new[] { "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat" })
             {
                 var date = Add<KCalendarDate>(day, week.transform);
@@ -96,7 +97,8 @@ namespace Player
         static BookingTimeSlotList TimeSlotList(Transform parent)
         {
             var list = Add<BookingTimeSlotList>("timeSlotList", parent);
-            list.GetComponent<Dropdown>().captionText = Add<Text>("caption", list.transform);
+            list.dropDown = list.GetComponent<Dropdown>();
+            list.dropDown.captionText = Add<Text>("caption", list.transform);
             return list;
         }
 
@@ -106,9 +108,10 @@ namespace Player
             var field = Add<RegisterOptionsFieldController>("languageField", parent);
             field.fieldName = "language";
             field.displayLabel = Add<Text>("displayLabel", field.transform);
+            field.selectionPopup = Add<RegisterSelectorUIController>("options", field.transform);
             foreach (var (value, key) in new[] { ("en", "langEnglish"), ("zh_HK", "langCantonese"), ("zh_CN", "langMandarin") })
             {
-                var item = Add<RegisterOptionsItemController>(key, field.transform);
+                var item = Add<RegisterOptionsItemController>(key, field.selectionPopup.transform);
                 item.value = value;
                 item.displayKey = key;
                 item.image = item.GetComponent<Image>();

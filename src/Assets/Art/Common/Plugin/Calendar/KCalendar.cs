@@ -167,7 +167,7 @@ public class KCalendar : MonoBehaviour
                 date.selectedDateCircleColor = this.selectedDateCircleColor;
 
                 // custom available dates
-                date.isAvailable = avaliableDates.Contains(dayInconsistency);
+                date.isAvailable = avaliableDates != null && avaliableDates.Contains(dayInconsistency);
 
                 // set chosen date
                 if (DateTime.Compare(chosenDateTime, dayInconsistency) == 0) {

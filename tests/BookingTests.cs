@@ -33,17 +33,19 @@ namespace Tests
             return name;
         }
 
-        /// <summary>Signs in and opens ConsultationScene as the side menu does (every other scene unloaded, this one added).</summary>
-        static AppSession OpenConsultation(string account)
+        /// <summary>Signs in and opens a scene as the side menu does (every other scene unloaded, this one added).</summary>
+        internal static AppSession OpenFromMenu(string scene, string account = "demo@example.com")
         {
             var app = new AppSession();
             app.SignIn(account);
             app.WaitForScene("HomeScene");
             app.Run(1);
             SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
-            SceneManager.LoadSceneAsync("ConsultationScene", LoadSceneMode.Additive);
+            SceneManager.LoadSceneAsync(scene, LoadSceneMode.Additive);
             return app;
         }
+
+        static AppSession OpenConsultation(string account) => OpenFromMenu("ConsultationScene", account);
 
         static bool Shown(string path) => Device.Find(path) != null;
 

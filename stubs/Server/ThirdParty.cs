@@ -43,6 +43,7 @@ public class ThirdParty
         r.Add("Assets", "GET", "assetbundles/{platform}/{key}", AssetBundle);
         r.Add("Assets", "GET", "assetbundles/{platform}/{version}/{key}", AssetBundle);
         r.Add("Assets", "GET", "videotest/{name}", VideoTest);
+        r.Add("Assets", "GET", "video/{name}", VideoTest);   // the exercise and lesson streams
     }
 
     // ================= Validic =================

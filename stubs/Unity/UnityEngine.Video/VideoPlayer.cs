@@ -52,7 +52,7 @@ namespace UnityEngine.Video
         }
 
         // Over the HTTP gate the BestHTTP and UniWebView stand-ins share (APP_SERVER re-routing, redirects); files read directly.
-        static async Task<byte[]> Fetch(string target)
+        internal static async Task<byte[]> Fetch(string target)
         {
             if (string.IsNullOrEmpty(target)) throw new InvalidOperationException("no URL");
             if (!Uri.TryCreate(target, UriKind.Absolute, out var uri) || uri.IsFile) return File.ReadAllBytes(uri != null ? uri.LocalPath : target);

@@ -188,11 +188,31 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        /// <summary>The device's full-screen player: returns once the movie has "played" (nothing is rendered).</summary>
+        /// <summary>The device's full-screen player (Android): the app loses focus while the movie plays (its length read from
+        /// the fetched MP4; nothing is rendered) and gets it back when the movie ends, or at once when it cannot be fetched.</summary>
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
             Debug.Log("[device] full-screen movie " + path);
+            Focus(false);
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                double length = 0;
+                try { Video.Mp4.Read(await Video.VideoPlayer.Fetch(path), out length, out _); }
+                catch (Exception e) { UnityLoop.Post(() => Debug.Log("[device] the movie cannot be played: " + e.Message)); }
+                UnityLoop.Post(() =>
+                {
+                    Action<float> tick = null;
+                    tick = dt => { length -= dt; if (length > 0) return; UnityLoop.Updating -= tick; Focus(true); };
+                    UnityLoop.Updating += tick;
+                });
+            });
             return true;
+        }
+
+        static void Focus(bool hasFocus)
+        {
+            foreach (var b in UnityLoop.behaviours.ToArray())
+                if (!b.destroyed && b.isActiveAndEnabled) Lifecycle.Call(b, "OnApplicationFocus", hasFocus);
         }
     }
 

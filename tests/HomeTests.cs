@@ -35,7 +35,9 @@ namespace Tests
                 };
                 a.Email = a.Name;
                 a.KitStatus.AddRange(demo.KitStatus);
-                a.FoodLogs.AddRange(demo.FoodLogs.Select(f => new ServerStandIn.FoodLog { Id = f.Id + 100000 + fresh * 1000, Title = f.Title, CreateDate = f.CreateDate, Calories = f.Calories, Rate = f.Rate, IsClosed = f.IsClosed, Picture = f.Picture }));
+                foreach (var kv in demo.Lessons)
+                    a.Lessons[kv.Key] = new LessonState { UnlockDate = kv.Value.UnlockDate, StartTime = kv.Value.StartTime, CompleteTime = kv.Value.CompleteTime, Completed = kv.Value.Completed };
+                a.FoodLogs.AddRange(demo.FoodLogs.Select(f => new ServerStandIn.FoodLog { Id = f.Id + 100000 + fresh * 1000, Title = f.Title, CreateDate = f.CreateDate, Calories = f.Calories, Rate = f.Rate, IsClosed = f.IsClosed, HasUpdated = f.HasUpdated, Picture = f.Picture }));
                 s.Accounts[a.Name] = a;
                 return a.Name;
             }
@@ -56,8 +58,9 @@ namespace Tests
         [Fact]
         public void OpeningHomeSyncsHealthFoodAndLessonsIntoEveryTab()
         {
-            var app = OpenHome();
-            var demo = BackEnd.App.Store.Accounts["demo@example.com"];
+            var account = FreshUser();
+            var app = OpenHome(account);
+            var demo = BackEnd.App.Store.Accounts[account];
             int points = Store.PointsOn(demo, Store.Day(DateTime.Today));
             Assert.Equal(points.ToString(), TextAt("DiaryChartPanel/statGroup/diaryPointCurrentCntText"));
             Assert.Contains("310", TextAt("foodBox/diaryFoodCaloriesCntText"));

@@ -21,6 +21,7 @@ namespace DG.Tweening
         internal float delay;
         internal float elapsed;            // top level: time since start, delay included
         internal TweenCallback onComplete;
+        bool ended;                        // nested: its end (and OnComplete) has been reached
 
         internal abstract float duration { get; }
 
@@ -38,7 +39,7 @@ namespace DG.Tweening
             if (pos < 0) return false;
             bool end = pos >= duration;
             if (!GotoPosition(end ? duration : pos, withCallbacks)) { failed = true; return false; }
-            if (end) { TweenManager.Invoke(onComplete); return true; }
+            if (end) { if (!ended) { ended = true; TweenManager.Invoke(onComplete); } return true; }
             return false;
         }
 
@@ -59,6 +60,7 @@ namespace DG.Tweening
             if (!active || parent != null) return;
             locked = true;
             bool ok = GotoPosition(duration, withCallbacks);
+            if (!active) return;   // a callback on the way completed or killed it: its OnComplete has fired once already
             Deactivate();
             if (ok) TweenManager.Invoke(onComplete);
         }

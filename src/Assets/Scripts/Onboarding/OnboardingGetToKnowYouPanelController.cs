@@ -33,7 +33,7 @@ public class OnboardingGetToKnowYouPanelController : BasePanelController
             item.onUserSelected += Item_onUserSelected;
         }
 
-        var cCommitments = Q2.GetComponentsInChildren<RegisterOptionsItemController>();
+        var cCommitments = Q2.GetComponentsInChildren<RegisterOptionsItemController>(true);
         foreach (var item2 in cCommitments)
         {
             item2.onUserSelected += Item_onUserSelected;

@@ -37,7 +37,6 @@ public class OnboardingSearchCoachPanelController : BasePanelController
         _manager = (OnboardingSceneManager)manager;
         setObjectX(gameObject, canvasWidth);
         dots = dotsContainer.GetComponentsInChildren<UICircle>();
-        var coaches = GetComponentsInChildren<OnboardingCoachController>();
         List<int> ls = new List<int>();
         for (int i = 0; i < 7; i++)
         {
@@ -48,6 +47,7 @@ public class OnboardingSearchCoachPanelController : BasePanelController
         {
             coachParent.GetChild(i).SetSiblingIndex(ls[i]);
         }
+        var coaches = GetComponentsInChildren<OnboardingCoachController>();
         scrollSnap.OnSelectionPageChangedEvent.AddListener((page) =>
         {
             for (int i = 0; i < dots.Length; i++)

@@ -1,6 +1,7 @@
 // The player's scene table, DNA kit and reports: ResultsTrackingScene, DNAReportScene, HScoreReportScene, RetakeHScoreScene.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Player
@@ -21,7 +22,7 @@ namespace Player
         /// <summary>The kit's lab states in the order they come, and "Start now" (shown once the report is complete).</summary>
         static ResultsTrackingStatusPanelController StatusPanel(string name, Transform parent)
         {
-            var panel = Add<ResultsTrackingStatusPanelController>(name, parent);
+            var panel = SceneBuilder.Create(name, parent, typeof(ResultsTrackingStatusPanelController), typeof(CanvasGroup)).GetComponent<ResultsTrackingStatusPanelController>();
             var steps = new[] { ("registered", DNASampleStatus.State.Registered), ("sampleInLab", DNASampleStatus.State.SampleInLab),
                 ("sampleInTransit", DNASampleStatus.State.SampleInTransit), ("reportComplete", DNASampleStatus.State.ReportComplete) };
             foreach (var (key, state) in steps)

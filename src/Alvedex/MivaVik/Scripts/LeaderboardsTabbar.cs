@@ -31,7 +31,7 @@ public class LeaderboardsTabbar : MonoBehaviour {
 	}
 
 	public void didSelectIndex(int index, bool animated) {
-		this.StartCoroutine(setSelectedIndex(index, true));
+		this.StartCoroutine(setSelectedIndex(index, animated));
 	}
 
 	IEnumerator setSelectedIndex(int index, bool animated) {

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -89,7 +90,7 @@ namespace Player
                 }
                 var textProperty = c.GetType().Namespace == "TMPro" ? c.GetType().GetProperty("text") : null;
                 if (textProperty != null && textProperty.GetValue(c) is string s2 && s2.Length > 0) parts.Add("\"" + Plain(s2) + "\"");
-                if (c.GetType().Name == "UniWebView") parts.Add("[web view]");
+                if (c is UniWebView w) parts.Add(w.isShowing ? "[web view] \"" + PageText(w) + "\"" : "[web view, hidden]");
             }
             return string.Join(" ", parts);
         }
@@ -112,6 +113,28 @@ namespace Player
                 }
             foreach (var line in OpenDialogs()) sb.AppendLine(line);
             return sb.ToString();
+        }
+
+        /// <summary>The text of the page a web view shows, as the user reads it (scripts and styles left out).</summary>
+        static string PageText(UniWebView view)
+        {
+            var html = Regex.Replace(view.currentHTML, "<(script|style|title)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            var text = Regex.Replace(System.Net.WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", " ")), "\\s+", " ").Trim();
+            return text.Length > 400 ? text.Substring(0, 400) + "..." : text;
+        }
+
+        /// <summary>Follows the link of the shown web page whose text or address contains TEXT, as a tap on it would.</summary>
+        public static string Link(string text)
+        {
+            var view = UniWebView.Current;
+            if (view == null) return "no web view is shown";
+            foreach (Match m in Regex.Matches(view.currentHTML, "<a\\s[^>]*href\\s*=\\s*[\"']([^\"']*)[\"'][^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                if (m.Groups[1].Value.Contains(text) || Plain(m.Groups[2].Value).Contains(text))
+                {
+                    view.FollowLink(m.Groups[1].Value);
+                    return "followed " + m.Groups[1].Value;
+                }
+            return "no link with " + text + " on the page";
         }
 
         /// <summary>The native alerts that wait for an answer (from the native plug-in stand-in).</summary>

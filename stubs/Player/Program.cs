@@ -81,11 +81,12 @@ namespace Player
                     }
                 case "dialog": return Device.Dialog(rest);
                 case "push": return AndroidPlugin.PushyMe.Receive(rest) ? "pushed " + rest : "say push {JSON}";
+                case "link": return Device.Link(rest);
                 case "wait":
                     wait = double.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : 1;
                     return "";
                 case "quit": return null;
-                default: return "commands: screen, tap PATH, type PATH TEXT, call PATH Component.method [ARG], dialog BUTTON, push {JSON}, wait SECONDS, quit";
+                default: return "commands: screen, tap PATH, type PATH TEXT, call PATH Component.method [ARG], dialog BUTTON, push {JSON}, link TEXT, wait SECONDS, quit";
             }
         }
     }

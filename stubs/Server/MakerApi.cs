@@ -489,7 +489,7 @@ public class MakerApi
         foreach (var kv in a.HScores)
             sb.Append("<li>").Append(Store.Local(kv.Key).ToString("yyyy-MM-dd", Inv)).Append(": ")
               .Append(kv.Value.ToString("0", Inv)).Append("</li>");
-        sb.Append("</ul></body></html>");
+        sb.Append("</ul><p><a href=\"uniwebview://retakeHScore\">Retake the H score</a></p></body></html>");
         return sb.ToString();
     }
 
@@ -506,8 +506,9 @@ public class MakerApi
     {
         var a = FromJwt(q.P("jwt"));
         if (a == null) return Out.Fail(401, "sessionExpired");
+        // the earlier scores; the latest one is the current score (mydnaplus)
         var history = new JsonObject();
-        foreach (var kv in a.HScores) history[kv.Key.ToString(Inv)] = ScoreNode(kv.Value);
+        foreach (var kv in a.HScores.SkipLast(1)) history[kv.Key.ToString(Inv)] = ScoreNode(kv.Value);
         var o = new JsonObject { ["metadata"] = HScoreMetadata(a), ["history"] = history };
         if (a.HScores.Count > 0) o["mydnaplus"] = ScoreNode(a.HScores.Last().Value)["mydnaplus"]!.DeepClone();
         return Out.Ok(o);

@@ -32,6 +32,8 @@ public class UniWebView : MonoBehaviour
 
     /// <summary>The URL last given to Load.</summary>
     public string url;
+    /// <summary>Set in the Inspector: the view shows itself once a page has loaded.</summary>
+    public bool autoShowWhenLoadComplete;
 
     UniWebViewEdgeInsets insetsValue = new UniWebViewEdgeInsets();
     bool shown;
@@ -74,6 +76,7 @@ public class UniWebView : MonoBehaviour
             html = htmlString ?? "";
             mediaType = "text/html";
             pageUrl = string.IsNullOrEmpty(baseUrl) ? "about:blank" : baseUrl;
+            if (autoShowWhenLoadComplete) Show();
             OnLoadComplete?.Invoke(this, true, null);
         });
     }
@@ -143,6 +146,7 @@ public class UniWebView : MonoBehaviour
                 html = "";
                 mediaType = "text/html";
             }
+            if (autoShowWhenLoadComplete && success) Show();
             OnLoadComplete?.Invoke(this, success, error);
         });
     }

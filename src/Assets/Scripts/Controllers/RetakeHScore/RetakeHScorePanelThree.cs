@@ -182,7 +182,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 		retryCount = 0;
 		Dictionary<string, JSONObject> jsonValues = new Dictionary<string, JSONObject>();
 		submitParameter = new Dictionary<string, object> ();
-		RegisterBaseFieldController[] controllers = stepOnePanel.GetComponentsInChildren<RegisterBaseFieldController> ();
+		RegisterBaseFieldController[] controllers = stepOnePanel.GetComponentsInChildren<RegisterBaseFieldController> (true);
 		foreach (RegisterBaseFieldController controller in controllers) {
 			if (controller.fieldName.Contains (".")) {
 				string[] fieldKeys = controller.fieldName.Split (new char[]{ '.' });
@@ -198,7 +198,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 			}
 		}
 
-		controllers = stepTwoPanel.GetComponentsInChildren<RegisterBaseFieldController> ();
+		controllers = stepTwoPanel.GetComponentsInChildren<RegisterBaseFieldController> (true);
 		foreach (RegisterBaseFieldController controller in controllers) {
 			if (controller.fieldName.Contains (".")) {
 				string[] fieldKeys = controller.fieldName.Split (new char[]{ '.' });

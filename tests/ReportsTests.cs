@@ -1,9 +1,8 @@
 // The DNA kit and report jobs: ResultsTrackingScene, DNAReportScene, HScoreReportScene, the Home bar's
 // ReportLoader and the H-score retake (RetakeHScoreScene).
 using System.Linq;
-using System.Text.Json.Nodes;
+using System.Net.Http;
 using ServerStandIn;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Player;
 using Xunit;
@@ -12,27 +11,102 @@ namespace Tests
 {
     public class ReportsTests
     {
-        /// <summary>A fresh account with a complete report, a goal and a coach, and one H score; signed in on HomeScene.</summary>
-        static (AppSession app, Account account) SignedInAtHome(bool withHScore = true)
+        /// <summary>A fresh account with a goal and a coach, signed in on HomeScene.</summary>
+        static (AppSession app, Account account) SignedInAtHome(params string[] kitStates)
         {
-            var name = LoginTests.NewAccount("Registered", "SampleInLab", "SampleInTransit", "ReportComplete");
+            var name = LoginTests.NewAccount(kitStates);
             var a = BackEnd.App.Store.Accounts[name];
             a.GoalData = BackEnd.App.Store.Accounts["demo@example.com"].GoalData.DeepClone().AsObject();
             a.SelectedCoach = "coach_amy";
-            if (withHScore) a.HScores[Store.Now - 86400] = 50;
             var app = new AppSession();
             app.SignIn(name, "Pass1234!");
             app.WaitForScene("HomeScene");
+            app.Run(2);
             return (app, a);
         }
+
+        static string WebPage(AppSession app) => app.Screen.Split('\n').FirstOrDefault(l => l.Contains("[web view] ")) ?? "";
 
         static bool NextEnabled(string panel) => Device.Find(panel + "/nextButton").GetComponent<CustomButton>().IsInteractable();
 
         [Fact]
+        public void KitStatusStepsFollowTheLabAndStartNowOpensOnboardingOnceTheReportIsComplete()
+        {
+            var account = LoginTests.NewAccount("Registered", "SampleInLab");
+            var app = new AppSession();
+            app.SignIn(account, "Pass1234!");
+            app.WaitForScene("ResultsTrackingScene");
+            app.RunUntil(() => Device.Find("logoutButton").GetComponent<CustomButton>().interactable, 10, "the steps shown");
+            Assert.Matches("sampleInLab/time  \"\\d\\d \\w+ \\d{4}", app.Screen);
+            Assert.Contains("sampleInTransit/time  \"In progress\"", app.Screen);
+            Assert.DoesNotContain("reportComplete/time", app.Screen);
+            Assert.Null(Device.Find("startButton"));
+
+            using (var http = new HttpClient())
+                for (int i = 0; i < 2; i++) http.PostAsync(BackEnd.Url + "/_admin/advanceKit?account=" + account, null).Result.EnsureSuccessStatusCode();
+            app = new AppSession(app.dataPath);
+            app.WaitForScene("ResultsTrackingScene");
+            app.RunUntil(() => Device.Find("startButton") != null && Device.Find("startButton").GetComponent<CustomButton>().IsInteractable(), 10, "Start now");
+            Assert.Matches("reportComplete/time  \"\\d\\d \\w+ \\d{4}", app.Screen);
+            Device.Tap("startButton");
+            app.WaitForScene("OnboardingScene");
+        }
+
+        [Fact]
+        public void DnaReportSceneShowsTheReportThroughASessionJwtAndBackHidesIt()
+        {
+            var app = new AppSession();
+            app.SignIn();
+            app.WaitForScene("HomeScene");
+            Device.Call("HomeSceneManager", "BaseHomeSceneManager.didClickDNAReportButton", null);
+            app.RunUntil(() => Device.Find("DNAReportSceneManager/webview") != null && WebPage(app).Contains("DNA report for Demo User"), 10, "the DNA report");
+            Device.Tap("DNAReportSceneManager/backButton");
+            app.Run(0.5f);
+            Assert.Contains("DNAReportSceneManager/webview  [web view, hidden]", app.Screen);
+        }
+
+        [Fact]
+        public void HScoreReportSceneShowsTheHScoreReportAndBackUnloadsIt()
+        {
+            var app = new AppSession();
+            app.SignIn();
+            app.WaitForScene("HomeScene");
+            // nothing in the app's code loads this scene; it is loaded here as a finished scene's button would
+            SceneManager.LoadSceneAsync("HScoreReportScene", LoadSceneMode.Additive);
+            app.RunUntil(() => Device.Find("ReportSceneManager/webview") != null && WebPage(app).Contains("Your H score: 72"), 10, "the H-score report");
+            Device.Tap("ReportSceneManager/backButton");
+            app.RunUntil(() => Device.Find("ReportSceneManager") == null, 5, "HScoreReportScene unloaded");
+        }
+
+        [Fact]
+        public void HomeBarShowsThePlaceholdersUntilTheServerHasReportsAndClosingTheRetakeReturnsToTheReport()
+        {
+            var (app, a) = SignedInAtHome("Registered");
+            Device.Tap("dnaButton");
+            app.RunUntil(() => WebPage(app).Contains("Your DNA report is not ready yet."), 10, "the DNA placeholder");
+            Device.Tap("hScoreButton");
+            app.RunUntil(() => WebPage(app).Contains("Your H score report is not ready yet."), 10, "the H-score placeholder");
+
+            a.HScores[Store.Now] = 64;
+            Device.Tap("diaryButton");
+            Device.Tap("hScoreButton");
+            app.RunUntil(() => WebPage(app).Contains("Your H score: 64"), 10, "the H-score report");
+            Assert.Equal("followed uniwebview://retakeHScore", Device.Link("Retake"));
+            app.RunUntil(() => Device.Find("RetakeHScoreSceneManager/closeButton") != null, 10, "RetakeHScoreScene");
+            Assert.Equal("", WebPage(app));
+
+            Device.Tap("RetakeHScoreSceneManager/closeButton");
+            app.RunUntil(() => Device.Find("RetakeHScoreSceneManager") == null && WebPage(app).Contains("Your H score: 64"), 10, "the report again");
+        }
+
+        [Fact]
         public void RetakeSendsEveryAnswerStoresTheNewScoreAndSaysHowMuchItImproved()
         {
-            var (app, a) = SignedInAtHome();
-            SceneManager.LoadSceneAsync("RetakeHScoreScene", LoadSceneMode.Additive);
+            var (app, a) = SignedInAtHome("Registered", "SampleInLab", "SampleInTransit", "ReportComplete");
+            a.HScores[Store.Now - 86400] = 50;
+            Device.Tap("hScoreButton");
+            app.RunUntil(() => WebPage(app).Contains("Your H score: 50"), 10, "the H-score report");
+            Device.Link("Retake");
             app.RunUntil(() => Device.Find("RetakeHScorePanelOne/nextButton") != null, 10, "the first page");
             app.Run(1.5f);
             Assert.Contains("RetakeHScorePanelOne/height/input  [input] \"175\"", app.Screen);
@@ -59,13 +133,11 @@ namespace Tests
             Assert.Equal(2, a.Ethnicity);
             Assert.Equal(70, a.Weight);
             Assert.Equal(70f, User.I.weight);
-            Assert.Contains("improved by " + (a.HScores.Last().Value - 50).ToString("N0"), app.Screen);
+            Assert.Contains("improved by " + (a.HScores.Last().Value - 50).ToString("N0") + ".", app.Screen);
 
-            bool retaken = false;
-            RetakeHScoreSceneManager.hScoreDidRetake += () => retaken = true;
             Device.Tap("doneButton");
-            app.RunUntil(() => SceneManager.sceneCount == 1, 5, "RetakeHScoreScene closed");
-            Assert.True(retaken);
+            app.RunUntil(() => Device.Find("RetakeHScoreSceneManager") == null, 5, "RetakeHScoreScene closed");
+            Assert.Contains("Your H score has been updated.", app.Screen);
         }
     }
 }

@@ -12,7 +12,8 @@ namespace Player
         void ResultsTrackingScene()
         {
             var canvas = Canvas();
-            var manager = Add<ResultsTrackingSceneManager>("ResultsTrackingSceneManager", canvas);
+            // the page fades out (its CanvasGroup) before onboarding opens
+            var manager = SceneBuilder.Create("ResultsTrackingSceneManager", canvas, typeof(ResultsTrackingSceneManager), typeof(CanvasGroup)).GetComponent<ResultsTrackingSceneManager>();
             manager.statusHKGroup = StatusPanel("statusHKGroup", manager.transform);
             manager.statusMCHGroup = StatusPanel("statusMCHGroup", manager.transform);
             manager.startNowButton = manager.statusHKGroup.startButton;

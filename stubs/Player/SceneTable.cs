@@ -54,6 +54,8 @@ namespace Player
         [Scene]
         void LaunchScene()
         {
+            // the app's localization manager (kept across scenes) with the languages its Inspector lists
+            Add<LocalizationManager>("LocalizationManager", null).supportingLanguage = new List<AppLanguage> { AppLanguage.English, AppLanguage.TraditionalChinese, AppLanguage.SimplifiedChinese };
             var canvas = Canvas();
             var manager = Add<LaunchSceneManager>("LaunchSceneManager", canvas);
             manager.debugCanvasPrefab = DebugCanvasPrefab();

@@ -130,7 +130,7 @@ public class ProfileInformationPanelController : BasePanelController
         bool matched = false;
         foreach (MobileCountryCodeList.MobileCountryCode code in options.codes)
         {
-            if (code.value.Equals(countryCodeStr))
+            if (("+" + code.value).Equals(countryCodeStr))
             {
                 this.phoneField.countryCode.value = options.codes.IndexOf(code);
                 Debug.Log("phoneField.countryCode.value: " + this.phoneField.countryCode.value);

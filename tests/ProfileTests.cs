@@ -65,5 +65,78 @@ namespace Tests
             Assert.Equal(60.5, account.Weights.Last().Value);
             Assert.Equal("+852 91234567", account.Phone);
         }
+
+        [Fact]
+        public void PersonalInformationOpensForAnAccountWithoutPhone()
+        {
+            var app = Open(FreshAccount(phone: ""), "ProfileScene");
+            Device.Tap("personalInformationButton");
+            app.Run(2);
+            Assert.Equal("Demo", Input("content/firstName"));
+            Assert.Equal("", Input("content/phone"));
+            Assert.Equal("165", Input("content/height"));
+        }
+
+        [Fact]
+        public void ChooseTheAppLanguage()
+        {
+            var app = Open(FreshAccount(), "ProfileScene");
+            Device.Tap("languageButton");
+            app.Run(2);
+            Assert.Contains("LanguageCell(Clone)/button/languageText  \"繁體中文\"", app.Screen);
+            Device.Tap("LanguageCell(Clone)/button[2]");
+            app.RunUntil(() => app.Screen.Contains("personalInformationButton/Text  \"個人資料\""), 20, "the strings in Traditional Chinese");
+            Assert.Equal(AppLanguage.TraditionalChinese, LocalizationManager.I.currentLanguage);
+        }
+
+        [Fact]
+        public void ChangeThePasswordTheServerChecksTheCurrentOne()
+        {
+            var account = FreshAccount();
+            var app = Open(account, "ProfileScene");
+            Device.Tap("changePasswordButton");
+            app.Run(2);
+            Device.Type("currentPassword/input", "Demo1234!");
+            Device.Type("newPassword/input", "short");
+            Device.Type("confirmNewPassword/input", "other");
+            Device.Tap("changeButton");
+            app.Run(1);
+            var screen = app.Screen;
+            Assert.Contains("newPassword/errMsgText  \"", screen);
+            Assert.Contains("confirmNewPassword/errMsgText  \"", screen);
+
+            Device.Type("currentPassword/input", "Wrong1234!");
+            Device.Type("newPassword/input", "Better1234!");
+            Device.Type("confirmNewPassword/input", "Better1234!");
+            Device.Tap("changeButton");
+            app.RunUntil(() => app.Screen.Contains("dialog: "), 20, "the refusal");
+            Console.WriteLine(app.Screen);
+            Assert.Equal("Demo1234!", account.Password);
+            Device.Dialog("Retry");
+            app.RunUntil(() => app.Screen.Contains("dialog: "), 20, "the refusal");
+            Device.Dialog("Back");
+            Device.Tap("changePasswordButton");
+            app.Run(2);
+
+            Device.Type("currentPassword/input", "Demo1234!");
+            Device.Type("newPassword/input", "Better1234!");
+            Device.Type("confirmNewPassword/input", "Better1234!");
+            Device.Tap("changeButton");
+            app.RunUntil(() => app.Screen.Contains("SuccessPanel/Text  \"Success\""), 20, "the success panel");
+            Assert.True(ServerStandIn.Store.PasswordMatches(account.Password, "Better1234!"));
+        }
+
+        [Fact]
+        public void LeaderboardToggleAndTermsLink()
+        {
+            var account = FreshAccount();
+            var app = Open(account, "ProfileScene");
+            Device.Tap("leaderboardToggle/toggleBtn");
+            app.Run(3);
+            Assert.Equal(0, account.ParticipateLeaderboard);
+            Assert.False(User.I.isParticipateLeaderboard);
+            Device.Tap("termsButton");
+            Console.WriteLine(string.Join(",", Application.openedURLs));
+        }
     }
 }

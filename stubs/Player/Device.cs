@@ -33,6 +33,9 @@ namespace Player
                 UnityLoop.Reset();
                 foreach (var kv in appStatics) kv.Key.SetValue(null, kv.Value);
             }
+            // objects made by static initializers (run by reading the statics) or by the ended app's OnDestroy handlers
+            // (a singleton asked for while being torn down) are not the new app's
+            UnityLoop.Reset();
             SceneManager.table = new SceneTable();
             SceneManager.Load("LaunchScene", LoadSceneMode.Single);
         }
@@ -54,15 +57,19 @@ namespace Player
             foreach (Transform c in go.transform) foreach (var d in Active(c.gameObject)) yield return d;
         }
 
-        /// <summary>The active objects whose path is PATH or ends with "/PATH".</summary>
+        /// <summary>The active object whose path is PATH or ends with "/PATH"; "PATH[n]" is the n-th such object (from 1),
+        /// for the clones of a list that share one path.</summary>
         public static GameObject Find(string path)
         {
             path = path.Trim('/');
+            int nth = 1;
+            var m = System.Text.RegularExpressions.Regex.Match(path, @"^(.*)\[(\d+)\]$");
+            if (m.Success) { path = m.Groups[1].Value; nth = int.Parse(m.Groups[2].Value); }
             foreach (var root in Roots().ToList())
                 foreach (var go in Active(root))
                 {
                     var p = PathOf(go.transform);
-                    if (p == path || p.EndsWith("/" + path)) return go;
+                    if ((p == path || p.EndsWith("/" + path)) && --nth == 0) return go;
                 }
             return null;
         }

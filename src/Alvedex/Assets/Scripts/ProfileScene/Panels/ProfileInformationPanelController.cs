@@ -125,7 +125,7 @@ public class ProfileInformationPanelController : BasePanelController
         this.genderField.setValue((User.I.gender == GenderType.Male) ? "m" : "f");
         var phoneStr = User.I.phone.Trim().Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
         var countryCodeStr = phoneStr.Length == 2 ? phoneStr[0] : string.Empty;
-        var phoneNumberStr = phoneStr.Length == 2 ? phoneStr[1] : phoneStr[0];
+        var phoneNumberStr = phoneStr.Length == 2 ? phoneStr[1] : phoneStr.Length == 1 ? phoneStr[0] : string.Empty;
         var options = this.phoneField.GetComponentInChildren<MobileCountryCodeList>();
         bool matched = false;
         foreach (MobileCountryCodeList.MobileCountryCode code in options.codes)

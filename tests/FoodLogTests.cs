@@ -154,6 +154,8 @@ namespace Tests
         [Fact]
         public void InsightsGroupTheMealsByStarRating()
         {
+            var meal = RatedMeal("Fruit bowl");
+            meal.Rate = "5";
             var app = SignedIn();
             LoadFoodLogs(app);
             Open(app, "ViewInsightsScene");
@@ -162,18 +164,23 @@ namespace Tests
             app.Run(2);
             Assert.Contains("ViewInsightsDetailPanel/foodLogStatContainer/FoodLogCard(Clone)/title  \"Chicken salad\"", app.Screen);
             Assert.DoesNotContain("Oatmeal with berries", app.Screen);
-            Device.Tap("foodLogStatContainer/FoodLogCard(Clone)");
-            app.RunUntil(() => SceneManager.GetSceneByName("FoodDetailScene").isLoaded, 20, "FoodDetailScene");
-            app.Run(1);
-            Assert.Contains("FoodDetailSceneManager/FoodLog/title  \"Chicken salad\"", app.Screen);
-            Device.Tap("FoodDetailSceneManager/backButton");
-            app.Run(1);
             Device.Tap("ViewInsightsSceneManager/backButton");
             app.Run(2);
             Device.Tap("star5Button");
             app.Run(2);
+            Device.Tap("foodLogStatContainer/FoodLogCard(Clone)");
+            app.RunUntil(() => SceneManager.GetSceneByName("FoodDetailScene").isLoaded, 20, "FoodDetailScene");
+            app.Run(1);
+            Assert.Contains("FoodDetailSceneManager/FoodLog/title  \"Fruit bowl\"", app.Screen);
+            Device.Tap("FoodDetailSceneManager/backButton");
+            app.Run(1);
+            Device.Tap("ViewInsightsSceneManager/backButton");
+            app.Run(2);
+            Device.Tap("star1Button");
+            app.Run(2);
             Assert.Contains("emptyContentText  \"No meals with this rating yet.\"", app.Screen);
-            Assert.DoesNotContain("FoodLogCard(Clone)", app.Screen);
+            Assert.DoesNotContain("foodLogStatContainer/FoodLogCard(Clone)", app.Screen);
+            Demo.FoodLogs.Remove(meal);
         }
 
         [Fact]

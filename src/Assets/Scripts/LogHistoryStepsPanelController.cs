@@ -34,7 +34,7 @@ public class LogHistoryStepsPanelController : BasePanelController
 
         graph = GetComponentInChildren<WMG_Axis_Graph>();
 
-        userHealthData = new UserHealthData();
+        userHealthData = HealthManager.I.userHealthData;
 
         initUI();
     }

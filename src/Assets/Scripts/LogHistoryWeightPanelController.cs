@@ -35,7 +35,7 @@ public class LogHistoryWeightPanelController : BasePanelController
 
         graph = GetComponentInChildren<WMG_Axis_Graph>();
 
-        userHealthData = new UserHealthData();
+        userHealthData = HealthManager.I.userHealthData;
 
         initUI();
     }
@@ -89,7 +89,7 @@ public class LogHistoryWeightPanelController : BasePanelController
 
         DateTime dateToday = DateTime.Today;
 
-        ticksX =(int)Mathf.CeilToInt((float)dateToday.Subtract(startDateTime).Days) + 1;
+        ticksX =(int)Mathf.CeilToInt((float)dateToday.Subtract(startDateTime).TotalDays) + 1;
 
         for (int i = 0; i < ticksX; i++){
 

@@ -34,7 +34,7 @@ public class ChangeWeightInfoController : MonoBehaviour {
 			float weight1 = Helper.convertToSelectedWeightUnit(User.I.goalData.goalWeight,User.I.goalData.goalWeightUnit);
 			finalGoalText.text = "<size=60>" + ((Mathf.Round(weight1) != weight1) ? weight1.ToString("N1") : weight1.ToString("N0")) + "</size>" + unit;
 
-			UserHealthData healthData = new UserHealthData();
+			UserHealthData healthData = HealthManager.I.userHealthData;
 			if (healthData.weightHistoryValues.Length == 0) {
 
 				weightChangeSoFarText.text = "<size=60>--</size>" + unit;

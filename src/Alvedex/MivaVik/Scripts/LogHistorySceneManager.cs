@@ -38,7 +38,7 @@ public class LogHistorySceneManager : BaseSceneManager {
 	}
 
 	public override void backClicked() {
-		UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync ("LogHistoryChartScene");
+		UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync ("HistoryDetailScene");
 	}
 
 }

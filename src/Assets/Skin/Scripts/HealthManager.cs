@@ -52,6 +52,7 @@ public class HealthManager : MonoBehaviour {
     public event Action<bool, string, float> WeightDidUpdated; // success, message, weight
 
     private UserHealthData _userHealthData;
+    public UserHealthData userHealthData { get { return _userHealthData; } }
 
     public event Action<bool, string, UserHealthData> userHealthDataDidLoaded; // success, message
     

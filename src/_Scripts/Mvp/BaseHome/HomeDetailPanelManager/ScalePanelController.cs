@@ -176,7 +176,7 @@ public class ScalePanelController : BaseHomeDetailPanelController
 
     public void didClickWeightHistoryButton()
     {
-        SceneManager.LoadScene("HistoryDetailScene");
+        SceneManager.LoadScene("HistoryDetailScene", LoadSceneMode.Additive);
     }
 
     public void didClickLogManuallyButton()

@@ -39,6 +39,7 @@ namespace Tests
             app.Run(5);
             Assert.False(Shown("Exercise2ContentPanel/playButton"), "the details wait while the movie plays");
             app.RunUntil(() => Shown("Exercise2ContentPanel/playButton"), 20, "the details after the movie");
+            Assert.Contains("Exercise2ContentPanel/tag0  \"Arms\"\n", app.Screen);
         }
 
         [Fact]

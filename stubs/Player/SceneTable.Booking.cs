@@ -18,6 +18,7 @@ namespace Player
             var manager = Add<ConsultationSceneManager>("ConsultationSceneManager", canvas);
             manager.title = Label(manager.transform, "consultation");
             manager.backButton = Button<Button>("backButton", manager.transform, "back", manager.backClicked);
+            manager.menuBtn = Button<CustomButton>("menuButton", manager.transform, "menu", manager.didClickMenuButton);
 
             var launch = Add<ConsultationLaunchPanelController>("LaunchPanel", manager.transform);
             launch.statusText = Label(launch.transform, "loading");

@@ -16,6 +16,7 @@ namespace Player
             var manager = Add<ExerciseVideoSceneManager>("ExerciseVideoSceneManager", canvas);
             manager.topBarTitle = Label(manager.transform, "exerciseVideos").GetComponent<LocalizeText>();
             manager.backButton = Button<Button>("backButton", manager.transform, "back", manager.backClicked);
+            manager.menuBtn = Button<CustomButton>("menuButton", manager.transform, "menu", manager.didClickMenuButton);
 
             var home = Add<Exercise0HomePanel>("Exercise0HomePanel", manager.transform);
             Button<CustomButton>("startButton", home.transform, "CHOOSE_EXERCISE", () => manager.showPanel(1));
@@ -41,9 +42,7 @@ namespace Player
             content.tags = new List<RectTransform>();
             for (int i = 0; i < 3; i++)
             {
-                var tag = SceneBuilder.Create("tag" + i, content.transform).GetComponent<RectTransform>();
-                Add<Text>("Text", tag);
-                content.tags.Add(tag);
+                content.tags.Add(Add<Text>("tag" + i, content.transform).GetComponent<RectTransform>());
             }
             content.playButton = Button<CustomButton>("playButton", content.transform, "playVideo", () => manager.showPanel(3));
             content.backButton = Button<CustomButton>("backButton", content.transform, "back", manager.backClicked);

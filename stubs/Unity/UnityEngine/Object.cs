@@ -163,7 +163,7 @@ namespace UnityEngine
         {
             foreach (var go in transform.SelfAndDescendants(includeInactive))
                 foreach (var c in go.components) if (!IsNull(c) && c is T t) return t;
-            if (builtByScene && !destroyed && Suppliable(typeof(T))) return (T)(object)AddComponent(typeof(T));
+            if (builtByScene && !destroyed && Suppliable(typeof(T))) return (T)(object)GetComponent(typeof(T));   // its own, or supplied there
             return default;
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);

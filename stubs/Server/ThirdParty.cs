@@ -176,9 +176,12 @@ public class ThirdParty
         if (u == null || a["org"] != s.ValidicOrg) return Out.Text("<html><body>Unknown user</body></html>", "text/html; charset=utf-8", 404);
         if (!s.ValidicApps.Any(x => (string)x["subname"] == a["app"])) return Out.Text("<html><body>Unknown app</body></html>", "text/html; charset=utf-8", 404);
         u.Value.Synced.Add(a["app"]);
-        return Out.Text("<html><body><h1>Connected</h1><p>" + a["app"] + " is now connected.</p>" +
-                        "<script>var summary={\"summary\":{\"status\":200,\"message\":\"Ok\"}};</script></body></html>",
-                        "text/html; charset=utf-8");
+        // The sync ends on Validic's JSON result, which the app's web view reads to close itself.
+        return Out.Json(new JsonObject
+        {
+            ["summary"] = new JsonObject { ["status"] = 200, ["message"] = "Ok" },
+            ["app"] = new JsonObject { ["subname"] = a["app"], ["synced"] = true },
+        });
     }
 
     IResult ValidicUnsync(Req q, Dictionary<string, string> a)

@@ -1,0 +1,115 @@
+// Steps and fitness trackers: StepsTrackerScene from Home's exercise tab (Google Fit through the native
+// plug-in stand-in, Validic trackers through the server stand-in), and the steps reaching Home and the server.
+using System;
+using System.IO;
+using System.Linq;
+using Player;
+using ServerStandIn;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class TrackerTests
+    {
+        /// <summary>Home of a fresh user, the exercise tab, "connect": StepsTrackerScene on top, its list loaded.</summary>
+        static AppSession OpenTrackers(out string account, string stepsFile = null)
+        {
+            Environment.SetEnvironmentVariable("DEVICE_STEPS_FILE", stepsFile);
+            account = HomeTests.FreshUser();
+            var app = HomeTests.OpenHome(account);
+            Device.Tap("exerciseTab");
+            app.Run(2);
+            Device.Tap("connectButton");
+            app.RunUntil(() => Device.Find("SettingTrackerPrefab(Clone)") != null, 60, "the tracker list");
+            app.Run(1);
+            return app;
+        }
+
+        static bool TrackerSceneOpen => Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == "StepsTrackerScene");
+
+        /// <summary>A tap on a tracker's row (the rows are clones of one prefab, alike in name).</summary>
+        static void TapTracker(string name) =>
+            Assert.True(UnityEngine.EventSystems.Pointer.Tap(UnityEngine.Object.FindObjectsOfType<ProfileTrackerCell>().First(c => c.tracker?.name == name).gameObject));
+
+        static string Row(string day) =>
+            UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().FirstOrDefault(t => t.name == "dateText" && t.text == day)?.transform.parent.Find("valueText").GetComponent<UnityEngine.UI.Text>().text;
+
+        [Fact]
+        public void ConnectingFitbitGoesThroughItsSyncPageAndItsStepsReachHomeAndTheServer()
+        {
+            var app = OpenTrackers(out var account);
+            Assert.Contains("trackerContainer/SettingTrackerPrefab(Clone)/title  \"Fitbit\"", app.Screen);
+            Assert.Contains("\"Connected to \"", app.Screen);
+
+            TapTracker("Fitbit");
+            app.RunUntil(() => Device.Find("ConnectedTrackerPanel/doneButton") != null, 60, "the connected page");
+            Assert.Equal(StepTracker.Validic, User.I.SelectedStepTracker);
+            Assert.Equal("fitbit", User.I.SelectedValidicStepTracker.subname);
+            Assert.Contains(BackEnd.App.Store.ValidicUsers.Values, u => u.Id == User.I.ValidicUserId && u.Synced.Contains("fitbit"));
+
+            Device.Tap("ConnectedTrackerPanel/doneButton");
+            app.RunUntil(() => !TrackerSceneOpen, 30, "the tracker scene to close");
+            // the stand-in's Validic routine for yesterday, as its page gives it
+            var user = BackEnd.App.Store.ValidicUsers.Values.First(u => u.Id == User.I.ValidicUserId);
+            int fitbit = 3000 + Store.StableHash("fitbit" + Store.Day(DateTime.Today.AddDays(-1)) + user.Uid) % 9000;
+            app.RunUntil(() => Row("Yesterday") == fitbit.ToString("N0"), 30, "Fitbit's steps on Home");
+            app.RunUntil(() => BackEnd.App.Store.Accounts[account].Steps[Store.Day(DateTime.Today.AddDays(-1))] == fitbit, 30, "the steps on the server");
+        }
+
+        [Fact]
+        public void GoogleFitStepsReachHomeAndTheServer()
+        {
+            var steps = Path.GetTempFileName();
+            File.WriteAllText(steps, DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + " 6400\n" + DateTime.Today.ToString("yyyy-MM-dd") + " 2100\n");
+            var app = OpenTrackers(out var account, steps);
+            Device.Tap("defaultCell");
+            app.Run(1);
+            Assert.Contains("dialog: [alert] Use Google Fit as your steps source?", app.Screen);
+            Device.Dialog(LocalizationManager.I.getVal("confirm"));
+            app.RunUntil(() => Device.Find("ConnectedTrackerPanel/doneButton") != null, 30, "the connected page");
+            Assert.Equal(StepTracker.DefaultHealth, User.I.SelectedStepTracker);
+
+            Device.Tap("ConnectedTrackerPanel/doneButton");
+            app.RunUntil(() => !TrackerSceneOpen && Row("Yesterday") == "6,400", 30, "Google Fit's steps on Home");
+            Assert.Equal("2,100", Row("Today"));
+            app.RunUntil(() => BackEnd.App.Store.Accounts[account].Steps.TryGetValue(Store.Day(DateTime.Today.AddDays(-1)), out var n) && n == 6400, 30, "the steps on the server");
+            Assert.Equal(2100, BackEnd.App.Store.Accounts[account].Steps[Store.Day(DateTime.Today)]);
+        }
+
+        [Fact]
+        public void WithoutGoogleFitTheUserIsToldToInstallIt()
+        {
+            var app = OpenTrackers(out _);
+            Device.Tap("defaultCell");
+            app.Run(1);
+            Device.Dialog(LocalizationManager.I.getVal("confirm"));
+            app.Run(2);
+            Assert.Contains("dialog: [alert] " + LocalizationManager.I.getVal("googleFitNotInstalled"), app.Screen);
+            Assert.Equal(StepTracker.None, User.I.SelectedStepTracker);
+            Assert.Null(Device.Find("ConnectedTrackerPanel/doneButton"));
+        }
+
+        [Fact]
+        public void DisconnectingATrackerCallsItsUnsyncPage()
+        {
+            var app = OpenTrackers(out _);
+            TapTracker("Misfit");
+            app.RunUntil(() => Device.Find("ConnectedTrackerPanel/doneButton") != null, 60, "the connected page");
+            Device.Tap("ConnectedTrackerPanel/doneButton");
+            app.RunUntil(() => !TrackerSceneOpen, 30, "the tracker scene to close");
+
+            // the exercise tab now shows the steps; the profile's tracker setting opens the scene again
+            SceneManager.LoadSceneAsync("StepsTrackerScene", LoadSceneMode.Additive);
+            app.RunUntil(() => app.Screen.Contains("\"Connected to Misfit\""), 30, "Misfit connected");
+            TapTracker("Misfit");
+            app.Run(1);
+            Assert.Contains("dialog: [alert] Disconnect Misfit?", app.Screen);
+            Device.Dialog(LocalizationManager.I.getVal("confirm"));
+            app.Run(3);
+            Assert.Contains("dialog: [alert] Misfit has been disconnected.", app.Screen);
+            Assert.DoesNotContain(BackEnd.App.Store.ValidicUsers.Values, u => u.Id == User.I.ValidicUserId && u.Synced.Contains("misfit"));
+            Assert.Equal(StepTracker.None, User.I.SelectedStepTracker);
+        }
+    }
+}

@@ -59,8 +59,10 @@ namespace Tests
         public void OpeningHomeSyncsHealthFoodAndLessonsIntoEveryTab()
         {
             var account = FreshUser();
-            var app = OpenHome(account);
             var demo = BackEnd.App.Store.Accounts[account];
+            // one meal the coach has rated and the user has not read yet, whatever earlier tests did to the seed's
+            for (int i = 0; i < demo.FoodLogs.Count; i++) demo.FoodLogs[i].HasUpdated = demo.FoodLogs[i].Rate != null && i == demo.FoodLogs.FindIndex(f => f.Rate != null);
+            var app = OpenHome(account);
             int points = Store.PointsOn(demo, Store.Day(DateTime.Today));
             Assert.Equal(points.ToString(), TextAt("DiaryChartPanel/statGroup/diaryPointCurrentCntText"));
             Assert.Contains("310", TextAt("foodBox/diaryFoodCaloriesCntText"));

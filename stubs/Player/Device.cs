@@ -164,6 +164,15 @@ namespace Player
             return "typed into " + PathOf(field.transform);
         }
 
+        /// <summary>Drags the object at PATH by (dx, dy), as a finger would (a scroll list, a wheel, a page).</summary>
+        public static string Drag(string path, float dx, float dy)
+        {
+            var go = Find(path);
+            if (go == null) return "no active object at " + path;
+            Pointer.Drag(go, new Vector2(dx, dy));
+            return "dragged " + PathOf(go.transform);
+        }
+
         /// <summary>Raises a handler that the finished scene wires in the Inspector: Component.method with one optional argument.</summary>
         public static string Call(string path, string target, string arg)
         {

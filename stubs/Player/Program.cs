@@ -73,6 +73,14 @@ namespace Player
                         var p = rest.Split(new[] { ' ' }, 2);
                         return Device.Type(p[0], p.Length > 1 ? p[1] : "");
                     }
+                case "drag":
+                    {
+                        var p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        var inv = System.Globalization.CultureInfo.InvariantCulture;
+                        if (p.Length < 3 || !float.TryParse(p[1], System.Globalization.NumberStyles.Float, inv, out var dx)
+                            || !float.TryParse(p[2], System.Globalization.NumberStyles.Float, inv, out var dy)) return "drag PATH DX DY";
+                        return Device.Drag(p[0], dx, dy);
+                    }
                 case "call":
                     {
                         var p = rest.Split(new[] { ' ' }, 3);
@@ -86,7 +94,7 @@ namespace Player
                     wait = double.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : 1;
                     return "";
                 case "quit": return null;
-                default: return "commands: screen, tap PATH, type PATH TEXT, call PATH Component.method [ARG], dialog BUTTON, push {JSON}, link TEXT, wait SECONDS, quit";
+                default: return "commands: screen, tap PATH, type PATH TEXT, drag PATH DX DY, call PATH Component.method [ARG], dialog BUTTON, push {JSON}, link TEXT, wait SECONDS, quit";
             }
         }
     }

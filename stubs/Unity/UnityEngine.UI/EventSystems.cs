@@ -2,6 +2,7 @@
 // object as a finger would send them, and EventTrigger.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
@@ -115,13 +116,25 @@ namespace UnityEngine.EventSystems
             return down != null || up != null || click != null;
         }
 
-        /// <summary>A drag on the object by (dx, dy).</summary>
+        /// <summary>Every handler of the nearest object (itself or above) that has one, as ExecuteEvents.ExecuteHierarchy finds them.</summary>
+        static List<T> Handlers<T>(GameObject go) where T : class
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var found = t.gameObject.GetComponents<T>().Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).ToList();
+                if (found.Count > 0) return found;
+            }
+            return new List<T>();
+        }
+
+        /// <summary>A drag on the object by (dx, dy), the finger coming to rest before it lifts.</summary>
         public static void Drag(GameObject go, Vector2 delta)
         {
             var data = new PointerEventData(EventSystem.current) { pointerPress = go, delta = delta };
-            Handler<IBeginDragHandler>(go)?.OnBeginDrag(data);
-            Handler<IDragHandler>(go)?.OnDrag(data);
-            Handler<IEndDragHandler>(go)?.OnEndDrag(data);
+            foreach (var h in Handlers<IBeginDragHandler>(go)) h.OnBeginDrag(data);
+            foreach (var h in Handlers<IDragHandler>(go)) h.OnDrag(data);
+            data.delta = Vector2.zero;
+            foreach (var h in Handlers<IEndDragHandler>(go)) h.OnEndDrag(data);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI: the components keep their state and fire their events as
-// Unity's do; nothing is drawn and no layout is computed.
+// Unity's do; nothing is drawn, and the only layout is VerticalLayoutGroup's stacking of its children.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -229,6 +229,23 @@ namespace UnityEngine.UI
             if (content != null) content.anchoredPosition += new Vector2(0, eventData.delta.y);
         }
         public virtual void OnEndDrag(PointerEventData eventData) { }
+    }
+
+    /// <summary>Stacks its active children top-down by their heights, as the layout pass does each frame.</summary>
+    public class VerticalLayoutGroup : UIBehaviour
+    {
+        public float spacing;
+
+        void LateUpdate()
+        {
+            float top = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf || !(child is RectTransform r)) continue;
+                r.anchoredPosition = new Vector2(r.anchoredPosition.x, top - r.sizeDelta.y * (1 - r.pivot.y));
+                top -= r.sizeDelta.y + spacing;
+            }
+        }
     }
 
     public class LayoutElement : UIBehaviour

@@ -157,7 +157,7 @@ namespace Player
         public static string Type(string path, string text)
         {
             var go = Find(path);
-            var field = go == null ? null : go.GetComponent<InputField>() ?? go.GetComponentInChildren<InputField>();
+            var field = go == null ? null : go.GetComponentsInChildren<InputField>().FirstOrDefault();
             if (field == null) return "no input at " + path;
             if (!field.IsInteractable()) return "the input at " + path + " is disabled";
             field.Type(text);

@@ -193,7 +193,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
         submitParameter = new Dictionary<String, object>();
 
         //step one
-        RegisterBaseFieldController[] items = stepOnePanel.GetComponentsInChildren<RegisterBaseFieldController>();
+        RegisterBaseFieldController[] items = stepOnePanel.GetComponentsInChildren<RegisterBaseFieldController>(true);
         foreach (RegisterBaseFieldController item in items)
         {
             //check if it is key with dot, which is store as nested object
@@ -216,7 +216,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
         }
 
         //step two
-        items = stepTwoPanel.GetComponentsInChildren<RegisterBaseFieldController>();
+        items = stepTwoPanel.GetComponentsInChildren<RegisterBaseFieldController>(true);
         foreach (RegisterBaseFieldController item in items)
         {
             //check if it is key with dot, which is store as nested object
@@ -239,7 +239,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
         }
 
         //step three
-        items = stepThreePanel.GetComponentsInChildren<RegisterBaseFieldController>();
+        items = stepThreePanel.GetComponentsInChildren<RegisterBaseFieldController>(true);
         foreach (RegisterBaseFieldController item in items)
         {
             //check if it is key with dot, which is store as nested object

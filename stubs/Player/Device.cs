@@ -77,7 +77,19 @@ namespace Player
         static bool Hidden(GameObject go)
         {
             for (var t = go.transform; t != null; t = t.parent)
+            {
                 foreach (var g in t.gameObject.GetComponents<CanvasGroup>()) if (g.alpha <= 0.01f) return true;
+                if (t.parent != null && Clipped(go.transform, t.parent)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>Outside the viewport of a scroll view whose content is laid out (a list, a date wheel): its mask clips it.</summary>
+        static bool Clipped(Transform item, Transform view)
+        {
+            foreach (var s in view.gameObject.GetComponents<ScrollRect>())
+                if (s.content != null && item != s.content && item.IsChildOf(s.content) && s.content.gameObject.GetComponents<VerticalLayoutGroup>().Length > 0)
+                    return Mathf.Abs(item.position.y - view.position.y) > ((RectTransform)view).sizeDelta.y / 2;
             return false;
         }
 

@@ -18,7 +18,7 @@ public class RegisterEmailFieldController : RegisterInputFieldController
     {
         base.validate((controller, isValid, errMsg) =>{
             if ( !validateString() ) {
-                callback(controller, isValid, errMsg); return;
+                callback(controller, false, errMsg); return;
             } else {
                 callback (controller, true, null);
             }

@@ -109,8 +109,7 @@ namespace Tests
             Device.Type("newPassword/input", "Better1234!");
             Device.Type("confirmNewPassword/input", "Better1234!");
             Device.Tap("changeButton");
-            app.RunUntil(() => app.Screen.Contains("dialog: "), 20, "the refusal");
-            Console.WriteLine(app.Screen);
+            app.RunUntil(() => app.Screen.Contains("dialog: [alert] The current password is not correct."), 20, "the refusal");
             Assert.Equal("Demo1234!", account.Password);
             Device.Dialog("Retry");
             app.RunUntil(() => app.Screen.Contains("dialog: "), 20, "the refusal");
@@ -136,7 +135,115 @@ namespace Tests
             Assert.Equal(0, account.ParticipateLeaderboard);
             Assert.False(User.I.isParticipateLeaderboard);
             Device.Tap("termsButton");
-            Console.WriteLine(string.Join(",", Application.openedURLs));
+            Assert.Equal("https://www.dnaservice.example/terms", Application.openedURLs.Last());
+        }
+
+        [Fact]
+        public void TakeASelfieFromTheAlbumAndUploadIt()
+        {
+            Environment.SetEnvironmentVariable("DEVICE_ALBUM_PICTURE", Path.Combine(AppContext.BaseDirectory, "data", "avatar.png"));
+            var account = FreshAccount();
+            var app = Open(account, "ProfileScene");
+            Device.Tap("selfieButton");
+            app.RunUntil(() => SceneManager.GetSceneByName("SelfieScene").isLoaded, 20, "SelfieScene");
+            app.Run(1);
+            Device.Tap("SelfieSceneManager/CameraPreviewPanel/albumButton");
+            app.Run(2);
+            Device.Tap("SubmitProfilePicPanel/submitButton");
+            app.RunUntil(() => !SceneManager.GetSceneByName("SelfieScene").isLoaded, 20, "the selfie scene to close");
+            Assert.Equal(1, account.ProfileImageVersion);
+            Assert.NotNull(account.ProfileImage);
+            Assert.EndsWith("?v=1", User.I.profileImageUrl);
+        }
+
+        [Fact]
+        public void SettingsSwitchUnitsAndChangeTheNickname()
+        {
+            var account = FreshAccount();
+            var app = Open(account, "SettingsScene");
+            Device.Tap("UnitOfMeasure/button");
+            app.Run(2);
+            Device.Tap("pound/button");
+            Device.Tap("inch/button");
+            Assert.Equal(WeightUnitType.lbs, User.I.SelectedWeightUnit);
+            Assert.Equal(HeightUnitType.inch, User.I.SelectedHeightUnit);
+            Device.Tap("SettingsSceneManager/backButton");
+            app.Run(2);
+
+            Device.Tap("ChangeNickname/button");
+            app.Run(2);
+            Device.Type("newNameInput", "Dee");
+            Device.Tap("SettingChangeNicknamePanel/saveButton");
+            app.RunUntil(() => app.Screen.Contains("SettingChangeNicknamePanel/SuccessPanel/Text"), 20, "the success panel");
+            Assert.Equal("Dee", account.NickName);
+        }
+
+        [Fact]
+        public void SettingsChangeThePassword()
+        {
+            var account = FreshAccount();
+            var app = Open(account, "SettingsScene");
+            Device.Tap("ChangePassword/button");
+            app.Run(2);
+            Device.Type("currentPassword/input", "Demo1234!");
+            Device.Type("newPassword/input", "Newer1234!");
+            Device.Type("confirmNewPassword/input", "Newer1234!");
+            Device.Tap("SettingChangePwPanel/saveButton");
+            app.RunUntil(() => app.Screen.Contains("SettingChangePwPanel/SuccessPanel/Text"), 20, "the success panel");
+            Assert.True(ServerStandIn.Store.PasswordMatches(account.Password, "Newer1234!"));
+        }
+
+        [Fact]
+        public void SettingsAboutShowsTheVersionAndOpensTheFaqInTheWebView()
+        {
+            var app = Open(FreshAccount(), "SettingsScene");
+            Device.Tap("AboutMyDNA/button");
+            app.Run(2);
+            Assert.Contains("SettingAboutPanel/versionText  \"Version1.0.0\"", app.Screen);
+            Assert.Contains("SettingAboutPanel/contactUsEmailText  \"care@support.example\"", app.Screen);
+            Device.Tap("FAQ/button");
+            app.RunUntil(() => app.Screen.Contains("webView  [web view] \"Frequently asked questions"), 20, "the FAQ page");
+            Device.Tap("closeButton");
+            app.Run(1);
+            Assert.DoesNotContain("Frequently asked questions", app.Screen);
+        }
+
+        [Fact]
+        public void SettingsShowTheTutorialAgainAndSignOut()
+        {
+            var app = Open(FreshAccount(), "SettingsScene");
+            Device.Tap("ShowTutorial/button");
+            app.Run(2);
+            Assert.True(User.I.shouldShowTutorPanel);
+            Assert.False(SceneManager.GetSceneByName("SettingsScene").isLoaded);
+            FoodLogTests.Open(app, "SettingsScene");
+            Device.Tap("LogOut/button");
+            app.WaitForScene("LoginScene");
+            Assert.False(User.I.isLogined);
+        }
+
+        [Fact]
+        public void OffersListAndOneOffersContent()
+        {
+            var app = Open(FreshAccount(), "OffersScene");
+            Assert.Contains("offer1/titleText  \"20% off a DNA kit for a friend\"", app.Screen);
+            Device.Tap("offer1/button");
+            app.Run(2);
+            Assert.Contains("OfferContentPanel/redeemCode  \"FRIEND20\"", app.Screen);
+            Assert.Contains("OffersSceneManager/backButton  [button]", app.Screen);
+            Device.Tap("websiteButton");
+            Assert.Equal("https://www.healthapp.example/offers/friend", Application.openedURLs.Last());
+        }
+
+        [Fact]
+        public void SettingsChooseTheLanguage()
+        {
+            var app = Open(FreshAccount(), "SettingsScene");
+            Device.Tap("Language/button");
+            app.Run(2);
+            Device.Tap("SettingLanguagePanel/languageContainer/LanguageCell(Clone)/button[3]");
+            app.RunUntil(() => app.Screen.Contains("ChangePassword/button/Text  \"更改密码\""), 20, "the strings in Simplified Chinese");
+            Assert.Equal(AppLanguage.SimplifiedChinese, LocalizationManager.I.currentLanguage);
         }
     }
 }

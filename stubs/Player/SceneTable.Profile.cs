@@ -177,6 +177,8 @@ namespace Player
 
             var units = Add<SettingUnitMeasurePanelController>("SettingUnitMeasurePanel", manager.transform);
             units.settingContentObjs = new List<GameObject>();
+            units.weightCells = new List<SettingToggleCell>();
+            units.heightCells = new List<SettingToggleCell>();
             foreach (var (cellName, key, weight) in new[] { ("kilogram", "kilogram", true), ("pound", "pound", true), ("centimeter", "centimeter", false), ("inch", "inch", false) })
             {
                 var cell = Add<SettingToggleCell>(cellName, units.transform);

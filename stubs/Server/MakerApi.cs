@@ -67,6 +67,10 @@ public class MakerApi
         r.Add("Renvivel", "POST", "userLessonProgress", q => LessonAction(q, "progress"));
         r.Add("Renvivel", "POST", "userCompleteLesson", q => LessonAction(q, "complete"));
         r.Add("Renvivel", "POST", "submitFoodLog", q => Auth(q) == null ? Unauthorized() : Out.Ok());
+
+        // the maker's web pages that the settings open in the web view (www.dnaservice.example)
+        foreach (var (path, title) in new[] { ("terms", "Terms of Service"), ("privacy", "Privacy Policy"), ("faq", "Frequently asked questions") })
+            r.Add("Maker", "GET", path, q => Out.Text("<html><body><h1>" + title + "</h1><p>" + title + " of the health-coaching app.</p></body></html>", "text/html; charset=utf-8"));
     }
 
     // ================= helpers =================

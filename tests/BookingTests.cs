@@ -185,5 +185,30 @@ namespace Tests
             app.RunUntil(() => Shown("LaunchPanel"), 30, "the loading page");
             app.RunUntil(() => Shown("PhoneConsultationPanel/bookButton"), 30, "the consultation page again");
         }
+    
+        [Fact]
+        public void OnboardingBooksFromItsCalendar()
+        {
+            var account = OnboardingTests.NewAccount();
+            var app = OnboardingTests.StartOnboarding(account);
+            Device.Tap("verifyDataView/nextButton");
+            app.RunUntil(() => Device.Find("selectCoachButton") != null, 60, "the coaches");
+            app.Run(4);   // the "searching" overlay
+            Device.Tap("selectCoachButton");
+            app.RunUntil(() => Device.Find("bookConsultationPopup/bookNowButton") != null, 60, "the consultation page");
+            Device.Tap("bookConsultationPopup/bookNowButton");
+
+            var day = FirstBookableDay();
+            PickDay(app, day);
+            Device.Find("timeSlotList").GetComponent<Dropdown>().value = 1;   // 09:00
+            Device.Tap("langMandarin");
+            Device.Tap("consultationDetailsPanel/bookButton");
+            app.RunUntil(() => Shown("bookSuccessPanel/nextButton"), 30, "the success page");
+
+            var booking = BookingOf(account);
+            Assert.Equal(Store.Unix(day.AddHours(9)), booking.Start);
+            Assert.Equal("zh_CN", booking.Language);
+            Assert.Equal("+852 98765432", booking.Phone);
+        }
     }
 }

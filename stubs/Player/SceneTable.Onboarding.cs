@@ -99,9 +99,9 @@ namespace Player
             book.consultationDetailsPanel = SceneBuilder.Create("consultationDetailsPanel", book.transform).GetComponent<RectTransform>();
             var details = book.consultationDetailsPanel;
             Label(details, "bookConsultation");
-            book.calendar = Add<KCalendar>("calendar", details);
-            book.bookingTimeSlotList = SceneBuilder.Create("timeslotDropdown", details, typeof(Dropdown), typeof(BookingTimeSlotList)).GetComponent<BookingTimeSlotList>();
-            book.languageField = OptionsField("languageField", details, ("English", "english"), ("Cantonese", "cantonese"), ("Mandarin", "mandarin"));
+            book.calendar = Calendar(details);
+            book.bookingTimeSlotList = TimeSlotList(details);
+            book.languageField = LanguageField(details);
             book.nextButton = Button<Button>("bookButton", details, "bookConsultation", book.onUserDidClickBook);
             book.bookSuccessPanel = SceneBuilder.Create("bookSuccessPanel", book.transform).GetComponent<RectTransform>();
             book.consultationSuccessText = Add<Text>("consultationSuccessText", book.bookSuccessPanel);

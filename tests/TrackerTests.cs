@@ -58,6 +58,28 @@ namespace Tests
         }
 
         [Fact]
+        public void TheProfileOpensTheTrackersAndDoneReturnsToIt()
+        {
+            var app = HomeTests.OpenHome(HomeTests.FreshUser());
+            Device.Tap("menuButton");
+            app.Run(1);
+            Device.Tap("profileButton");
+            app.RunUntil(() => Device.Find("activityTrackingButton") != null, 20, "the profile");
+            Device.Tap("activityTrackingButton");
+            app.RunUntil(() => Device.Find("SettingTrackerPrefab(Clone)") != null, 60, "the tracker list");
+            Assert.Null(Device.Find("skipButton"));
+
+            TapTracker("Garmin Connect");
+            app.RunUntil(() => Device.Find("ConnectedTrackerPanel/doneButton") != null, 60, "the connected page");
+            Assert.Contains(BackEnd.App.Store.ValidicUsers.Values, u => u.Id == User.I.ValidicUserId && u.Synced.Contains(User.I.SelectedValidicStepTracker.subname));
+            Device.Tap("ConnectedTrackerPanel/doneButton");
+            app.RunUntil(() => !TrackerSceneOpen, 30, "the tracker scene to close");
+            app.Run(1);
+            Assert.True(SceneManager.GetSceneByName("ProfileScene").isLoaded);
+            Assert.Contains("activityTrackingButton/Text  \"Activity tracking\"", app.Screen);
+        }
+
+        [Fact]
         public void GoogleFitStepsReachHomeAndTheServer()
         {
             var steps = Path.GetTempFileName();

@@ -74,6 +74,7 @@ namespace Player
             var language = Button<CustomButton>("languageButton", index.transform, "language", manager.panelWillChangeToLanguagePanel);
             language.onClick.AddListener(() => index.didClickSettingButton(2));
             Button<CustomButton>("changePasswordButton", index.transform, "changePassword", () => index.didClickSettingButton(0));
+            Button<CustomButton>("activityTrackingButton", index.transform, "activityTrackingSetup", () => index.didClickSettingButton(1));
             Button<CustomButton>("termsButton", index.transform, "termsOfService", () => index.didClickSettingButton(5));
             Button<CustomButton>("privacyButton", index.transform, "privacyPolicy", () => index.didClickSettingButton(6));
             index.leaderboardButton = Add<ToggleButton>("leaderboardToggle", index.transform);

@@ -81,7 +81,7 @@ public class Fit16LessonPreviewCard : MonoBehaviour {
 				lessonStatus.text = string.Format (Singleton<LocalizationManager>.I.getVal ("DATE_AVAILABLE"), unlockDate.ToString ("MMMMM d yyyy", Singleton<LocalizationManager>.I.currentCulture));
 			} else {
 				bool sequenceOk = true;
-				for (int i = lessonID; i > 0; i--) {
+				for (int i = lessonID - 1; i > 0; i--) {
 					sequenceOk = sequenceOk && Singleton<SavesController>.I.LoadLessonCompleted (i);
 				}
 				if (sequenceOk) {

@@ -43,20 +43,8 @@ namespace Player
             var update = Add<EditGoalUpdateWeightPanel>("EditGoalUpdateWeightPanel", root);
             setGoal.updateWeightPanel = update;
             update.inputText = Txt("inputText", update.transform);
-            var pad = Add<CustomNumberPad>("NumberPad", update.transform);
+            var pad = NumberPad(update.transform);
             update.numberPad = pad;
-            for (int d = 0; d <= 9; d++)
-            {
-                int digit = d;
-                var key = Add<Button>("key" + d, pad.transform);
-                Txt("Text", key.transform).text = d.ToString();
-                key.onClick.AddListener(() => pad.numberPressed(digit));
-            }
-            var dot = Add<Button>("keyDot", pad.transform);
-            Txt("Text", dot.transform).text = ".";
-            dot.onClick.AddListener(pad.dotPressed);
-            Button<Button>("keyBack", pad.transform, "delete", pad.backSpacePressed);
-            Button<Button>("keyOk", pad.transform, "confirm", pad.okPressed);
 
             manager.loadingPanel = Obj("loadingPanel", manager.transform).gameObject;
             manager.loadingPanel.SetActive(false);

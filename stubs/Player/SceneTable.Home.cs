@@ -238,20 +238,8 @@ namespace Player
             logWeight.weightUnitText = Txt("weightUnitText", logWeight.transform);
             logWeight.logWeightBtn = Button<CustomButton>("logWeightBtn", logWeight.transform, "confirm", logWeight.didClickChangeButton);
             Button<Button>("cancelButton", logWeight.transform, "cancel", logWeight.didClickCancelButton);
-            var pad = Add<CustomNumberPad>("NumberPad", manager.transform);
+            var pad = NumberPad(manager.transform);
             scale.customNumberPad = logWeight.customNumberPad = pad;
-            for (int d = 0; d <= 9; d++)
-            {
-                int digit = d;
-                var key = Add<Button>("key" + d, pad.transform);
-                Txt("Text", key.transform).text = d.ToString();
-                key.onClick.AddListener(() => pad.numberPressed(digit));
-            }
-            var dot = Add<Button>("keyDot", pad.transform);
-            Txt("Text", dot.transform).text = ".";
-            dot.onClick.AddListener(pad.dotPressed);
-            Button<Button>("keyBack", pad.transform, "delete", pad.backSpacePressed);
-            Button<Button>("keyOk", pad.transform, "confirm", pad.okPressed);
             logWeight.donePanel = Add<DoneSuccessPanel>("DonePanel", manager.transform);
             logWeight.donePanel.gameObject.SetActive(false);
             pad.gameObject.SetActive(false);

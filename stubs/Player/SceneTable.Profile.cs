@@ -8,25 +8,6 @@ namespace Player
 {
     public partial class SceneTable
     {
-        /// <summary>A labelled form field of the app's Register* kind holding an input.</summary>
-        static T FormInput<T>(string name, Transform parent, string labelKey, bool required = true) where T : RegisterInputFieldController
-        {
-            var field = Add<T>(name, parent);
-            field.fieldName = name;
-            field.isRequired = required;
-            Label(field.transform, labelKey);
-            field.inputField = Add<InputField>("input", field.transform);
-            return field;
-        }
-
-        static RegisterInputRangeController FormRange(string name, Transform parent, string labelKey, SystemConfigValue min, SystemConfigValue max)
-        {
-            var field = FormInput<RegisterInputRangeController>(name, parent, labelKey);
-            field.valueOverridingMin = min;
-            field.valueOverridingMax = max;
-            return field;
-        }
-
         /// <summary>A password row: the input and its "errMsgText" (found by name by the change-password panels).</summary>
         static GameObject PasswordRow(string name, Transform parent, string labelKey)
         {

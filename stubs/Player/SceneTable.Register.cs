@@ -21,15 +21,15 @@ namespace Player
             // 0: the account form
             var register = Add<RegisterPanelController>("RegisterPanel", manager.transform);
             register.scrollRect = RegScroll(register.transform, out var form);
-            RegInput<RegisterNameController>("lastName", form, "registerLastName");
-            RegInput<RegisterNameController>("firstName", form, "registerFirstName");
-            var account = RegInput<RegisterEmailFieldController>("account", form, "registerEmail");
-            RegInput<RegisterConfirmInputFieldController>("confirmEmail", form, "registerConfirmEmail").referenceInputField = account.inputField;
+            FormInput<RegisterNameController>("lastName", form, "registerLastName");
+            FormInput<RegisterNameController>("firstName", form, "registerFirstName");
+            var account = FormInput<RegisterEmailFieldController>("account", form, "registerEmail");
+            FormInput<RegisterConfirmInputFieldController>("confirmEmail", form, "registerConfirmEmail").referenceInputField = account.inputField;
             var email = Add<RegisterCopyField>("email", form);
             email.fieldName = "email";
             email.referencesField = account;
-            RegInput<RegisterInputFieldController>("pwd", form, "registerPassword").minLength = 8;
-            var phone = RegInput<ProPhoneNumberUIController>("phone", form, "registerPhone");
+            FormInput<RegisterInputFieldController>("pwd", form, "registerPassword").minLength = 8;
+            var phone = FormInput<ProPhoneNumberUIController>("phone", form, "registerPhone");
             phone.countryCode = SceneBuilder.Create("countryCode", phone.transform, typeof(Dropdown), typeof(MobileCountryCodeList)).GetComponent<Dropdown>();
             phone.scrollRect = register.scrollRect;
             register.dob = Add<RegisterDOBUIController>("birthday", form);
@@ -41,7 +41,7 @@ namespace Player
             Button<Button>("selectButton", register.dob.transform, "select", register.dob.showDatePicker);
             register.dob.datepicker = DatePicker(canvas);
             RegOptions("gender", form, "registerGender", false, false, ("m", "male"), ("f", "female"));
-            var kit = RegInput<ProRegesterBarcodeUIController>("kit", form, "registerKit");
+            var kit = FormInput<ProRegesterBarcodeUIController>("kit", form, "registerKit");
             kit.barcode1 = kit.inputField;
             kit.barcode2 = Add<InputField>("input2", kit.transform);
             kit.barcode3 = Add<InputField>("input3", kit.transform);
@@ -72,16 +72,16 @@ namespace Player
             // 3-5: self-assessment
             var one = Add<RegisterSelfAssesmentPanelOne>("SelfAssesmentPanelOne", manager.transform);
             one.scrollRect = RegScroll(one.transform, out var body);
-            RegRange("height", body, "registerHeight", SystemConfigValue.MinHeight, SystemConfigValue.MaxHeight);
-            RegRange("weight", body, "registerWeight", SystemConfigValue.MinWeight, SystemConfigValue.MaxWeight);
-            RegRange("waistCircumference", body, "registerWaist", SystemConfigValue.MinWaistCircumference, SystemConfigValue.MaxWaistCircumference);
+            FormRange("height", body, "registerHeight", SystemConfigValue.MinHeight, SystemConfigValue.MaxHeight);
+            FormRange("weight", body, "registerWeight", SystemConfigValue.MinWeight, SystemConfigValue.MaxWeight);
+            FormRange("waistCircumference", body, "registerWaist", SystemConfigValue.MinWaistCircumference, SystemConfigValue.MaxWaistCircumference);
             RegOptions("ethnicity", body, "registerEthnicity", false, true, ("1", "ethnicityAsian"), ("2", "ethnicityCaucasian"), ("3", "ethnicityOther"));
             one.nextButton = Button<CustomButton>("nextButton", one.transform, "next", one.onNextButtonClicked);
 
             var two = Add<RegisterSelfAssesmentPanelTwo>("SelfAssesmentPanelTwo", manager.transform);
             two.scrollRect = RegScroll(two.transform, out body);
             RegOptions("exercise", body, "registerExercise", false, true, ("0", "sedentary"), ("1", "lightlyActive"), ("2", "active"), ("3", "veryActive"));
-            var vegetables = RegRange("selfAssessment.vegetables", body, "registerVegetables", SystemConfigValue.NONE, SystemConfigValue.NONE);
+            var vegetables = FormRange("selfAssessment.vegetables", body, "registerVegetables", SystemConfigValue.NONE, SystemConfigValue.NONE);
             vegetables.max = 20;
             two.stepOnePanel = register;
             two.stepTwoPanel = one;
@@ -129,25 +129,6 @@ namespace Player
             var text = SceneBuilder.Create(name, parent, typeof(Text), typeof(LocalizeText)).GetComponent<Text>();
             text.GetComponent<LocalizeText>().key = key;
             return text;
-        }
-
-        /// <summary>A form field with its label and input, sent under its own name.</summary>
-        static T RegInput<T>(string fieldName, Transform parent, string labelKey) where T : RegisterInputFieldController
-        {
-            var field = Add<T>(fieldName, parent);
-            field.fieldName = fieldName;
-            field.isRequired = true;
-            Label(field.transform, labelKey);
-            field.inputField = Add<InputField>("input", field.transform);
-            return field;
-        }
-
-        static RegisterInputRangeController RegRange(string fieldName, Transform parent, string labelKey, SystemConfigValue min, SystemConfigValue max)
-        {
-            var field = RegInput<RegisterInputRangeController>(fieldName, parent, labelKey);
-            field.valueOverridingMin = min;
-            field.valueOverridingMax = max;
-            return field;
         }
 
         /// <summary>An options field: its items (value, display key) are listed in the selector it holds.</summary>

@@ -49,6 +49,44 @@ namespace Player
             return text;
         }
 
+        /// <summary>A labelled form field of the app's Register* kind holding an input.</summary>
+        static T FormInput<T>(string name, Transform parent, string labelKey, bool required = true) where T : RegisterInputFieldController
+        {
+            var field = Add<T>(name, parent);
+            field.fieldName = name;
+            field.isRequired = required;
+            Label(field.transform, labelKey);
+            field.inputField = Add<InputField>("input", field.transform);
+            return field;
+        }
+
+        static RegisterInputRangeController FormRange(string name, Transform parent, string labelKey, SystemConfigValue min, SystemConfigValue max)
+        {
+            var field = FormInput<RegisterInputRangeController>(name, parent, labelKey);
+            field.valueOverridingMin = min;
+            field.valueOverridingMax = max;
+            return field;
+        }
+
+        /// <summary>The app's number pad with its keys wired as the Inspector wires them.</summary>
+        static CustomNumberPad NumberPad(Transform parent)
+        {
+            var pad = Add<CustomNumberPad>("NumberPad", parent);
+            for (int d = 0; d <= 9; d++)
+            {
+                int digit = d;
+                var key = Add<Button>("key" + d, pad.transform);
+                Txt("Text", key.transform).text = d.ToString();
+                key.onClick.AddListener(() => pad.numberPressed(digit));
+            }
+            var dot = Add<Button>("keyDot", pad.transform);
+            Txt("Text", dot.transform).text = ".";
+            dot.onClick.AddListener(pad.dotPressed);
+            Button<Button>("keyBack", pad.transform, "delete", pad.backSpacePressed);
+            Button<Button>("keyOk", pad.transform, "confirm", pad.okPressed);
+            return pad;
+        }
+
         // ---- scenes ----
 
         [Scene]

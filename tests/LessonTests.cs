@@ -1,5 +1,6 @@
 // The lesson jobs: the lesson cards over Home (fit16ChooseLessonScene, from the lesson bundle), a lesson's pages
-// (fit16LessonsScene): start posted, pages blocked by a quiz until it is answered, completion saved, back.
+// (fit16LessonsScene): start posted, pages blocked by a quiz until it is answered, completion saved, back; the
+// drag-and-drop, sorting, information and video lesson pages.
 using System;
 using Player;
 using ServerStandIn;
@@ -115,6 +116,120 @@ namespace Tests
 
             Device.Tap("cards/lesson2");
             app.RunUntil(() => HomeTests.TextAt("topBar/currentPage") == "2", 10, "the lesson at its page");
+        }
+        static AppSession OpenLesson(string user, int lesson)
+        {
+            var app = OpenLessons(user);
+            Device.Tap("cards/lesson" + lesson);
+            app.RunUntil(() => HomeTests.TextAt("topBar/currentPage") == "1", 10, "the lesson");
+            return app;
+        }
+
+        static void Unlock(string user, int upTo)
+        {
+            lock (BackEnd.App.Store.Lock)
+                for (int i = 1; i <= upTo; i++)
+                {
+                    var l = Of(user).Lessons[i];
+                    l.UnlockDate = Store.Now - 86400 * (upTo + 1 - i);
+                    if (i < upTo) { l.Completed = true; l.StartTime = l.CompleteTime = Store.Now - 3600; }
+                }
+        }
+
+        static void TapNext(AppSession app, int page)
+        {
+            Device.Tap("page" + page + "/nextButton");
+            app.Run(1);
+        }
+
+        [Fact]
+        public void TheDragPageTakesEachFoodOnlyOnItsOwnGroup()
+        {
+            var user = HomeTests.FreshUser();
+            var app = OpenLesson(user, 2);
+            Assert.Equal("4", HomeTests.TextAt("topBar/totalPages"));
+            TapNext(app, 1);
+            Device.Tap("quiz/answer2");
+            app.Run(1);
+            TapNext(app, 2);
+            Assert.Equal("3", HomeTests.TextAt("topBar/currentPage"));
+
+            Device.Drag("dragNDrop/broccoli", 1300, 0);   // onto the protein group: it springs back
+            app.Run(1);
+            Assert.Equal("0 of 1 placed", HomeTests.TextAt("dragNDrop/protein/placed"));
+            TapNext(app, 3);
+            Assert.Equal("3", HomeTests.TextAt("topBar/currentPage"));
+
+            Device.Drag("dragNDrop/broccoli", 700, 0);
+            Device.Drag("dragNDrop/chicken", 1300, 0);
+            app.Run(1);
+            Assert.Equal("1 of 1 placed", HomeTests.TextAt("dragNDrop/vegetables/placed"));
+            Assert.Equal("1 of 1 placed", HomeTests.TextAt("dragNDrop/protein/placed"));
+            TapNext(app, 3);
+            Assert.Equal("4", HomeTests.TextAt("topBar/currentPage"));
+        }
+
+        [Fact]
+        public void TheSortingPageOpensTheWayOnOnceAllAreInOrder()
+        {
+            var user = HomeTests.FreshUser();
+            Unlock(user, 4);
+            var app = OpenLesson(user, 4);
+            TapNext(app, 1);
+            Assert.Null(Device.Find("sorting/allCorrect"));
+            TapNext(app, 2);
+            Assert.Equal("2", HomeTests.TextAt("topBar/currentPage"));
+
+            Device.Tap("item1/upButton");
+            app.Run(1);
+            Assert.NotNull(Device.Find("item1/tick"));
+            Assert.Null(Device.Find("sorting/allCorrect"));
+            Device.Tap("item3/downButton");
+            app.Run(1);
+            Assert.Contains("sorting/allCorrect/Text  \"All in the right order!\"", app.Screen);
+            TapNext(app, 2);
+            Assert.Equal("3", HomeTests.TextAt("topBar/currentPage"));
+        }
+
+        [Fact]
+        public void TheInformationPageOpensTheWayOnOnceBothAreRead()
+        {
+            var user = HomeTests.FreshUser();
+            Unlock(user, 5);
+            var app = OpenLesson(user, 5);
+            Assert.NotNull(Device.Find("tutorial/sweepLeft"));   // shown the first time
+            Device.Tap("tutorial/sweepLeft/nextButton");
+            Device.Tap("tutorial/sweepRight/doneButton");
+            app.Run(1);
+            Assert.Null(Device.Find("tutorial/sweepRight"));
+            TapNext(app, 1);
+            Device.Tap("infoButton1");
+            app.Run(1);
+            Assert.Contains("info/info1/Text  \"Sleep steadies the hormones that drive hunger.\"", app.Screen);
+            TapNext(app, 2);
+            Assert.Equal("2", HomeTests.TextAt("topBar/currentPage"));
+
+            Device.Tap("infoButton2");
+            app.Run(1);
+            Assert.Null(Device.Find("info/info1"));
+            Assert.NotNull(Device.Find("info/info2"));
+            TapNext(app, 2);
+            Assert.Equal("3", HomeTests.TextAt("topBar/currentPage"));
+        }
+
+        [Fact]
+        public void TheVideoLessonCompletesOnceItsVideoHasPlayed()
+        {
+            var user = HomeTests.FreshUser();
+            Unlock(user, 9);
+            var app = OpenLesson(user, 9);
+            Assert.Equal("2", HomeTests.TextAt("topBar/totalPages"));
+            TapNext(app, 1);
+            Assert.Null(Device.Find("video/completeButton"));
+            Device.Tap("video/videoButton");
+            app.RunUntil(() => Device.Find("video/completeButton") != null, 30, "the video played");
+            Device.Tap("video/completeButton");
+            app.RunUntil(() => Of(user).Lessons[9].Completed, 10, "the completion saved");
         }
     }
 }

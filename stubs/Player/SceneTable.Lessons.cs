@@ -172,8 +172,7 @@ namespace Player
             var objects = new List<ShowInfoObject>();
             for (int i = 0; i < 2; i++)
             {
-                int index = i;
-                Button<Button>("infoButton" + (i + 1), page, "LESSON_INFO_BUTTON" + (i + 1), () => info.showInfoExclusive(index));
+                InfoButton(page, info, i);
                 var obj = Add<ShowInfoObject>("info" + (i + 1), info.transform);
                 obj.animateObjs = new[] { Label(obj.transform, "LESSON_INFO" + (i + 1)).gameObject };
                 objects.Add(obj);
@@ -181,6 +180,9 @@ namespace Player
             info.allInfoObj = objects.ToArray();
             return page;
         }
+
+        static void InfoButton(RectTransform page, ShowInfoController info, int index)
+            => Button<Button>("infoButton" + (index + 1), page, "LESSON_INFO_BUTTON" + (index + 1), () => info.showInfoExclusive(index));
 
         /// <summary>Three drinks to put in order with up and down buttons (UserSortingHelper); each one placed shows its tick.</summary>
         static RectTransform SortingPage(RectTransform page)
@@ -198,14 +200,19 @@ namespace Player
                 item.currentIndex = current;
                 item.transform.localPosition = new Vector3(0, -100 * current, 0);
                 Label(item.transform, "LESSON_SORT_ITEM" + (target + 1));
-                item.upButton = Button<Button>("upButton", item.transform, "LESSON_UP", () => sorting.moveUp(item)).gameObject;
-                item.downButton = Button<Button>("downButton", item.transform, "LESSON_DOWN", () => sorting.moveDown(item)).gameObject;
+                SortingButtons(sorting, item);
                 items.Add(item);
             }
             sorting.userSortingObjects = items.ToArray();
             sorting.allCorrectMessage = SceneBuilder.Create("allCorrect", sorting.transform);
             Label(sorting.allCorrectMessage.transform, "LESSON_SORT_DONE");
             return page;
+        }
+
+        static void SortingButtons(UserSortingHelper sorting, UserSortingObject item)
+        {
+            item.upButton = Button<Button>("upButton", item.transform, "LESSON_UP", () => sorting.moveUp(item)).gameObject;
+            item.downButton = Button<Button>("downButton", item.transform, "LESSON_DOWN", () => sorting.moveDown(item)).gameObject;
         }
 
         /// <summary>Two foods to drag onto their groups (DragNDropHelper): one dropped on the wrong group springs back.</summary>

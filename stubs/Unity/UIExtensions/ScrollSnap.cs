@@ -102,7 +102,7 @@ namespace UnityEngine.UI.Extensions
     public class ScrollSnap : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public delegate void PageSnapChange(int page);
-        /// <summary>Raised when the content settles on a page other than the last one reported.</summary>
+        /// <summary>Raised when the content settles on a page other than the last one reported, and at once for a ChangePage to that one.</summary>
         public event PageSnapChange onPageChange;
 
         [NonSerialized] PageMover mover;
@@ -115,6 +115,7 @@ namespace UnityEngine.UI.Extensions
             if (Mover.Pages == 0) return;
             page = Mathf.Clamp(index, 0, Mover.Pages - 1);
             Mover.MoveTo(page);
+            if (page == reported) onPageChange?.Invoke(page);   // UI Extensions reports every ChangePage, the page shown too
         }
 
         void Update()

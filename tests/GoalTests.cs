@@ -1,7 +1,11 @@
 // Goals: EditGoalScene from the side menu (points and target-weight sliders saved, the current weight on
-// the number pad) against the server stand-in, as the player runs it.
+// the number pad), the WalkthroughScene pages and SetGoalScene (lose weight, live healthier) against the
+// server stand-in, as the player runs it.
 using System.Linq;
 using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI.Extensions;
 using Xunit;
 
 namespace Tests
@@ -73,6 +77,106 @@ namespace Tests
             Assert.Contains("dialog: ", app.Screen);
             Assert.Contains(LocalizationManager.I.getVal("invalidWeight"), app.Screen);
             Assert.Equal(before, BackEnd.App.Store.Accounts[account].Weight);
+        }
+            /// <summary>Opens Home as the user, then loads a scene nothing in the app's code loads, as its own loader does.</summary>
+        static AppSession OpenUnreached(string scene, string account = "demo@example.com")
+        {
+            var app = HomeTests.OpenHome(account);
+            SceneManager.LoadSceneAsync(scene);
+            app.WaitForScene(scene);
+            app.Run(2);
+            return app;
+        }
+
+        [Fact]
+        public void WalkthroughPagesAdvanceAndFinishInSetGoal()
+        {
+            var app = OpenUnreached("WalkthroughScene");
+            var snap = Device.Find("pageScrollSnap").GetComponent<HorizontalScrollSnap>();
+            Assert.Equal(Color.white, Device.Find("WalkThroughSceneManager/dots/page0").GetComponent<UICircle>().color);
+            Device.Drag("pageScrollSnap", -400, 0);
+            app.Run(1);
+            Device.Drag("pageScrollSnap", -400, 0);
+            app.Run(1);
+            Assert.Equal(2, snap.CurrentPage);
+            Assert.Equal(Color.white, Device.Find("WalkThroughSceneManager/dots/page2").GetComponent<UICircle>().color);
+            Assert.NotEqual(Color.white, Device.Find("WalkThroughSceneManager/dots/page0").GetComponent<UICircle>().color);
+            Device.Tap("setGoalButton");
+            app.WaitForScene("SetGoalScene");
+        }
+
+        const string Lose = "SetGoalLoseWeightPanel/scrollRect/";
+
+        /// <summary>Picks lose weight and fills the form (age 35, 170 cm, 80 kg) with the goal weight given.</summary>
+        static void FillLoseWeight(AppSession app, string goalWeight)
+        {
+            Device.Tap("loseWeightButton");
+            app.Run(2);
+            Device.Type(Lose + "yourAge/input", "35");
+            Device.Type(Lose + "yourHeight/input", "170");
+            Device.Type(Lose + "yourWeight/input", "80");
+            Device.Type(Lose + "goalWeight/input", goalWeight);
+        }
+
+        [Fact]
+        public void LoseWeightPreviewsTheLossAndSavesTheGoal()
+        {
+            var account = HomeTests.FreshUser();
+            var app = OpenUnreached("SetGoalScene", account);
+            FillLoseWeight(app, "70");
+            Device.Call(Lose + "speedSlider", "Slider.set_value", "8");
+            app.Run(0.5f);
+            Assert.Contains("\"Reach your goal in 12 weeks\"", app.Screen);
+            Assert.Contains("\"0.8 kg\"", app.Screen);
+            Assert.Contains("\"1566 kcal\"", app.Screen);
+
+            Device.Tap(Lose + "submitButton");
+            app.WaitForScene("HomeScene");
+            var goal = BackEnd.App.Store.Accounts[account].GoalData;
+            Assert.True((bool)goal["goalIsLoseWeight"]);
+            Assert.Equal(70, (double)goal["goalWeight"]);
+            Assert.Equal(12, (int)goal["reachWeek"]);
+            Assert.Equal(0.833, (double)goal["reachGoalWeight"], 3);
+            Assert.Equal(1566, (int)goal["reachGoalCalories"]);
+        }
+
+        [Fact]
+        public void LiveHealthierSetsTheStepsGoal()
+        {
+            var account = HomeTests.FreshUser();
+            var app = OpenUnreached("SetGoalScene", account);
+            Device.Tap("liveHealthierButton");
+            app.Run(2);
+            const string Live = "SetGoalLiveHealthierPanel/scrollRect/";
+            Device.Type(Live + "yourAge/input", "35");
+            Device.Type(Live + "yourHeight/input", "170");
+            Device.Type(Live + "yourWeight/input", "60");
+            Device.Call(Live + "stepsSlider", "Slider.set_value", "8");
+            app.Run(0.5f);
+            Assert.Contains("\"8,000 steps\"", app.Screen);
+
+            Device.Tap(Live + "submitButton");
+            app.WaitForScene("HomeScene");
+            var goal = BackEnd.App.Store.Accounts[account].GoalData;
+            Assert.False((bool)goal["goalIsLoseWeight"]);
+            Assert.Equal(8000, (int)goal["goalSteps"]);
+            Assert.Equal(1800, (int)goal["reachGoalCalories"]);
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("20")]
+        public void AnEmptyOrOutOfRangeGoalWeightIsRefused(string goalWeight)
+        {
+            var account = HomeTests.FreshUser();
+            var app = OpenUnreached("SetGoalScene", account);
+            var before = BackEnd.App.Store.Accounts[account].GoalData.ToJsonString();
+            FillLoseWeight(app, goalWeight);
+            Device.Tap(Lose + "submitButton");
+            app.Run(2);
+            Assert.Contains(LocalizationManager.I.getVal("invalidGoalData"), app.Screen);
+            Assert.Null(Device.Find("SetGoalFinishPanel"));
+            Assert.Equal(before, BackEnd.App.Store.Accounts[account].GoalData.ToJsonString());
         }
     }
 }

@@ -133,5 +133,65 @@ namespace Tests
             Assert.DoesNotContain(BackEnd.App.Store.ValidicUsers.Values, u => u.Id == User.I.ValidicUserId && u.Synced.Contains("misfit"));
             Assert.Equal(StepTracker.None, User.I.SelectedStepTracker);
         }
+    
+
+        /// <summary>SettingsScene over Home, as the code's loader would load it, on its tracker panel.</summary>
+        static AppSession OpenSettingsTrackers(string stepsFile = null)
+        {
+            Environment.SetEnvironmentVariable("DEVICE_STEPS_FILE", stepsFile);
+            var app = HomeTests.OpenHome(HomeTests.FreshUser());
+            FoodLogTests.Open(app, "SettingsScene");
+            Device.Tap("Tracker/button");
+            app.RunUntil(() => Device.Find("SettingFitnessTrackerPanel/loadingPanel") == null && User.I.ValidicUserAccessToken != null, 60, "the tracker list");
+            app.Run(1);
+            return app;
+        }
+
+        [Fact]
+        public void SettingsConnectATrackerAndSwitchTheSource()
+        {
+            var steps = Path.GetTempFileName();
+            File.WriteAllText(steps, DateTime.Today.ToString("yyyy-MM-dd") + " 2100\n");
+            var app = OpenSettingsTrackers(steps);
+            Assert.Contains("defaultCell/title  \"Google Fit\"", app.Screen);
+            Assert.Null(Device.Find("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)"));
+
+            // Google Fit becomes the source
+            Device.Tap("defaultCell");
+            app.Run(1);
+            Device.Dialog(LocalizationManager.I.getVal("confirm"));
+            app.Run(2);
+            Assert.Equal(StepTracker.DefaultHealth, User.I.SelectedStepTracker);
+            Assert.NotNull(Device.Find("defaultCell/tick"));
+
+            // manage: Fitbit through its sync page, back to the list, which now holds it
+            Device.Tap("manageButton");
+            app.RunUntil(() => Device.Find("SettingFitnessManageTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)") != null, 20, "the Validic trackers");
+            Assert.True(UnityEngine.EventSystems.Pointer.Tap(UnityEngine.Object.FindObjectsOfType<SettingTrackerCell>().First(c => c.tracker?.name == "Fitbit").gameObject));
+            app.RunUntil(() => Device.Find("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)") != null, 60, "the connected tracker in the list");
+            Assert.Contains(BackEnd.App.Store.ValidicUsers.Values, u => u.Id == User.I.ValidicUserId && u.Synced.Contains("fitbit"));
+            Assert.Contains("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)/title  \"Fitbit\"", app.Screen);
+
+            // choosing Fitbit records it as the Validic tracker (the code stops there: Google Fit stays the source)
+            Device.Tap("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)");
+            app.Run(1);
+            Assert.Contains("dialog: [alert] Use Fitbit as your steps source?", app.Screen);
+            Device.Dialog(LocalizationManager.I.getVal("confirm"));
+            app.Run(1);
+            Assert.Equal("fitbit", User.I.SelectedValidicStepTracker.subname);
+        }
+
+        [Fact]
+        public void FitnessTrackerSceneShowsItsPanelAndItsButtonsDoNothing()
+        {
+            var app = HomeTests.OpenHome();
+            FoodLogTests.Open(app, "FitnessTrackerScene");
+            Assert.Contains("HomeTrackerPanel/connectToHealthBox/Text  \"Google Fit\"", app.Screen);
+            Device.Tap("connectToHealthBox");
+            Device.Tap("addDeviceButton");
+            app.Run(1);
+            Assert.Contains("HomeTrackerPanel/addDeviceButton", app.Screen);
+            Assert.Equal("", Device.Find("connectToHealthStatusText").GetComponent<UnityEngine.UI.Text>().text);
+        }
     }
 }

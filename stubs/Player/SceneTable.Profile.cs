@@ -1,4 +1,4 @@
-// The player's scene table, profile and settings: ProfileScene, SelfieScene, SettingsScene, OffersScene.
+// The player's scene table, profile and settings: ProfileScene, SelfieScene, SettingsScene (with its tracker panels), OffersScene.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,6 +26,19 @@ namespace Player
             cell.languageText = Add<Text>("languageText", button.transform);
             button.onClick.AddListener(() => onClick(button));
             cell.gameObject.SetActive(false);
+            return cell;
+        }
+
+        /// <summary>A tracker row of the settings: logo, name, excerpt, "connected", tick.</summary>
+        static SettingTrackerCell SettingTracker(GameObject row)
+        {
+            var cell = row.GetComponent<SettingTrackerCell>();
+            cell.imageLoader = Add<ImageLoader>("logo", row.transform);
+            cell.title = Add<Text>("title", row.transform);
+            cell.description = Add<Text>("description", row.transform);
+            cell.contentText = Add<Text>("contentText", row.transform);
+            cell.tickImg = Add<Image>("tick", row.transform);
+            cell.untickImg = Add<Image>("untick", row.transform);
             return cell;
         }
 
@@ -143,7 +156,7 @@ namespace Player
             // 0: the settings menu; a row's button passes itself, the panel reads the row's name
             var list = Add<SettingListPanelController>("SettingListPanel", manager.transform);
             list.settingContentObjs = new List<GameObject>();
-            foreach (var (row, key) in new[] { ("Language", "language"), ("UnitOfMeasure", "unitOfMeasure"), ("AboutMyDNA", "aboutMyDNA"),
+            foreach (var (row, key) in new[] { ("Language", "language"), ("UnitOfMeasure", "unitOfMeasure"), ("Tracker", "connectToFinessTracker"), ("AboutMyDNA", "aboutMyDNA"),
                 ("ChangeNickname", "changeNickname"), ("ChangePassword", "changePassword"), ("ShowTutorial", "showTutorial"), ("LogOut", "logout") })
             {
                 var obj = SceneBuilder.Create(row, list.transform);
@@ -168,6 +181,21 @@ namespace Player
                 (weight ? units.weightCells : units.heightCells).Add(cell);
                 units.settingContentObjs.Add(cell.gameObject);
             }
+
+            // the trackers: 1 the source (Google Fit and the connected Validic trackers), 2 manage the Validic trackers
+            var trackers = Add<SettingFitnessTrackerPanelController>("SettingFitnessTrackerPanel", manager.transform);
+            trackers.loadingPanel = SceneBuilder.Create("loadingPanel", trackers.transform);
+            trackers.trackerContainer = (RectTransform)SceneBuilder.Create("trackerContainer", trackers.transform).transform;
+            trackers.defaultCell = SettingTracker(SceneBuilder.Create("defaultCell", trackers.trackerContainer, typeof(SettingTrackerCell), typeof(CustomButton)));
+            trackers.defaultCell.GetComponent<CustomButton>().onClick.AddListener(trackers.didClickDefaultTracker);
+            trackers.trakerPrefab = SceneBuilder.Prefab("SettingTrackerPrefab", typeof(SettingTrackerCell), typeof(CustomButton));
+            SettingTracker(trackers.trakerPrefab);
+            Button<CustomButton>("manageButton", trackers.transform, "manageDevices", trackers.didClickManageDevice);
+
+            var manage = Add<SettingFitnessManageTrackerPanel>("SettingFitnessManageTrackerPanel", manager.transform);
+            manage.loadingPanel = SceneBuilder.Create("loadingPanel", manage.transform);
+            manage.trackerContainer = (RectTransform)SceneBuilder.Create("trackerContainer", manage.transform).transform;
+            manage.trakerPrefab = trackers.trakerPrefab;
 
             var about = Add<SettingAboutPanelController>("SettingAboutPanel", manager.transform);
             about.settingContentObjs = new List<GameObject>();
@@ -195,6 +223,7 @@ namespace Player
             manager.panelControllers = new List<BasePanelController> { list };
             manager.languagePanels = new List<BasePanelController> { languages };
             manager.unitOfMeasurePanels = new List<BasePanelController> { units };
+            manager.fitnessTrackerPanels = new List<BasePanelController> { trackers, manage };
             manager.aboutAppPanels = new List<BasePanelController> { about };
             manager.changeNicknamePanels = new List<BasePanelController> { nickname };
             manager.changePasswordPanels = new List<BasePanelController> { password };

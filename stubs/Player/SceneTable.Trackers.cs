@@ -50,5 +50,26 @@ namespace Player
 
             manager.panelControllers = new List<BasePanelController> { tracking, connected };
         }
+    
+
+        [Scene]
+        void FitnessTrackerScene()
+        {
+            var canvas = Canvas();
+            var manager = Add<FitnessTrackerSceneManager>("FitnessTrackerSceneManager", canvas);
+            manager.topNavGroup = SceneBuilder.Create("topNavGroup", manager.transform);
+            Label(manager.topNavGroup.transform, "connectToFinessTracker");
+
+            // 0: connect the health app, add a device (the handlers are empty in the code)
+            var home = Add<HomeTrackerPanel>("HomeTrackerPanel", manager.transform);
+            home.connectToHealthBox = Button<Button>("connectToHealthBox", home.transform, "googleFit", home.didClickHealthButton).gameObject;
+            home.connectToHealthText = home.connectToHealthBox.GetComponentInChildren<Text>();
+            home.connectToHealthStatusText = Add<Text>("connectToHealthStatusText", home.connectToHealthBox.transform);
+            Button<CustomButton>("addDeviceButton", home.transform, "addDevice", home.didClickAddDeviceButton);
+            home.trackActivityDevices = new List<TrackActivityDevice> { Add<TrackActivityDevice>("TrackActivityDevice", home.transform) };
+            home.trackWeightScales = new List<TrackWeightScale> { Add<TrackWeightScale>("TrackWeightScale", home.transform) };
+
+            manager.panelControllers = new List<BasePanelController> { home };
+        }
     }
 }

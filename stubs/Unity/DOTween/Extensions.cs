@@ -53,14 +53,6 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence AppendInterval(this Sequence s, float interval)
-        {
-            if (!CanAdd(s, null, true)) return s;
-            s.lastInsertTime = s.duration;
-            s.AddInterval(interval);
-            return s;
-        }
-
         static bool CanAdd(Sequence s, Tween t, bool noTween = false)
         {
             string error = null;

@@ -258,12 +258,6 @@ public class UniWebView : MonoBehaviour
     /// <summary>Whether the view is on screen (shown and not hidden since).</summary>
     public bool isShowing => shown;
 
-    /// <summary>Whether a page is on its way.</summary>
-    public bool isLoading => loading;
-
-    /// <summary>The address of the page shown (the URL loaded, after redirects, or the base URL of an HTML string).</summary>
-    public string currentUrl => pageUrl;
-
     /// <summary>The text of the page shown, as it was loaded.</summary>
     public string currentHTML => html;
 

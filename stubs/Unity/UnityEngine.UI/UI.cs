@@ -220,9 +220,8 @@ namespace UnityEngine.UI
         public RectTransform content;
         public RectTransform viewport;
         public bool inertia = true;
-        float vertical = 1f, horizontal;
+        float vertical = 1f;
         public float verticalNormalizedPosition { get => vertical; set => vertical = Mathf.Clamp01(value); }
-        public float horizontalNormalizedPosition { get => horizontal; set => horizontal = Mathf.Clamp01(value); }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData)
         {
@@ -258,7 +257,6 @@ namespace UnityEngine.UI
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
         public void SetLayoutVertical() { }
     }
 

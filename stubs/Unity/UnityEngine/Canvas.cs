@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public sealed class Canvas : Behaviour
     {
-        public float scaleFactor { get; set; } = 1f;
-        public int sortingOrder { get; set; }
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
     }

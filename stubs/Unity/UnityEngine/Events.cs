@@ -11,8 +11,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
-        public void RemoveAllListeners() => listeners.Clear();
-        public int GetListenerCount() => listeners.Count;
         /// <summary>For Instantiate: a copy whose listeners (the Inspector's, here the scene table's) call the clone's objects.</summary>
         internal UnityEventBase CopyWith(Func<Delegate, Delegate> rebind)
         {

@@ -277,7 +277,6 @@ namespace UnityEngine
     }
 
     public partial class Font : Object { }
-    public class Material : Object { }
 
     public class TextAsset : Object
     {

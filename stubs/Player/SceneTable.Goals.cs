@@ -14,13 +14,7 @@ namespace Player
         [Scene]
         void EditGoalScene()
         {
-            var canvas = Canvas();
-            Sized(canvas, 1080, 1920);
-            var manager = Add<EditGoalSceneManager>("EditGoalSceneManager", canvas);
-            var root = Obj("rootContainer", manager.transform);
-            manager.rootContainer = (RectTransform)root;
-            manager.menuBtn = Button<CustomButton>("menuButton", root, "menu", manager.didClickMenuButton);
-            manager.hideMenuButton = Button<Button>("hideMenuButton", manager.transform, "close", manager.hideMenu);
+            var (manager, root) = MenuFrame<EditGoalSceneManager>("EditGoalSceneManager");
             manager.closeBtn = Button<CustomButton>("closeButton", root, "close", manager.backClicked);
             manager.topBarTitle = Txt("topBarTitle", root);
 

@@ -35,13 +35,7 @@ namespace Player
         [Scene]
         void HomeScene()
         {
-            var canvas = Canvas();
-            Sized(canvas, 1080, 1920);
-            var manager = Add<BaseHomeSceneManager>("HomeSceneManager", canvas);
-            var root = Obj("rootContainer", manager.transform);
-            manager.rootContainer = (RectTransform)root;
-            manager.menuBtn = Button<CustomButton>("menuButton", root, "menu", manager.didClickMenuButton);
-            manager.hideMenuButton = Button<Button>("hideMenuButton", manager.transform, "close", manager.hideMenu);
+            var (manager, root) = MenuFrame<BaseHomeSceneManager>("HomeSceneManager");
 
             // the scrolling main view: the home panel (tabs, today / history chart) above the active tab's panels
             var scroll = Add<ScrollRect>("MainScrollView", root);

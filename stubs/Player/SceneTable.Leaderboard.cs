@@ -39,13 +39,7 @@ namespace Player
         [Scene]
         void LeaderboardScene()
         {
-            var canvas = Canvas();
-            Sized(canvas, 1080, 1920);
-            var manager = Add<LeaderboardSceneManager>("LeaderboardSceneManager", canvas);
-            var root = Obj("rootContainer", manager.transform);
-            manager.rootContainer = (RectTransform)root;
-            manager.menuBtn = Button<CustomButton>("menuButton", root, "menu", manager.didClickMenuButton);
-            manager.hideMenuButton = Button<Button>("hideMenuButton", manager.transform, "close", manager.hideMenu);
+            var (manager, root) = MenuFrame<LeaderboardSceneManager>("LeaderboardSceneManager");
 
             // the tabs, in the order of the panels: ranking, past winners, prizes
             var tabbar = Add<LeaderboardsTabbar>("tabbar", root);

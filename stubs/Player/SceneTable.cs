@@ -87,6 +87,19 @@ namespace Player
             return pad;
         }
 
+        /// <summary>A side-menu scene's frame: the canvas, its manager, the root container with the menu button, and the button that hides the menu.</summary>
+        static (T manager, Transform root) MenuFrame<T>(string name) where T : BaseMenuSceneManager
+        {
+            var canvas = Canvas();
+            Sized(canvas, 1080, 1920);
+            var manager = Add<T>(name, canvas);
+            var root = Obj("rootContainer", manager.transform);
+            manager.rootContainer = (RectTransform)root;
+            manager.menuBtn = Button<CustomButton>("menuButton", root, "menu", manager.didClickMenuButton);
+            manager.hideMenuButton = Button<Button>("hideMenuButton", manager.transform, "close", manager.hideMenu);
+            return (manager, root);
+        }
+
         // ---- scenes ----
 
         [Scene]

@@ -45,16 +45,7 @@ namespace UnityEngine
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             if (!CanBeRoot(type))
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            object parsed;
-            try
-            {
-                parsed = new Parser(json).ParseDocument();
-            }
-            catch (FormatException e)
-            {
-                throw new ArgumentException("JSON parse error: " + e.Message);
-            }
-            var members = parsed as Dictionary<string, object>;
+            var members = new JSONObject(json).Plain(text => new Number(text)) as Dictionary<string, object>;
             if (members == null) throw new ArgumentException("JSON must represent an object type.");
             object target = CreateInstance(type);
             Populate(target, type, members, 0);
@@ -241,28 +232,7 @@ namespace UnityEngine
             return formatted;
         }
 
-        static void WriteString(StringBuilder sb, string s)
-        {
-            sb.Append('"');
-            foreach (char c in s)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\b': sb.Append("\\b"); break;
-                    case '\f': sb.Append("\\f"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < 0x20) sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        else sb.Append(c);
-                        break;
-                }
-            }
-            sb.Append('"');
-        }
+        static void WriteString(StringBuilder sb, string s) => JSONObject.WriteString(sb, s);
 
         // ---- reading ----
 
@@ -395,171 +365,6 @@ namespace UnityEngine
                     case "-Infinity": Value = double.NegativeInfinity; break;
                     default: Value = double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture); break;
                 }
-            }
-        }
-
-        /// <summary>Reads JSON into Dictionary&lt;string, object&gt;, List&lt;object&gt;, string, Number, bool and null.</summary>
-        sealed class Parser
-        {
-            readonly string text;
-            int pos;
-            int depth;
-
-            public Parser(string text) { this.text = text; }
-
-            public object ParseDocument()
-            {
-                if (pos < text.Length && text[pos] == '\uFEFF') pos++;
-                object value = ParseValue();
-                SkipWhitespace();
-                if (pos != text.Length) throw Error("unexpected text after the value");
-                return value;
-            }
-
-            FormatException Error(string what)
-            {
-                return new FormatException(what + " at position " + pos);
-            }
-
-            void SkipWhitespace()
-            {
-                while (pos < text.Length && (text[pos] == ' ' || text[pos] == '\t' || text[pos] == '\n' || text[pos] == '\r')) pos++;
-            }
-
-            void Expect(string word)
-            {
-                if (string.CompareOrdinal(text, pos, word, 0, word.Length) != 0) throw Error("'" + word + "' expected");
-                pos += word.Length;
-            }
-
-            object ParseValue()
-            {
-                SkipWhitespace();
-                if (pos >= text.Length) throw Error("value expected");
-                char c = text[pos];
-                switch (c)
-                {
-                    case '{': return ParseObject();
-                    case '[': return ParseArray();
-                    case '"': return ParseString();
-                    case 't': Expect("true"); return true;
-                    case 'f': Expect("false"); return false;
-                    case 'n': Expect("null"); return null;
-                    case 'N': Expect("NaN"); return new Number("NaN");
-                    case 'I': Expect("Infinity"); return new Number("Infinity");
-                    default:
-                        if (c == '-' || (c >= '0' && c <= '9')) return ParseNumber();
-                        throw Error("unexpected character '" + c + "'");
-                }
-            }
-
-            Dictionary<string, object> ParseObject()
-            {
-                if (++depth > 512) throw Error("nesting too deep");
-                pos++;
-                var members = new Dictionary<string, object>();
-                SkipWhitespace();
-                if (pos < text.Length && text[pos] == '}') { pos++; depth--; return members; }
-                while (true)
-                {
-                    SkipWhitespace();
-                    if (pos >= text.Length || text[pos] != '"') throw Error("member name expected");
-                    string name = ParseString();
-                    SkipWhitespace();
-                    if (pos >= text.Length || text[pos] != ':') throw Error("':' expected");
-                    pos++;
-                    members[name] = ParseValue();
-                    SkipWhitespace();
-                    if (pos >= text.Length) throw Error("'}' expected");
-                    if (text[pos] == ',') { pos++; continue; }
-                    if (text[pos] == '}') { pos++; break; }
-                    throw Error("',' or '}' expected");
-                }
-                depth--;
-                return members;
-            }
-
-            List<object> ParseArray()
-            {
-                if (++depth > 512) throw Error("nesting too deep");
-                pos++;
-                var items = new List<object>();
-                SkipWhitespace();
-                if (pos < text.Length && text[pos] == ']') { pos++; depth--; return items; }
-                while (true)
-                {
-                    items.Add(ParseValue());
-                    SkipWhitespace();
-                    if (pos >= text.Length) throw Error("']' expected");
-                    if (text[pos] == ',') { pos++; continue; }
-                    if (text[pos] == ']') { pos++; break; }
-                    throw Error("',' or ']' expected");
-                }
-                depth--;
-                return items;
-            }
-
-            string ParseString()
-            {
-                pos++;
-                var sb = new StringBuilder();
-                while (true)
-                {
-                    if (pos >= text.Length) throw Error("unterminated string");
-                    char c = text[pos++];
-                    if (c == '"') break;
-                    if (c < 0x20) throw Error("control character in string");
-                    if (c != '\\') { sb.Append(c); continue; }
-                    if (pos >= text.Length) throw Error("unterminated string");
-                    char e = text[pos++];
-                    switch (e)
-                    {
-                        case '"': sb.Append('"'); break;
-                        case '\\': sb.Append('\\'); break;
-                        case '/': sb.Append('/'); break;
-                        case 'b': sb.Append('\b'); break;
-                        case 'f': sb.Append('\f'); break;
-                        case 'n': sb.Append('\n'); break;
-                        case 'r': sb.Append('\r'); break;
-                        case 't': sb.Append('\t'); break;
-                        case 'u':
-                            int code;
-                            if (pos + 4 > text.Length || !int.TryParse(text.Substring(pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code))
-                                throw Error("bad \\u escape");
-                            sb.Append((char)code);
-                            pos += 4;
-                            break;
-                        default: throw Error("bad escape '\\" + e + "'");
-                    }
-                }
-                return sb.ToString();
-            }
-
-            Number ParseNumber()
-            {
-                int start = pos;
-                if (text[pos] == '-')
-                {
-                    pos++;
-                    if (pos < text.Length && text[pos] == 'I') { Expect("Infinity"); return new Number("-Infinity"); }
-                }
-                if (pos >= text.Length || !char.IsAsciiDigit(text[pos])) throw Error("digit expected");
-                if (text[pos] == '0') pos++;
-                else while (pos < text.Length && char.IsAsciiDigit(text[pos])) pos++;
-                if (pos < text.Length && text[pos] == '.')
-                {
-                    pos++;
-                    if (pos >= text.Length || !char.IsAsciiDigit(text[pos])) throw Error("digit expected");
-                    while (pos < text.Length && char.IsAsciiDigit(text[pos])) pos++;
-                }
-                if (pos < text.Length && (text[pos] == 'e' || text[pos] == 'E'))
-                {
-                    pos++;
-                    if (pos < text.Length && (text[pos] == '+' || text[pos] == '-')) pos++;
-                    if (pos >= text.Length || !char.IsAsciiDigit(text[pos])) throw Error("digit expected");
-                    while (pos < text.Length && char.IsAsciiDigit(text[pos])) pos++;
-                }
-                return new Number(text.Substring(start, pos - start));
             }
         }
     }

@@ -52,6 +52,17 @@ namespace Tests
         }
 
         /// <summary>From the checked data to the steps-tracking page: a coach, no consultation, two answers, a points goal.</summary>
+        /// <summary>The target weight typed on the number pad, digit by digit.</summary>
+        static void EnterTargetWeight(AppSession app, string digits)
+        {
+            Device.Tap("targetWeightBtn");
+            app.Run(1);
+            Device.Call("customNumberPad", "CustomNumberPad.resetString", null);
+            foreach (var d in digits) Device.Call("customNumberPad", "CustomNumberPad.numberPressed", d.ToString());
+            Device.Call("customNumberPad", "CustomNumberPad.okPressed", null);
+            app.Run(1);
+        }
+
         static void ToStepsTracking(AppSession app, int coachPage, string goalButton)
         {
             Device.Tap("verifyDataView/nextButton");
@@ -83,13 +94,7 @@ namespace Tests
             Assert.Contains("targetWeightInput/InputField  [input] \"69.75\"", app.Screen);
 
             // the target weight, corrected on the number pad: the time to target follows
-            Device.Tap("targetWeightBtn");
-            app.Run(1);
-            Device.Call("customNumberPad", "CustomNumberPad.resetString", null);
-            Device.Call("customNumberPad", "CustomNumberPad.numberPressed", "6");
-            Device.Call("customNumberPad", "CustomNumberPad.numberPressed", "8");
-            Device.Call("customNumberPad", "CustomNumberPad.okPressed", null);
-            app.Run(1);
+            EnterTargetWeight(app, "68");
             Assert.Contains("\"16 weeks to target\"", app.Screen);
 
             var coachId = "";
@@ -134,13 +139,7 @@ namespace Tests
         public void TargetWeightOutOfRangeIsRefused()
         {
             var app = StartOnboarding(NewAccount());
-            Device.Tap("targetWeightBtn");
-            app.Run(1);
-            Device.Call("customNumberPad", "CustomNumberPad.resetString", null);
-            Device.Call("customNumberPad", "CustomNumberPad.numberPressed", "2");
-            Device.Call("customNumberPad", "CustomNumberPad.numberPressed", "0");
-            Device.Call("customNumberPad", "CustomNumberPad.okPressed", null);
-            app.Run(1);
+            EnterTargetWeight(app, "20");
             Device.Tap("verifyDataView/nextButton");
             app.Run(2);
             Assert.Contains(string.Format(LocalizationManager.I.getVal("tooSmallNumberErrorFormat"), 30), app.Screen);

@@ -73,6 +73,7 @@ namespace Tests
             Device.Type("ForgotPwdPanel/emailInput", account);
             Device.Tap("resetPwdButton");
             app.RunUntil(() => Device.Find("EmailSentPanel/backToHomeButton") != null && Device.Find("ForgotPwdPanel") == null, 10, "the EmailSent panel");
+            Assert.Contains("EmailSentPanel/text1  \"We have sent you an e-mail to reset your password.\"", app.Screen);
             var mail = BackEnd.App.Store.Outbox.Last();
             Assert.Equal(account, (string)mail["account"]);
             Assert.Equal("en", (string)mail["lang"]);

@@ -58,8 +58,8 @@ namespace Tests
             Device.Tap("targetWeightBtn");
             app.Run(1);
             Device.Call("customNumberPad", "CustomNumberPad.resetString", null);
-            foreach (var d in digits) Device.Call("customNumberPad", "CustomNumberPad.numberPressed", d.ToString());
-            Device.Call("customNumberPad", "CustomNumberPad.okPressed", null);
+            foreach (var d in digits) Assert.StartsWith("tapped", Device.Tap("customNumberPad/key" + (d == '.' ? "Dot" : d.ToString())));
+            Device.Tap("customNumberPad/keyOk");
             app.Run(1);
         }
 

@@ -16,9 +16,12 @@ namespace Tests
             var app = new AppSession();
             app.WaitForScene("LoginScene");
             app.Run(1);
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
             Device.Call("ActivatePanel", "ActivatePanelController.toRegisterScene", null);
             app.WaitForScene("RegisterScene");
             app.Run(1);
+            Assert.Empty(exceptions);
             return app;
         }
 

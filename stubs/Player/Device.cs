@@ -80,9 +80,13 @@ namespace Player
             {
                 foreach (var g in t.gameObject.GetComponents<CanvasGroup>()) if (g.alpha <= 0.01f) return true;
                 if (t.parent != null && Clipped(go.transform, t.parent)) return true;
+                if (SlidOut(t)) return true;
             }
             return false;
         }
+
+        /// <summary>Slid wholly past the top edge it is anchored to (a top bar moved away).</summary>
+        static bool SlidOut(Transform t) => t is RectTransform r && r.anchorMin.y == 1 && r.anchorMax.y == 1 && r.anchoredPosition.y - r.pivot.y * r.sizeDelta.y >= 0;
 
         /// <summary>Outside the viewport of a scroll view whose content is laid out (a list, a date wheel): its mask clips it.</summary>
         static bool Clipped(Transform item, Transform view)

@@ -90,11 +90,13 @@ namespace Player
                 case "dialog": return Device.Dialog(rest);
                 case "push": return AndroidPlugin.PushyMe.Receive(rest) ? "pushed " + rest : "say push {JSON}";
                 case "link": return Device.Link(rest);
+                case "scene":
+                    return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(rest, UnityEngine.SceneManagement.LoadSceneMode.Additive) != null ? "opening " + rest : "";
                 case "wait":
                     wait = double.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : 1;
                     return "";
                 case "quit": return null;
-                default: return "commands: screen, tap PATH, type PATH TEXT, drag PATH DX DY, call PATH Component.method [ARG], dialog BUTTON, push {JSON}, link TEXT, wait SECONDS, quit";
+                default: return "commands: screen, tap PATH, type PATH TEXT, drag PATH DX DY, call PATH Component.method [ARG], dialog BUTTON, push {JSON}, link TEXT, scene NAME, wait SECONDS, quit";
             }
         }
     }

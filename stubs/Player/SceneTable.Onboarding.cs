@@ -66,7 +66,8 @@ namespace Player
             view.timeToTargetObj = SceneBuilder.Create("timeToTarget", view.transform);
             view.timeToTargetLabel = Add<Text>("timeToTargetLabel", view.timeToTargetObj.transform);
             view.nextButton = (RectTransform)Button<Button>("nextButton", view.transform, "next", view.didClickNextButton).transform;
-            view.customNumberPad = Add<CustomNumberPad>("customNumberPad", view.transform);
+            view.customNumberPad = NumberPad(view.transform);
+            view.customNumberPad.name = "customNumberPad";
             view.customNumberPad.gameObject.SetActive(false);
             var pad = view.customNumberPad;
             view.targetWeightBtn = Add<Button>("targetWeightBtn", view.targetWeightInput.transform);

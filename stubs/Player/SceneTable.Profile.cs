@@ -54,9 +54,11 @@ namespace Player
         [Scene]
         void ProfileScene()
         {
-            var canvas = Canvas();
-            var manager = Add<ProfileSceneManager>("ProfileSceneManager", canvas);
+            var (manager, root) = MenuFrame<ProfileSceneManager>("ProfileSceneManager");
+            manager.menuBtn = ((BaseMenuSceneManager)manager).menuBtn;
             manager.backButton = manager.backBtn = Button<CustomButton>("backButton", manager.transform, "back", manager.backClicked);
+            manager.closeBtn = Button<CustomButton>("closeButton", root, "close", manager.closeWebView);
+            manager.closeBtn.gameObject.SetActive(false);
             manager.subPanelParent = SceneBuilder.Create("subPanels", manager.transform, typeof(RawImage));
             manager.successPanel = SuccessPanel(manager.transform);
 

@@ -67,6 +67,10 @@ namespace Player
             var manager = Add<RetakeHScoreSceneManager>("RetakeHScoreSceneManager", canvas);
             manager.closeButton = Button<CustomButton>("closeButton", manager.transform, "cancel", manager.didClickCloseButton);
             manager.backButton = Button<Button>("backButton", manager.transform, "back", manager.backClicked);
+            // the top bar, anchored to the top edge by its own top: the code slides it up by its height on the finish page
+            manager.topNavbar = (RectTransform)Obj("topNavbar", manager.transform);
+            manager.topNavbar.anchorMin = manager.topNavbar.anchorMax = manager.topNavbar.pivot = new Vector2(0.5f, 1f);
+            manager.pageIndicator = Txt("pageIndicator", manager.topNavbar);
 
             var one = Add<RetakeHScorePanelOne>("RetakeHScorePanelOne", manager.transform);
             one.heightField = NumberField("height", one.transform, "hScoreHeight", SystemConfigValue.MinHeight, SystemConfigValue.MaxHeight);

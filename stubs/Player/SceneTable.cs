@@ -150,6 +150,10 @@ namespace Player
             forgot.resetPwdButton = Button<CustomButton>("resetPwdButton", forgot.transform, "resetPassword", forgot.didClickResetPwdButton);
 
             var sent = Add<EmailSentPanelController>("EmailSentPanel", manager.transform);
+            sent.titleText = Label(sent.transform, "emailSent");
+            sent.titleText.name = "titleText";
+            sent.text1 = Label(sent.transform, "resetPasswordEmailSent");
+            sent.text1.name = "text1";
             Button<Button>("backToHomeButton", sent.transform, "backToHome", sent.didClickBackToHomeButton);
 
             manager.backButton = Button<Button>("backButton", manager.transform, "back", manager.backClicked);

@@ -189,10 +189,26 @@ namespace UnityEngine.UI
         {
             if (captionText != null) captionText.text = options.Count > selected ? options[selected].text : "";
         }
-        public void OnPointerClick(PointerEventData eventData) { }
+
+        GameObject list;
+        /// <summary>A tap opens the list of options, an "Item N: text" toggle each; tapping one chooses it and closes the list, as Unity's Dropdown does.</summary>
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsInteractable() || list != null) return;
+            list = new GameObject("Dropdown List");
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject("Item " + i + ": " + options[i].text, typeof(Toggle));
+                item.transform.SetParent(list.transform, false);
+                item.GetComponent<Toggle>().isOn = i == selected;
+                item.GetComponent<Toggle>().onValueChanged.AddListener(on => { value = index; Destroy(list); });
+            }
+        }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
@@ -212,6 +228,13 @@ namespace UnityEngine.UI
                 current = v;
                 onValueChanged.Invoke(current);
             }
+        }
+
+        /// <summary>A finger dragging the handle moves the value along the slider's width, as Unity's Slider does.</summary>
+        public void OnDrag(PointerEventData eventData)
+        {
+            float width = ((RectTransform)transform).rect.width;
+            if (IsInteractable() && width > 0) value += eventData.delta.x / width * (max - min);
         }
     }
 

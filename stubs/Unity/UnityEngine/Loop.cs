@@ -147,11 +147,16 @@ namespace UnityEngine
             {
                 try { a(); } catch (Exception e) { Debug.LogException(e); }
             }
-            foreach (var b in behaviours.ToArray())
+            // a component switched on by another's Start starts in the same pass, before any Update or Invoke of it
+            for (bool any = true; any;)
             {
-                if (b.destroyed || b.started || !b.isActiveAndEnabled) continue;
-                b.started = true;
-                if (Lifecycle.Call(b, "Start") is IEnumerator e) b.StartCoroutine(e);
+                any = false;
+                foreach (var b in behaviours.ToArray())
+                {
+                    if (b.destroyed || b.started || !b.isActiveAndEnabled) continue;
+                    b.started = any = true;
+                    if (Lifecycle.Call(b, "Start") is IEnumerator e) b.StartCoroutine(e);
+                }
             }
             Message("Update");
             RunCoroutines(false);

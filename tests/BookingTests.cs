@@ -1,6 +1,5 @@
-// The booking jobs: ConsultationScene against the server's Checkfront stand-in (a new booking through
-// its details and confirmation, the reserved one, its cancelling and re-booking, the calendar's rules,
-// a slot taken meanwhile).
+// The booking jobs: ConsultationScene against the server's Checkfront stand-in (a new booking read back
+// on the manage page, the reserved one, its cancelling and re-booking, the calendar's rules, a slot taken meanwhile).
 using System;
 using System.IO;
 using System.Linq;
@@ -60,11 +59,8 @@ namespace Tests
             return d;
         }
 
-        /// <summary>The time slot list of a new booking's calendar, and of the calendar that books a change at once.</summary>
-        const string NewSlots = "ConsultationSceneManager/TimeInput/timeSlotList", ChangeSlots = "CalendarPanel/TimeInput/timeSlotList";
-
         /// <summary>On the calendar page: moves to the month of the day, picks it, waits for its time slots.</summary>
-        static void PickDay(AppSession app, DateTime day, string slots = NewSlots)
+        static void PickDay(AppSession app, DateTime day)
         {
             app.RunUntil(() => Shown("Week 1"), 30, "the calendar");
             app.Run(1);
@@ -75,73 +71,45 @@ namespace Tests
                 app.Run(1);
             }
             Assert.StartsWith("tapped", Device.Tap(Day(day) + "/button"));
-            app.RunUntil(() => Device.Find(slots).GetComponent<Dropdown>().options.Count > 2, 30, "the time slots");
-        }
-
-        /// <summary>A new booking up to its details page: the day and its slot (1 is 09:00) on the calendar, then Next.</summary>
-        static AppSession ToDetails(string account, DateTime day, int slot)
-        {
-            var app = OpenConsultation(account);
-            app.RunUntil(() => Shown("PhoneConsultationPanel/bookButton"), 30, "the consultation page");
-            Device.Tap("PhoneConsultationPanel/bookButton");
-            PickDay(app, day);
-            Device.Find(NewSlots).GetComponent<Dropdown>().value = slot;
-            app.Run(0.5f);
-            Assert.StartsWith("tapped", Device.Tap("CalendarDatePanel/nextButton"));
-            app.RunUntil(() => Shown("BookingDetailsPanel/nextButton"), 30, "the details page");
-            app.Run(1);
-            return app;
+            app.RunUntil(() => Device.Find("timeSlotList").GetComponent<Dropdown>().options.Count > 2, 30, "the time slots");
         }
 
         static Booking BookingOf(string account) => BackEnd.App.Store.Bookings.LastOrDefault(b => b.Email == account);
 
         [Fact]
-        public void NewBookingTakesDayAndSlotThenPhoneAndLanguageAndIsConfirmed()
+        public void NewBookingIsMadeFromCalendarSlotAndLanguage()
         {
             var account = FreshAccount();
-            var day = FirstBookableDay();
-            var app = ToDetails(account, day, 2);   // the second slot: 09:30
-            Assert.Contains("dateGroup/dayText  \"" + day.ToString("dd") + "\"", app.Screen);
-            Device.Type("phoneInput", "91234567");
-            Device.Tap("Language/Chinese");
-            Device.Tap("BookingDetailsPanel/nextButton");
-            app.RunUntil(() => Shown("ConfirmBookingPanel/bookButton"), 30, "the confirmation page");
-            app.Run(1);
-            var screen = app.Screen;
-            Assert.Contains("timeText  \"09:30\"", screen);
-            Assert.Contains("languageText  \"中文\"", screen);
-            Assert.Contains("phoneText  \"+852 91234567\"", screen);
+            var app = OpenConsultation(account);
+            app.RunUntil(() => Shown("PhoneConsultationPanel/bookButton"), 30, "the consultation page");
+            Assert.Contains("You have not booked a consultation with Amy Chan yet.", app.Screen);
+            Device.Tap("PhoneConsultationPanel/bookButton");
 
-            Device.Tap("ConfirmBookingPanel/bookButton");
+            var day = FirstBookableDay();
+            PickDay(app, day);
+            Device.Tap("timeSlotList");
+            Assert.StartsWith("tapped", Device.Tap("Item 2: 09:30"));   // the second slot
+            Device.Tap("langCantonese");
+            app.Run(0.5f);
+            Device.Tap("CalendarPanel/nextButton");
             app.RunUntil(() => app.Screen.Contains("Your consultation with Amy Chan is booked!"), 30, "the success page");
+
             var booking = BookingOf(account);
             Assert.Equal(Store.Unix(day.AddHours(9.5)), booking.Start);
-            Assert.Equal("中文", booking.Language);
+            Assert.Equal("zh_HK", booking.Language);
             Assert.Equal("+852 91234567", booking.Phone);
             Assert.Equal(11, booking.ItemId);   // the item of the user's coach (SKU coachamy)
-        }
 
-        [Fact]
-        public void DetailsPageKeepsTheUserUntilSlotPhoneAndLanguageAreGiven()
-        {
-            var app = ToDetails(FreshAccount(), FirstBookableDay().AddDays(1), 1);
-            void refused()
-            {
-                Device.Tap("BookingDetailsPanel/nextButton");
-                app.Run(1);
-                Assert.Contains("errMsgText  \"Please check the highlighted fields.\"", app.Screen);
-                Assert.False(Shown("ConfirmBookingPanel"));
-            }
-            Device.Tap("Language/English");
-            refused();                                  // no phone number
-            Device.Type("phoneInput", "61234567");
-            Device.Find(NewSlots).GetComponent<Dropdown>().value = 0;
-            refused();                                  // no time slot
-            Device.Find(NewSlots).GetComponent<Dropdown>().value = 1;
-            Device.Tap("BookingDetailsPanel/nextButton");
-            app.RunUntil(() => Shown("ConfirmBookingPanel/bookButton"), 30, "the confirmation page");
+            // the manage page reads the booking back in the calendar's words
+            Device.Tap("backToHomeButton");
+            app.RunUntil(() => Shown("ManageBookingPanel/changeBookingButton"), 30, "the booking page");
             app.Run(1);
-            Assert.Contains("languageText  \"English\"", app.Screen);
+            var screen = app.Screen;
+            Assert.Contains("\"" + day.ToString("dd MMM") + "\"", screen);
+            Assert.Contains("timeText  \"09:30\"", screen);
+            Assert.Contains("languageText  \"廣東話\"", screen);
+            Assert.Contains("phoneText  \"+852 91234567\"", screen);
+            Assert.Single(BackEnd.App.Store.Bookings, b => b.Email == account);
         }
 
         [Fact]
@@ -171,8 +139,8 @@ namespace Tests
             app.RunUntil(() => Shown("CalendarPanel/nextButton"), 30, "the calendar page");
             Assert.Equal("STOP", booking.StatusId);
 
-            PickDay(app, start.Date, ChangeSlots);
-            var slots = Device.Find(ChangeSlots).GetComponent<Dropdown>();
+            PickDay(app, start.Date);
+            var slots = Device.Find("timeSlotList").GetComponent<Dropdown>();
             Assert.Contains("14:00", slots.options.Select(o => o.text));
 
             // the change is booked from the calendar at once, with the profile's phone
@@ -224,22 +192,24 @@ namespace Tests
         public void SlotTakenMeanwhileIsRefusedAndTheUserGoesBackToEdit()
         {
             var account = FreshAccount();
+            var app = OpenConsultation(account);
+            app.RunUntil(() => Shown("PhoneConsultationPanel/bookButton"), 30, "the consultation page");
+            Device.Tap("PhoneConsultationPanel/bookButton");
             var day = FirstBookableDay().AddDays(14);
-            var app = ToDetails(account, day, 1);   // 09:00
-            Device.Type("phoneInput", "91234567");
-            Device.Tap("Language/English");
-            Device.Tap("BookingDetailsPanel/nextButton");
-            app.RunUntil(() => Shown("ConfirmBookingPanel/bookButton"), 30, "the confirmation page");
+            PickDay(app, day);
+            Device.Find("timeSlotList").GetComponent<Dropdown>().value = 1;   // 09:00
+            Device.Tap("langEnglish");
             // someone else books the same slot first
             BackEnd.App.Store.Bookings.Add(new Booking { Id = BackEnd.App.Store.NewBookingId(), ItemId = 11, Start = Store.Unix(day.AddHours(9)), End = Store.Unix(day.AddHours(9.5)), Email = "other@example.com" });
-            Device.Tap("ConfirmBookingPanel/bookButton");
+            Device.Tap("CalendarPanel/nextButton");
             app.RunUntil(() => app.Screen.Contains("[alert]"), 30, "the alert");
             Assert.Contains("We could not create your booking. Please choose another time.", app.Screen);
             Assert.Null(BookingOf(account));
             Device.Dialog("Back to edit");
-            app.RunUntil(() => Shown("BookingDetailsPanel/nextButton"), 30, "the details page again");
+            app.RunUntil(() => Shown("LaunchPanel"), 30, "the loading page");
+            app.RunUntil(() => Shown("PhoneConsultationPanel/bookButton"), 30, "the consultation page again");
         }
-
+    
         [Fact]
         public void OnboardingBooksFromItsCalendar()
         {
@@ -253,7 +223,7 @@ namespace Tests
             Device.Tap("bookConsultationPopup/bookNowButton");
 
             var day = FirstBookableDay();
-            PickDay(app, day, "timeSlotList");
+            PickDay(app, day);
             Device.Find("timeSlotList").GetComponent<Dropdown>().value = 1;   // 09:00
             Device.Tap("langMandarin");
             Device.Tap("consultationDetailsPanel/bookButton");

@@ -1,6 +1,7 @@
 // The player's scene table, booking: ConsultationScene (the loading panel, then the panels of a new
-// booking: calendar, details, confirmation; of a reserved one, whose change books again from the
-// calendar; or of a past one) and the booking calendar it shares with onboarding.
+// booking, of a reserved one, or of a past one) and the booking calendar it shares with onboarding.
+// Both a new booking and a change book from the calendar (CalendarPanelController.didClickNextButton);
+// BookingDetailsPanelController and ConfirmBookingPanelController are reached by no code, so they are left out.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -30,43 +31,6 @@ namespace Player
 
             var calendar = BookingCalendarPanel(manager.transform);
 
-            // a new booking: the day and its time slot on the calendar, Next to the details (panel 3, as the
-            // open-booking panels follow the loading panel); the time slot list stays for the details' check
-            var timeInput = Add<CanvasGroup>("TimeInput", manager.transform);
-            timeInput.alpha = 0;
-            var dayCalendar = Add<CalendarPanelController>("CalendarDatePanel", manager.transform);
-            dayCalendar.kCalendar = Calendar(dayCalendar.transform);
-            dayCalendar.timeSlotCanvas = dayCalendar.languageCanvas = timeInput;
-            dayCalendar.bookingTimeSlotList = TimeSlotList(timeInput.transform);
-            dayCalendar.nextButton = Button<CustomButton>("nextButton", dayCalendar.transform, "next", () => manager.showPanel(3));
-
-            var details = Add<BookingDetailsPanelController>("BookingDetailsPanel", manager.transform);
-            details.dateGroup = DateBox(details.transform);
-            details.detailContentGroup = Add<CanvasGroup>("detailContentGroup", details.transform);
-            var mobile = SceneBuilder.Create("Mobile", details.detailContentGroup.transform);
-            SceneBuilder.Create("countryCode", mobile.transform, typeof(Dropdown), typeof(MobileCountryCodeList));
-            Add<InputField>("phoneInput", mobile.transform);
-            var language = Add<ToggleGroup>("Language", details.detailContentGroup.transform);
-            foreach (var (name, text) in new[] { ("English", "English"), ("Chinese", "中文") })
-            {
-                var toggle = Add<Toggle>(name, language.transform);
-                toggle.isOn = false;
-                toggle.group = language;
-                Add<Text>("Label", toggle.transform).text = text;
-            }
-            details.fieldObjects = new List<GameObject> { timeInput.gameObject, mobile, language.gameObject };
-            details.errMsgText = Add<Text>("errMsgText", details.detailContentGroup.transform);
-            Button<CustomButton>("nextButton", details.transform, "next", details.didClickNextButton);
-
-            var confirm = Add<ConfirmBookingPanelController>("ConfirmBookingPanel", manager.transform);
-            confirm.dateGroup = DateBox(confirm.transform);
-            confirm.detailGroup = Add<CanvasGroup>("detailGroup", confirm.transform);
-            confirm.timeText = Add<Text>("timeText", confirm.detailGroup.transform);
-            confirm.languageText = Add<Text>("languageText", confirm.detailGroup.transform);
-            confirm.phoneText = Add<Text>("phoneText", confirm.detailGroup.transform);
-            confirm.bookConsultationbtn = Button<CustomButton>("bookButton", confirm.transform, "bookConsultation", confirm.didClickBookConsultation);
-            confirm.bookConsultationbtnText = confirm.bookConsultationbtn.GetComponentInChildren<Text>();
-
             var success = Add<ConsultationSuccessPanelController>("ConsultationSuccessPanel", manager.transform);
             success.textAndBackbtnGroup = Add<CanvasGroup>("textAndBackbtnGroup", success.transform);
             success.successText = Add<Text>("successText", success.textAndBackbtnGroup.transform);
@@ -87,7 +51,7 @@ namespace Player
             Button<CustomButton>("emailButton", completed.textGroup.transform, "sendEmail", completed.didClickEmail);
 
             manager.panelControllers = new List<BasePanelController> { launch };
-            manager.openBookingPanels = new List<BasePanelController> { phone, dayCalendar, details, confirm, success };
+            manager.openBookingPanels = new List<BasePanelController> { phone, calendar, success };
             manager.bookedBookingPanels = new List<BasePanelController> { manage, calendar, success };
             manager.completedBookingPanels = new List<BasePanelController> { completed };
         }
@@ -131,16 +95,6 @@ namespace Player
             week.gameObject.SetActive(false);
             calendar.WeekObject = week;
             return calendar;
-        }
-
-        /// <summary>BookingDateDisplayBox: the booking's day, month and weekday.</summary>
-        static BookingDateDisplayBox DateBox(Transform parent)
-        {
-            var box = Add<BookingDateDisplayBox>("dateGroup", parent);
-            box.dayText = Add<Text>("dayText", box.transform);
-            box.monthYearText = Add<Text>("monthYearText", box.transform);
-            box.weekText = Add<Text>("weekText", box.transform);
-            return box;
         }
 
         static BookingTimeSlotList TimeSlotList(Transform parent)

@@ -118,6 +118,14 @@ namespace Tests
             var app = OpenHome(account);
             Device.Tap("weightTab");
             app.Run(2);
+            for (int opened = 1; opened < 3; opened++)   // opened and cancelled twice first
+            {
+                Device.Tap("logManuallyButton");
+                app.Run(1);
+                Device.Tap("cancelButton");
+                app.Run(1);
+            }
+            int logged = AndroidPlugin.Mixpanel.tracked.Count(e => e.Key == "weight_logged");
             Device.Tap("logManuallyButton");
             app.Run(1);
             foreach (var key in new[] { "key6", "key1", "keyDot", "key8" }) Device.Tap("NumberPad/" + key);
@@ -128,8 +136,8 @@ namespace Tests
             Assert.Equal(61.8, a.Weight);
             Assert.Equal(61.8, a.Weights.Last().Value);
             Assert.Equal(1, a.Weights.Keys.Count(t => Store.Local(t).Date == DateTime.Today));
-            Assert.Contains(AndroidPlugin.Mixpanel.tracked, e => e.Key == "weight_logged");
             app.RunUntil(() => Device.Find("LogWeightPanel") == null, 10, "the panel to close");
+            Assert.Equal(logged + 1, AndroidPlugin.Mixpanel.tracked.Count(e => e.Key == "weight_logged"));
         }
 
         [Fact]

@@ -34,6 +34,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ExpiredSessionIsToldInWordsOnTheLaunchScreen()
+        {
+            var first = new AppSession();
+            first.SignIn();
+            first.WaitForScene("HomeScene");
+            lock (BackEnd.App.Store.Lock) BackEnd.App.Store.Sessions.Remove(User.I.tokenId);
+            var again = new AppSession(first.dataPath);
+            again.RunUntil(() => again.Screen.Contains("dialog: "), 30, "the alert");
+            Assert.Contains("dialog: [alert] Your session has expired. Please sign in again.", again.Screen);
+        }
+
+        [Fact]
         public void ServerDownShowsTheAlertAndRetryGoesOnOnceTheServerIsUp()
         {
             var app = new AppSession(serverUp: false);

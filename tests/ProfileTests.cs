@@ -126,6 +126,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AWrongPasswordAfterThreeVisitsIsToldOnceAndTheMenuLeadsOut()
+        {
+            var app = Open(FreshAccount(), "ProfileScene");
+            for (int visit = 1; visit <= 3; visit++)
+            {
+                Device.Tap("changePasswordButton");
+                app.Run(2);
+                if (visit < 3) { Assert.StartsWith("tapped", Device.Tap("ProfileSceneManager/backButton")); app.Run(2); }
+            }
+            Device.Type("currentPassword/input", "Wrong1234!");
+            Device.Type("newPassword/input", "Better1234!");
+            Device.Type("confirmNewPassword/input", "Better1234!");
+            Device.Tap("changeButton");
+            app.RunUntil(() => app.Screen.Contains("dialog: "), 20, "the refusal");
+            app.Run(1);
+            Assert.Single(app.Screen.Split('\n'), l => l.StartsWith("dialog: "));
+            Device.Dialog("Back");
+            app.Run(2);
+            Assert.StartsWith("tapped", Device.Tap("ProfileSceneManager/rootContainer/menuButton"));
+            app.Run(1);
+            Device.Tap("homeButton");
+            app.RunUntil(() => !SceneManager.GetSceneByName("ProfileScene").isLoaded && Device.Find("HomeSceneManager") != null, 20, "Home");
+        }
+
+        [Fact]
         public void LeaderboardToggleAndTermsLink()
         {
             var account = FreshAccount();

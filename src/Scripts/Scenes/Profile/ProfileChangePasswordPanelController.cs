@@ -25,6 +25,8 @@ public class ProfileChangePasswordPanelController : BasePanelController
     {
         base.init(manager);
         _manager = (ProfileSceneManager)manager;
+        // init runs at every visit of the panel: one handler, however many visits
+        UserManager.I.UserDidChangePassword -= UserDidChangePassword;
         UserManager.I.UserDidChangePassword += UserDidChangePassword;
     }
 

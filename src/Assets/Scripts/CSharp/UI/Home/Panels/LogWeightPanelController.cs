@@ -39,32 +39,35 @@ public class LogWeightPanelController : BasePanelController {
 	void OnEnable () {
 		showPanel (null);
 		customNumberPad.gameObject.SetActive (true);
-		customNumberPad.onCustomNumberPadOkPressed += () => {
-			didClickChangeButton ();
-		};
+		// once each, however often the panel opens
+		customNumberPad.onCustomNumberPadOkPressed -= didClickChangeButton;
+		customNumberPad.onCustomNumberPadOkPressed += didClickChangeButton;
 
-		customNumberPad.onCustomNumberNumberStringUpdated += (theString) => {
-			float weight = 0f;
-			if (float.TryParse(theString, out weight)) {
-				if (theString.Contains (".")) {
-					int dotIndex = theString.IndexOf (".");
-					if (theString.Length - dotIndex > digitNumberAfterDecimal + 1) {
-						customNumberPad.backSpacePressed ();
-					}
-					else if (theString.Length - dotIndex == digitNumberAfterDecimal +1) {
-						if (weight == 0) {
-							customNumberPad.backSpacePressed ();
-						}
-					}
-				} else {
-					if (weight > maxWeight) {
-						customNumberPad.backSpacePressed ();
-					} 
+		customNumberPad.onCustomNumberNumberStringUpdated -= numberStringUpdated;
+		customNumberPad.onCustomNumberNumberStringUpdated += numberStringUpdated;
+	}
+
+	void numberStringUpdated (string theString) {
+		float weight = 0f;
+		if (float.TryParse(theString, out weight)) {
+			if (theString.Contains (".")) {
+				int dotIndex = theString.IndexOf (".");
+				if (theString.Length - dotIndex > digitNumberAfterDecimal + 1) {
+					customNumberPad.backSpacePressed ();
 				}
-					
-
+				else if (theString.Length - dotIndex == digitNumberAfterDecimal +1) {
+					if (weight == 0) {
+						customNumberPad.backSpacePressed ();
+					}
+				}
+			} else {
+				if (weight > maxWeight) {
+					customNumberPad.backSpacePressed ();
+				} 
 			}
-		};
+				
+
+		}
 	}
 	private void resetPanel () {
 		loadingIndicator.gameObject.SetActive (false);

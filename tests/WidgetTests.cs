@@ -61,10 +61,8 @@ namespace Tests
         [Fact]
         public void LocalizedTextsAndImageFollowTheLanguageAndLinksOpen()
         {
-            var app = new AppSession();
-            app.SignIn();
-            app.RunUntil(() => User.I.firstname == "Demo", 30, "the profile");
-            app.Run(2);
+            // signed in and at home: the widgets are built in HomeScene, which the sign-in's last reply loads
+            var app = FoodLogTests.SignedIn();
             var root = SceneBuilder.Create("Widgets", null, typeof(Canvas)).transform;
             var text = SceneBuilder.Create("title", root, typeof(Text), typeof(LocalizeText));
             text.GetComponent<LocalizeText>().key = "signIn";
@@ -99,10 +97,8 @@ namespace Tests
         [Fact]
         public void HomeDataDisplayLoadsTheHealthDataAndTodaysCalories()
         {
-            var app = new AppSession();
-            app.SignIn();
-            app.RunUntil(() => User.I.firstname == "Demo", 30, "the profile");
-            app.Run(2);
+            // signed in and at home: the widgets are built in HomeScene, which the sign-in's last reply loads
+            var app = FoodLogTests.SignedIn();
             var display = SceneBuilder.Create("DataDisplay", null, typeof(HomeSceneDataDisplayContorller)).GetComponent<HomeSceneDataDisplayContorller>();
             var field = typeof(HomeSceneDataDisplayContorller).GetField("_listFoodLog", BindingFlags.Instance | BindingFlags.NonPublic);
             var loaded = field.GetValue(display);

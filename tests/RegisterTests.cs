@@ -17,10 +17,12 @@ namespace Tests
             app.WaitForScene("LoginScene");
             app.Run(1);
             var exceptions = new System.Collections.Generic.List<string>();
-            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.logMessageReceived += onLog;
             Device.Call("ActivatePanel", "ActivatePanelController.toRegisterScene", null);
             app.WaitForScene("RegisterScene");
             app.Run(1);
+            Application.logMessageReceived -= onLog;
             Assert.Empty(exceptions);
             return app;
         }

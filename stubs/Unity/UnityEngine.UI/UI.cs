@@ -200,10 +200,10 @@ namespace UnityEngine.UI
             for (int i = 0; i < options.Count; i++)
             {
                 int index = i;
-                var item = new GameObject("Item " + i + ": " + options[i].text, typeof(Toggle));
+                var item = new GameObject("Item " + i + ": " + options[i].text, typeof(Toggle)).GetComponent<Toggle>();
                 item.transform.SetParent(list.transform, false);
-                item.GetComponent<Toggle>().isOn = i == selected;
-                item.GetComponent<Toggle>().onValueChanged.AddListener(on => { value = index; Destroy(list); });
+                item.isOn = i == selected;
+                item.onValueChanged.AddListener(on => { value = index; Destroy(list); });
             }
         }
     }

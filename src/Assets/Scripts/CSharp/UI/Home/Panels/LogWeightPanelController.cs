@@ -23,6 +23,7 @@ public class LogWeightPanelController : BasePanelController {
 	public float logWeightBtnMinY = -800f;
 	public float maxWeight = 300f;
 	public int digitNumberAfterDecimal = 2;
+	bool numberPadHandlersAdded;
 
 	protected override void Awake () {
 		base.Awake ();
@@ -39,35 +40,35 @@ public class LogWeightPanelController : BasePanelController {
 	void OnEnable () {
 		showPanel (null);
 		customNumberPad.gameObject.SetActive (true);
-		// once each, however often the panel opens
-		customNumberPad.onCustomNumberPadOkPressed -= didClickChangeButton;
-		customNumberPad.onCustomNumberPadOkPressed += didClickChangeButton;
+		// the pad's handlers once, however often the panel opens
+		if (numberPadHandlersAdded) return;
+		numberPadHandlersAdded = true;
+		customNumberPad.onCustomNumberPadOkPressed += () => {
+			didClickChangeButton ();
+		};
 
-		customNumberPad.onCustomNumberNumberStringUpdated -= numberStringUpdated;
-		customNumberPad.onCustomNumberNumberStringUpdated += numberStringUpdated;
-	}
-
-	void numberStringUpdated (string theString) {
-		float weight = 0f;
-		if (float.TryParse(theString, out weight)) {
-			if (theString.Contains (".")) {
-				int dotIndex = theString.IndexOf (".");
-				if (theString.Length - dotIndex > digitNumberAfterDecimal + 1) {
-					customNumberPad.backSpacePressed ();
-				}
-				else if (theString.Length - dotIndex == digitNumberAfterDecimal +1) {
-					if (weight == 0) {
+		customNumberPad.onCustomNumberNumberStringUpdated += (theString) => {
+			float weight = 0f;
+			if (float.TryParse(theString, out weight)) {
+				if (theString.Contains (".")) {
+					int dotIndex = theString.IndexOf (".");
+					if (theString.Length - dotIndex > digitNumberAfterDecimal + 1) {
 						customNumberPad.backSpacePressed ();
 					}
+					else if (theString.Length - dotIndex == digitNumberAfterDecimal +1) {
+						if (weight == 0) {
+							customNumberPad.backSpacePressed ();
+						}
+					}
+				} else {
+					if (weight > maxWeight) {
+						customNumberPad.backSpacePressed ();
+					} 
 				}
-			} else {
-				if (weight > maxWeight) {
-					customNumberPad.backSpacePressed ();
-				} 
-			}
-				
+					
 
-		}
+			}
+		};
 	}
 	private void resetPanel () {
 		loadingIndicator.gameObject.SetActive (false);

@@ -27,8 +27,9 @@ namespace Tests
             return app;
         }
 
-        /// <summary>The account form, the date of birth moved on the wheels by (years, months, days) from 1 Jan 1985.</summary>
-        static void FillAccountForm(AppSession app, string email, string kit, int years = 0, int months = 0, int days = 0)
+        /// <summary>The account form, the date of birth moved on the wheels by (years, months, days) from 1 Jan 1985
+        /// (none chosen when <paramref name="years"/> is negative); no gender chosen when <paramref name="gender"/> is null.</summary>
+        static void FillAccountForm(AppSession app, string email, string kit, int years = 0, int months = 0, int days = 0, string gender = "female")
         {
             Device.Type("lastName", "Chan");
             Device.Type("firstName", "Tai Man");
@@ -36,14 +37,17 @@ namespace Tests
             Device.Type("confirmEmail", email);
             Device.Type("pwd", "Secret123!");
             Device.Type("phone", "91234567");
-            Device.Tap("birthday/selectButton");
-            app.Run(1);
-            Device.Drag("datePicker/yearSelector", 0, years * 100);
-            Device.Drag("datePicker/monthSelector", 0, months * 100);
-            Device.Drag("datePicker/daySelector", 0, days * 100);
-            app.Run(1);
-            Device.Tap("datePicker/doneButton");
-            Device.Tap("gender/options/female");
+            if (years >= 0)
+            {
+                Device.Tap("birthday/selectButton");
+                app.Run(1);
+                Device.Drag("datePicker/yearSelector", 0, years * 100);
+                Device.Drag("datePicker/monthSelector", 0, months * 100);
+                Device.Drag("datePicker/daySelector", 0, days * 100);
+                app.Run(1);
+                Device.Tap("datePicker/doneButton");
+            }
+            if (gender != null) Device.Tap("gender/options/" + gender);
             Device.Type("kit/input", kit.Substring(0, 4));
             Device.Type("kit/input2", kit.Substring(4, 4));
             Device.Type("kit/input3", kit.Substring(8));
@@ -109,12 +113,51 @@ namespace Tests
             FillAccountForm(app, email, "REGT0002MINR", years: 27, months: 5, days: 9);
             Assert.Contains("10 Jun 2012", app.Screen);
             Assert.Contains("Users under 18 need a parent's consent.", app.Screen);
+            var logged = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (text, stack, type) => logged.Add(text);
+            Application.logMessageReceived += onLog;
             Device.Tap("RegisterPanel/nextButton");
             app.RunUntil(() => app.Screen.Contains("7 / 7"), 30, "the thank-you page");
+            Application.logMessageReceived -= onLog;
 
             var account = BackEnd.App.Store.Accounts[email];
             Assert.Equal("2012-06-10", account.Birthday);
             Assert.False(account.RegistrationFields.ContainsKey("height"));
+            Assert.Contains("pwd => ***", logged);
+            Assert.DoesNotContain(logged, line => line.Contains("Secret123!") || line.Contains("birthday => 2012-06-10"));
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(27)]
+        public void AnOptionalFieldLeftEmptyIsSentEmpty(int years)
+        {
+            var email = NewEmail("optional");
+            var kit = "OPTL" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            lock (BackEnd.App.Store.Lock) BackEnd.App.Store.Kits[kit] = "";
+            var app = OpenRegisterScene();
+            Device.Find("gender").GetComponent<RegisterOptionsFieldController>().isRequired = false;   // a form whose gender is optional
+            FillAccountForm(app, email, kit, years, 5, 9, gender: null);
+            Device.Tap("RegisterPanel/nextButton");
+            if (years == 0)
+            {
+                app.RunUntil(() => app.Screen.Contains("2 / 7"), 30, "the consent page");
+                AnswerToLastPage(app);
+                Device.Tap("SelfAssesmentPanelThree/nextButton");
+            }
+            app.RunUntil(() => app.Screen.Contains("7 / 7"), 30, "the thank-you page");
+            Assert.Equal("", BackEnd.App.Store.Accounts[email].Gender);
+        }
+
+        [Fact]
+        public void TheDateOfBirthMustBeChosen()
+        {
+            var app = OpenRegisterScene();
+            FillAccountForm(app, NewEmail("nodob"), "REGT0003OPEN", years: -1);
+            Assert.Contains("RegisterPanel/nextButton  [button] (disabled)", app.Screen);
+            Device.Tap("RegisterPanel/nextButton");
+            app.Run(3);
+            Assert.Contains("1 / 7", app.Screen);
         }
 
         [Fact]

@@ -175,7 +175,7 @@ public class RegisterPanelController : BasePanelController {
 
 				addValue (formatedKeyVals[fieldKey1], keys[1], f.getValue ());
 			} else {
-				submitParameter.Add (f.fieldName, f.getValue ().ToString());
+				submitParameter.Add (f.fieldName, Convert.ToString (f.getValue ()));
 			}
 		}
 		foreach (string key in formatedKeyVals.Keys) {
@@ -186,7 +186,7 @@ public class RegisterPanelController : BasePanelController {
 		submitParameter.Add ("product", Singleton<SystemConfigManager>.I.currentConfiguration.productCode);
 
 		foreach (string key in submitParameter.Keys) {
-			Debug.Log (key + " => " + submitParameter[key].ToString ());
+			Debug.Log (key + " => ***");
 		}
 
 		Singleton<API>.I.postRequest (this.formPostHandler, "Account", submitParameter, APIHost.Register, null);
@@ -198,7 +198,7 @@ public class RegisterPanelController : BasePanelController {
 		} else if (value is float) {
 			obj.AddField (key, (float)value);
 		} else {
-			obj.AddField (key, value.ToString ());
+			obj.AddField (key, Convert.ToString (value));
 		}
 	}
 

@@ -61,7 +61,7 @@ public class RegisterDOBUIController : RegisterBaseFieldController
 		datepicker.show ();
     }
     public override object getValue () {
-		return selectedDate.ToString ("yyyy-MM-dd",LocalizationManager.I.currentCulture);
+		return selectedDate == DateTime.MinValue ? string.Empty : selectedDate.ToString ("yyyy-MM-dd",LocalizationManager.I.currentCulture);
     }
 
     public override string getFormString () {

@@ -211,7 +211,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
             //not stored in nested object
             else
             {
-                submitParameter.Add(item.fieldName, item.getValue().ToString());
+                submitParameter.Add(item.fieldName, Convert.ToString(item.getValue()));
             }
         }
 
@@ -234,7 +234,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
             //not stored in nested object
             else
             {
-                submitParameter.Add(item.fieldName, item.getValue().ToString());
+                submitParameter.Add(item.fieldName, Convert.ToString(item.getValue()));
             }
         }
 
@@ -257,7 +257,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
             //not stored in nested object
             else
             {
-                submitParameter.Add(item.fieldName, item.getValue().ToString());
+                submitParameter.Add(item.fieldName, Convert.ToString(item.getValue()));
             }
         }
 
@@ -280,7 +280,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
             //not stored in nested object
             else
             {
-                submitParameter.Add(item.fieldName, item.getValue().ToString());
+                submitParameter.Add(item.fieldName, Convert.ToString(item.getValue()));
             }
         }
 
@@ -362,7 +362,7 @@ public class RegisterSelfAssesmentPanelThree : BasePanelController
         }
         else
         {
-            obj.AddField(key, value.ToString());
+            obj.AddField(key, Convert.ToString(value));
         }
     }
 

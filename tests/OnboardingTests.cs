@@ -82,7 +82,7 @@ namespace Tests
             Device.Tap(goalButton);
             app.Run(1);
             Device.Tap("OnboardingSetGoalPanel/nextButton");
-            app.RunUntil(() => Device.Find("OnboardingStepsTrackingPanel/notNowButton") != null, 60, "the steps page");
+            app.RunUntil(() => Device.Find("OnboardingStepsTrackingPanel/nextButton") != null, 60, "the steps page");
         }
 
         [Fact]
@@ -160,6 +160,20 @@ namespace Tests
             Assert.Equal(StepTracker.DefaultHealth, User.I.SelectedStepTracker);
             Device.Dialog(LocalizationManager.I.getVal("confirm"));
             app.WaitForScene("HomeScene");
+        }
+
+        [Fact]
+        public void AStepTrackerAlreadyConnectedOnThisPhoneIsKept()
+        {
+            var app = StartOnboarding(NewAccount());
+            User.I.SelectedStepTracker = StepTracker.DefaultHealth;   // Google Fit, connected earlier on this phone
+            ToStepsTracking(app, 0, "sedentaryButton");
+            app.Run(1);
+            Assert.Contains(LocalizationManager.I.getVal("trackMyStepsConnectedDetails"), app.Screen);
+            Assert.Equal(StepTracker.DefaultHealth, User.I.SelectedStepTracker);
+            Device.Tap("OnboardingStepsTrackingPanel/nextButton");
+            app.WaitForScene("HomeScene");
+            Assert.Equal(StepTracker.DefaultHealth, User.I.SelectedStepTracker);
         }
 
         [Fact]

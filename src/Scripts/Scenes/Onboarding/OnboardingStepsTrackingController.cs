@@ -17,7 +17,6 @@ public class OnboardingStepsTrackingController : BasePanelController
 
     private bool isConnectedTracker()
     {
-        User.I.SelectedStepTracker = StepTracker.None;
         return !(User.I.SelectedStepTracker == StepTracker.None);
     }
 

@@ -13,10 +13,11 @@ namespace Tests
     public class GoalTests
     {
         /// <summary>Opens Home as a fresh user with a goal, then EditGoal from the side menu.</summary>
-        static AppSession OpenEditGoal(out string account)
+        static AppSession OpenEditGoal(out string account, WeightUnitType unit = WeightUnitType.kg)
         {
             account = HomeTests.FreshUser();
             var app = HomeTests.OpenHome(account);
+            User.I.SelectedWeightUnit = unit;
             Device.Tap("menuButton");
             app.Run(1);
             Device.Tap("editGoalButton");
@@ -54,6 +55,21 @@ namespace Tests
             Assert.Equal(9000, (int)goal["goalSteps"]);
             Assert.Equal(56, (double)goal["goalWeight"]);
             Assert.Equal(15, (int)goal["reachWeek"]);
+        }
+
+        [Fact]
+        public void InPoundsTheCurrentWeightAndSuggestedTargetSitOnTheSliderInPounds()
+        {
+            var app = OpenEditGoal(out _, WeightUnitType.lbs);
+            var view = Device.Find("targetWeightView").GetComponent<EditGoalTargetWeightView>();
+            var slider = view.targetWeightSlider;
+            float current = AlreDex.Helper.kgToPound(User.I.weight);
+            Assert.Contains("\"" + current.ToString("N1") + "lbs\"", app.Screen);
+            Assert.True(slider.minValue > AlreDex.Helper.kgToPound(30));   // the suggested range, in pounds
+            float tag = view.currentTagImg.GetComponent<RectTransform>().anchoredPosition.x;
+            float line = view.suggestedLineImg.GetComponent<RectTransform>().anchoredPosition.x;
+            Assert.Equal(100 * (current - slider.minValue) / (slider.maxValue - slider.minValue), tag, 1);
+            Assert.InRange(line, 0, tag);
         }
 
         [Fact]

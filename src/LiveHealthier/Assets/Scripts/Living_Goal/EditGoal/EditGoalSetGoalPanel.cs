@@ -60,6 +60,8 @@ public class EditGoalSetGoalPanel : BasePanelController
     private void UpdateSliderMinMax()
     {
         RangeFloat suggestedWeight = HealthManager.I.getSuggestedWeight (User.I.height / 100f, User.I.ethnicity);
+        suggestedWeight.start = Helper.convertToSelectedWeightUnit (suggestedWeight.start, WeightUnitType.kg);
+        suggestedWeight.end = Helper.convertToSelectedWeightUnit (suggestedWeight.end, WeightUnitType.kg);
         minTargetWeight = suggestedWeight.start < _currentWeight ? suggestedWeight.start : _currentWeight;
         maxTargetWeight = suggestedWeight.end > _currentWeight ? suggestedWeight.end : _currentWeight;
 

@@ -75,15 +75,15 @@ public class EditGoalTargetWeightView : BaseView
         Debug.Log("currentWeight: " + currentWeight);
         float currentWeightKG = AlreDex.Helper.convertToSpecificWeightUnit(currentWeight, User.I.SelectedWeightUnit, WeightUnitType.kg);
         Debug.Log("currentWeightKG: " + currentWeightKG);
-        Debug.Log("cal pos: " + (sliderWidth * ((currentWeightKG - targetWeightSlider.minValue) / (targetWeightSlider.maxValue - targetWeightSlider.minValue))));
-        setObjectX(currentTagImg.gameObject, sliderWidth * ((currentWeightKG - targetWeightSlider.minValue) / (targetWeightSlider.maxValue - targetWeightSlider.minValue)));
+        Debug.Log("cal pos: " + (sliderWidth * ((currentWeight - targetWeightSlider.minValue) / (targetWeightSlider.maxValue - targetWeightSlider.minValue))));
+        setObjectX(currentTagImg.gameObject, sliderWidth * ((currentWeight - targetWeightSlider.minValue) / (targetWeightSlider.maxValue - targetWeightSlider.minValue)));
     }
 
     void updateSuggestedLine(float currentWeight){
         float sliderWidth = targetWeightSlider.GetComponent<RectTransform>().rect.width;
         float currentWeightKG = AlreDex.Helper.convertToSpecificWeightUnit(currentWeight, User.I.SelectedWeightUnit, WeightUnitType.kg);
         WeightStatusType mWSType = HealthManager.I.getWeightStatus(currentWeightKG, User.I.height / 100.0f, User.I.ethnicity);
-        float targetWeight = HealthManager.I.getTargetWeight(mWSType, currentWeightKG);
+        float targetWeight = AlreDex.Helper.convertToSelectedWeightUnit(HealthManager.I.getTargetWeight(mWSType, currentWeightKG), WeightUnitType.kg);
         setObjectX(suggestedLineImg.gameObject, sliderWidth * ((targetWeight - targetWeightSlider.minValue) / (targetWeightSlider.maxValue - targetWeightSlider.minValue)));
     }
 

@@ -25,9 +25,9 @@ public class EditGoalPointGoalView : BaseView
 
     public void initUpdateUI(float pointGoal,  int defaultMealCount, float minPointGoal, float maxPointGoal){
         updateUI(pointGoal, defaultMealCount);
-        pointGoalSlider.value = pointGoal / 100.0f;
         pointGoalSlider.minValue = minPointGoal;
         pointGoalSlider.maxValue = maxPointGoal;
+        pointGoalSlider.value = pointGoal / 100.0f;
         mealCountText.text = string.Format(LocalizationManager.I.getVal("snapMealsCount"), defaultMealCount.ToString());
         mealPointCountText.text = string.Format(LocalizationManager.I.getVal("pointsFormat"), (defaultMealCount * 100).ToString());
     }

@@ -70,7 +70,7 @@ public class OldEditGoalLoseWeightPanel : MonoBehaviour
     }
 
     void updateLoseWeightCalorieConsumption(){
-        if (User.I.goalData.weight != 0f && goalWeight != 0f){
+        if (User.I.goalData != null && User.I.goalData.weight != 0f && goalWeight != 0f){
 
             float tmpGoalWeight = goalWeight;
             float tmpWeight = User.I.goalData.weight;
@@ -192,6 +192,7 @@ public class OldEditGoalLoseWeightPanel : MonoBehaviour
     void fillFieldByUserGoalData()
     {
         goalWeightUnitText.text = this.weightStr;
+        if (User.I.goalData == null) return;
         float convertedGoalWeight = AlreDex.Helper.convertToSpecificWeightUnit(User.I.goalData.goalWeight, User.I.goalData.goalWeightUnit, User.I.goalData.weightUnit);
         Debug.Log("tmpGoalWeight 1: " + convertedGoalWeight);
         if (convertedGoalWeight < User.I.goalData.weight) {

@@ -25,9 +25,8 @@ public class OldEditGoalLiveHealthierPanel : MonoBehaviour
         if (User.I.goalData != null)
         {
             stepsCnt = User.I.goalData.goalSteps;
+            fillFieldByUserGoalData();
         }
-
-        fillFieldByUserGoalData();
     }
 
     void Update()

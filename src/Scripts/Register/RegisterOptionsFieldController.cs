@@ -46,7 +46,7 @@ public class RegisterOptionsFieldController : RegisterBaseFieldController
             displayLabel.text = string.Join (", ", notSelectString);
         }
         if (selectLabel != null) {
-            selectLabel.text = LocalizationManager.I.getVal (selectedItems.Count > 0 ? "change" : "select");
+            selectLabel.text = LocalizationManager.I.getVal (isSelectedOption () ? "change" : "select");
         }
     }
 

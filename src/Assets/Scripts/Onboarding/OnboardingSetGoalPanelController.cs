@@ -78,6 +78,7 @@ public class OnboardingSetGoalPanelController : BasePanelController
         {
             item.interactable = false;
         }
+        nextButton.interactable = false;
         var sequence = DOTween.Sequence();
         buttons[selectedGoals].image.sprite = inactiveImages[selectedGoals];
         sequence.Insert(0, buttons[selectedGoals].transform.DOScale(1, time));
@@ -92,6 +93,7 @@ public class OnboardingSetGoalPanelController : BasePanelController
             {
                 item.interactable = true;
             }
+            nextButton.interactable = true;
         });
         sequence.Play();
     }

@@ -23,7 +23,7 @@ public class WalkThroughSceneManager : BaseSceneManager {
 
 		dots = new List<UICircle> ();
 
-		items = FindObjectsOfType<WalkthroughItem> ();
+		items = snap.GetComponentsInChildren<WalkthroughItem> ();
 
 		for (int i = 0; i < items.Length; i++) {
 			GameObject go = new GameObject ("page" + i);

@@ -101,6 +101,9 @@ namespace Tests
             var app = FoodLogTests.SignedIn();
             var display = SceneBuilder.Create("DataDisplay", null, typeof(HomeSceneDataDisplayContorller)).GetComponent<HomeSceneDataDisplayContorller>();
             var field = typeof(HomeSceneDataDisplayContorller).GetField("_listFoodLog", BindingFlags.Instance | BindingFlags.NonPublic);
+            app.Run(1f / 30);   // Start: the loads are asked for
+            // the food list changes (a meal deleted elsewhere) before the health data is in: no exception
+            FoodLogManager.I.removeFoodLogFromCache(FoodLogManager.I.lastLoadedFoodlog.Last(), true);
             var loaded = field.GetValue(display);
             app.RunUntil(() => field.GetValue(display) != loaded, 10, "the food logs");
             app.Run(1);

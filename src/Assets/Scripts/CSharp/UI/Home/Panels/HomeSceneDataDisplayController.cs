@@ -18,7 +18,6 @@ public class HomeSceneDataDisplayContorller : MonoBehaviour {
 	void Start () {
 		HealthManager.I.userHealthDataDidLoaded += userHealthDataCallback;
 		Singleton<FoodLogManager>.I.FoodLogDidLoaded += foodDataCallback;
-		Singleton<FoodLogManager>.I.GetFoodLog ();
 		HealthManager.I.GetUserHealthData ();
 	}
 	void OnDestroy () {
@@ -29,6 +28,7 @@ public class HomeSceneDataDisplayContorller : MonoBehaviour {
 		if (success) {
 			_homeSceneData = homeSceneData;
 			displayHomeSceneData (_homeSceneData);
+			Singleton<FoodLogManager>.I.GetFoodLog ();
 		} else {
 			Debug.Log ("userHealthDataCallback fail: " + msg);
 			NativePlugin.I.showAlertDialog (string.Empty, Singleton<LocalizationManager>.I.getVal (msg), null, Singleton<LocalizationManager>.I.getVal ("confirm"), null);
@@ -48,7 +48,8 @@ public class HomeSceneDataDisplayContorller : MonoBehaviour {
 					}
 				}
 			}
-			_homeSceneData.caloriesConsumedToday = _caloriesConsumedToday;
+			if (_homeSceneData != null)
+				_homeSceneData.caloriesConsumedToday = _caloriesConsumedToday;
 			DisplayFoodData ();
 		} else {
 			Debug.Log ("foodDataCallback fail: foodDataCallback");

@@ -330,9 +330,9 @@ public class DiaryPanelController : BaseHomeDetailPanelController
         //<Weight Logic>
         float weight = Mathf.Abs(User.I.weight);
 
-        float goalWeightCalBurnLeft = Mathf.Abs(User.I.goalData.goalWeight - weight);
+        float goalWeightCalBurnLeft = User.I.goalData != null ? Mathf.Abs(User.I.goalData.goalWeight - weight) : 0;
 
-        Debug.Log("User.I.goalData.goalWeight: " + User.I.goalData.goalWeight + ", weightThisDay: " + weight);
+        Debug.Log("User.I.goalData.goalWeight: " + (User.I.goalData != null ? User.I.goalData.goalWeight : 0) + ", weightThisDay: " + weight);
 
         //</Weight Logic>
 
@@ -382,7 +382,7 @@ public class DiaryPanelController : BaseHomeDetailPanelController
             if (Helper.isSameDay(dateTime.ToLocalTime(), date))
             {
                 weight = _userHealthData.weightHistoryValues[index];
-                goalWeightCalBurnLeft = Mathf.Abs(User.I.goalData.goalWeight - weight);
+                goalWeightCalBurnLeft = User.I.goalData != null ? Mathf.Abs(User.I.goalData.goalWeight - weight) : 0;
             }
 
             index++;
@@ -414,7 +414,7 @@ public class DiaryPanelController : BaseHomeDetailPanelController
         //</Lesson Text Area>
 
 		updateStatPanelStepBoxContent (Helper.isToday(date));
-		updateStatPanelFoodBoxContent ((totalCal > User.I.goalData.goalCaloriesPerDay));
+		updateStatPanelFoodBoxContent ((User.I.goalData != null && totalCal > User.I.goalData.goalCaloriesPerDay));
 
 
         if (gameObject.activeSelf)

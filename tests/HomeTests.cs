@@ -173,6 +173,15 @@ namespace Tests
                 app.RunUntil(() => TextAt("ScaleChartPanel/statGroup/currentWeightText") == "70.4", 10, "the scale's weight");
                 Assert.Equal(70.4, BackEnd.App.Store.Accounts[account].Weights.Last().Value);
 
+                // the reading can't be sent (no network): the alert once the retries are spent
+                File.WriteAllText(scale, "70.1");
+                Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:9");
+                Device.Tap("logWeightButton");
+                app.RunUntil(() => app.Screen.Contains("dialog: [alert] Cannot connect to the server"), 90, "the alert");
+                app.ServerUp();
+                Assert.Equal("pressed Confirm", Device.Dialog("Confirm"));
+                Assert.Equal(70.4, BackEnd.App.Store.Accounts[account].Weights.Last().Value);
+
                 Environment.SetEnvironmentVariable("DEVICE_SCALE_FILE", null);
                 Device.Tap("logWeightButton");
                 app.Run(1);

@@ -110,7 +110,12 @@ public class ScalePanelController : BaseHomeDetailPanelController
         }
         else
         {
-            HealthManager.I.SubmitWeight(weight, delegate (bool success1, string errMsg1) { });
+            HealthManager.I.SubmitWeight(weight, delegate (bool success1, string errMsg1)
+            {
+                if (!success1)
+                    NativePlugin.I.showAlertDialog(string.Empty, Singleton<LocalizationManager>.I.getVal(errMsg1), null,
+                      Singleton<LocalizationManager>.I.getVal("confirm"), null);
+            });
         }
     }
 

@@ -99,6 +99,7 @@ public class SubmitFoodLogPanelController : BasePanelController
                                     {
                                         NativePlugin.I.showAlertDialog(string.Empty, statusMessage, null, LocalizationManager.I.getVal("confirm"));
                                         showSubmitButton(true);
+                                        return;
                                     }
                                 }
                             }

@@ -12,9 +12,9 @@ namespace Tests
 {
     public class HistoryTests
     {
-        static AppSession OpenHistory(string diaryButton = null)
+        static AppSession OpenHistory(string diaryButton = null, string account = "demo@example.com")
         {
-            var app = HomeTests.OpenHome();
+            var app = HomeTests.OpenHome(account);
             Device.Tap("weightTab");
             app.Run(2);
             Device.Tap("weightHistoryButton");
@@ -44,6 +44,35 @@ namespace Tests
             Assert.Equal(weights.First().kg.ToString("0.#") + " kg", Texts("WeightPanel", "WeightHistoryRow", "description").Last().Replace("<size=80>", "").Replace("</size>", ""));
             var week = weights.Where(w => w.day > DateTime.Today.AddDays(-7)).ToList();
             Assert.Equal("<size=60>" + Math.Abs(week.Last().kg - week.First().kg).ToString("0.#") + "</size> kg", HomeTests.TextAt("weightChangeWeekText"));
+        }
+
+        [Fact]
+        public void WeightDiaryPutsAWeightOnItsLocalDayAndDrawsItOnceWhenShownAgain()
+        {
+            // a device 12 hours behind UTC: a weight at 23:00 is on the next day in UTC
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT+12");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var account = HomeTests.FreshUser();
+                var weights = BackEnd.App.Store.Accounts[account].Weights;
+                weights[Store.Unix(DateTime.Today.AddDays(-3).AddHours(23))] = 61.2;
+                var app = OpenHistory("weightButton", account);
+                var days = weights.GroupBy(kv => Store.Local(kv.Key).Date).Select(g => g.Key == DateTime.Today ? "Today" : g.Key.ToString("d/M"));
+                Assert.Equal(days.Reverse(), Texts("WeightPanel", "WeightHistoryRow", "date"));
+
+                Device.Tap("SelectionBar/foodButton");
+                app.Run(2);
+                Device.Tap("SelectionBar/weightButton");
+                app.Run(2);
+                Assert.Equal(2, Device.Find("WeightPanel/graph").GetComponentsInChildren<WMG_Series>(true).Length);   // the weights and the goal
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]

@@ -13,7 +13,7 @@ public class LogHistoryWeightPanelController : BasePanelController
     public Color sectionColor;
     private WMG_Axis_Graph graph;
     private UserHealthData userHealthData;
-    private WMG_Series series;
+    private WMG_Series series, seriesTarget;
 
     public GameObject groupHeader;
     public GameObject groupBodyPrefab;
@@ -65,9 +65,11 @@ public class LogHistoryWeightPanelController : BasePanelController
 
     void initUI(bool includeDataList = true)
     {
-        series = graph.addSeries();
+        if (series == null)
+            series = graph.addSeries();
 
-        WMG_Series seriesTarget = graph.addSeries();
+        if (seriesTarget == null)
+            seriesTarget = graph.addSeries();
 
         List<Vector2> pointValues = new List<Vector2>();
         List<Vector2> pointTargetValues = new List<Vector2>();
@@ -199,7 +201,7 @@ public class LogHistoryWeightPanelController : BasePanelController
     {
         // Unix timestamp is seconds past epoch
         System.DateTime dtDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
-        dtDateTime = dtDateTime.AddSeconds(unixTimeStamp).ToUniversalTime();
+        dtDateTime = dtDateTime.AddSeconds(unixTimeStamp).ToLocalTime();
         return dtDateTime;
     }
 }

@@ -102,6 +102,8 @@ namespace Tests
             for (int k = 0; k < nodes.Count; k++)
                 Assert.Equal(realDays.Contains((int)series.pointValues[k].x), nodes[k].activeSelf);
             Assert.True(nodes.Count > realDays.Count, "days without a weight between two weights are filled in");
+            var xs = Enumerable.Range(0, series.pointValues.Count).Select(k => series.pointValues[k].x).ToList();
+            Assert.Equal(xs.OrderBy(x => x), xs);   // the line runs from day to day
 
             Device.Tap("monthButton");
             app.Run(1);

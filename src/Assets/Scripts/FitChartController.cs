@@ -229,8 +229,6 @@ public class FitChartController : MonoBehaviour
 
             if (processedValues[i] > 0)
             {
-                dataPoints.Add(new Vector2(i + 1, processedValues[i]));
-
                 //Include missing data entries in between two existing data 
                 if (consecutiveDaysWithoutData > 0 && pageType == HomeMainPage.Weight)
                 {
@@ -245,6 +243,8 @@ public class FitChartController : MonoBehaviour
                     }
                     
                 }
+
+                dataPoints.Add(new Vector2(i + 1, processedValues[i]));
 
                 weightHasPrevVal = true;
                 prevVal = processedValues[i];

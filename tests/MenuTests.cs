@@ -118,12 +118,21 @@ namespace Tests
         [Fact]
         public void SharingAFoodLogHandsTheRenderedCardToTheShareSheet()
         {
-            var app = HomeTests.OpenHome();
+            var account = HomeTests.FreshUser();
+            var store = BackEnd.App.Store;
+            store.Accounts[account].FoodLogs.Add(new ServerStandIn.FoodLog { Id = store.NewFoodLogId(), Title = "Rice noodles", CreateDate = ServerStandIn.Store.Now, Calories = 450, Rate = "2", IsClosed = true, Picture = store.FoodPicture });
+            var app = HomeTests.OpenHome(account);
             Device.Tap("foodTab");
             app.Run(2);
-            int before = AndroidPlugin.SocialSharing.shared.Count;
-            Device.Tap("FoodLogCard(Clone)/shareButton");
-            app.RunUntil(() => AndroidPlugin.SocialSharing.shared.Count > before, 10, "the share sheet");
+            var card = SocialSharingController.I.foodLogHistoryController;
+            foreach (var (title, stars) in new[] { ("Chicken salad", 4), ("Rice noodles", 2) })
+            {
+                int before = AndroidPlugin.SocialSharing.shared.Count;
+                var cards = Device.Find("FoodPanel").GetComponentsInChildren<FoodLogHistoryUIController>().ToList();
+                Device.Tap("FoodLogCard(Clone)/shareButton[" + (cards.FindIndex(c => c.foodLog.title == title) + 1) + "]");
+                app.RunUntil(() => AndroidPlugin.SocialSharing.shared.Count > before, 10, "the share sheet");
+                Assert.Equal(stars, card.starContainers.GetComponentsInChildren<UnityEngine.UI.Image>().Count(i => i.color != Color.white));
+            }
             var png = AndroidPlugin.SocialSharing.shared.Last().Key;
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
         }

@@ -266,7 +266,7 @@ namespace Player
 
             // sharing renders its cards off screen; the controller lives on across scenes
             var share = SceneBuilder.Create("SocialSharing", null, typeof(SocialSharingController)).GetComponent<SocialSharingController>();
-            share.foodLogHistoryController = Add<FoodLogHistoryUIController>("foodLogShareImage", share.transform);
+            share.foodLogHistoryController = FoodLogCard(Add<FoodLogHistoryUIController>("foodLogShareImage", share.transform).gameObject);
             share.foodLogShareImage = share.foodLogHistoryController.gameObject;
             share.exerciseFood = Add<ExerciseFood>("stepsShareImage", share.transform);
             share.stepsShareImage = share.exerciseFood.gameObject;

@@ -91,9 +91,9 @@ public class FoodLogHistoryUIController : MonoBehaviour
         {
             starContainers.gameObject.SetActive(true);
             Image[] imgs = starContainers.GetComponentsInChildren<Image>();
-            for (var i = 0; i < imgs.Length && i < log.rate; i++)
+            for (var i = 0; i < imgs.Length; i++)
             {
-                imgs[i].color = new Color(254f / 255, 209f / 255, 89f / 255, 1f);
+                imgs[i].color = i < log.rate ? new Color(254f / 255, 209f / 255, 89f / 255, 1f) : Color.white;
             }
         }
         else

@@ -365,7 +365,7 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
                                 }
                                 total += log.calories;
                             }
-                            else
+                            else if (!Helper.isSameDay(log.createDate, temp))
                             {
                                 foodDateSourceList.Add(temp);
                                 foodDataSourceList.Add(total);

@@ -667,14 +667,10 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
             else
             {
                 panelTransiteSeq.Append(targetPanel.showPanel(null));
-                panelTransiteSeq.OnComplete(() =>
-                    {
-                        this.onPanelDidAppear(targetPanel);
-                        panelTransiteSeq = null;
-                    });
                 panelTransiteSeq.Append(targetChartPanel.showPanel(null));
                 panelTransiteSeq.OnComplete(() =>
                     {
+                        this.onPanelDidAppear(targetPanel);
                         this.onPanelDidAppear(targetChartPanel);
                         panelTransiteSeq = null;
                     });

@@ -28,7 +28,7 @@ public class HomeGoalAchievedPanelController : BasePanelController
         var weightUnit = Mathf.Abs(goalWeight - weight);
         var wk = User.I.goalData.reachWeek;
         var unit = Helper.getSelectedWeightUnitLocalizedText();
-        if (User.I.goalData.goalWeight > User.I.goalData.weight)
+        if (goalWeight > weight)
             this.goalAchievedText.text = string.Format(LocalizationManager.I.getVal("gainWeightUnitGoalAchieved"), weightUnit + unit, wk);
         else
             this.goalAchievedText.text = string.Format(LocalizationManager.I.getVal("loseWeightUnitGoalAchieved"), weightUnit + unit, wk);

@@ -173,6 +173,7 @@ public class FoodLogManager : Singleton<FoodLogManager>
                                                     customerCmt.comment = AlreDex.Helper.UnicodeToString(customerCmt.comment);
 
                                                     dump.GetField(ref customerCmt.nickname, "nickname");
+                                                    imageUrl = null;
                                                     dump.GetField(ref imageUrl, "profileImage");
                                                     if (imageUrl != null)
                                                         customerCmt.profileImageUrl = new System.Uri(imageUrl.Replace("\\/", "/") + string.Format("?serviceAccount={0}&uid={1}&tokenId={2}", User.I.serviceAccount, User.I.uid, User.I.tokenId));

@@ -25,6 +25,10 @@ public class ScaleInstructionPanelController : BasePanelController
         float animDuration = 0.3f;
         sequence.Insert(0, bg.DOFade(0, animDuration));
         sequence.Insert(0, instructionPanelBg.DOScale(0, animDuration));
+        sequence.OnComplete(() =>
+        {
+            gameObject.SetActive(false);
+        });
         return sequence;
     }
 
@@ -39,10 +43,6 @@ public class ScaleInstructionPanelController : BasePanelController
         sequence.Insert(0, bg.DOFade(1, animDuration));
         sequence.Insert(0, instructionPanelBg.DOScale(1, animDuration));
         sequence.SetEase(Ease.OutElastic);
-        sequence.OnComplete(() =>
-        {
-            gameObject.SetActive(false);
-        });
         return sequence;
     }
     #endregion

@@ -26,7 +26,7 @@ public class CheckInPanelController : BaseHomeDetailPanelController
 		if (fromPanel != null) 
 		{
 			RectTransform rt = GetComponent<RectTransform> ();
-			Vector2 targetAnchorPos = -rt.anchoredPosition;
+			Vector2 targetAnchorPos = rt.anchoredPosition;
 			targetAnchorPos.x = transform.parent.GetComponent<RectTransform>().rect.width;
 			rt.anchoredPosition = targetAnchorPos;
 		}

@@ -54,7 +54,7 @@ public class TodayKCALPanelController : BasePanelController {
 			textLabel.text = Mathf.Lerp((float)start, (float)target, progress).ToString("#,#");
 			yield return null;
 		}
-		textLabel.text = target.ToString("#,#");
+		textLabel.text = target.ToString("#,0");
 
 		if(textLabel == todayKcalCount){
 			consumedKcalCount.color = new Color(13f / 255f, 205f / 255f, 0f / 255f, 0.0f);

@@ -159,9 +159,9 @@ public class HealthManager : MonoBehaviour {
 
                     if (userHealthDataDidLoaded != null) {
                         userHealthDataDidLoaded(true, "json loaded", _userHealthData);
-
-                        AlreDex.Utils.Singleton<SavesController>.I.SaveUserHealthData(_userHealthData);    
                     }
+
+                    AlreDex.Utils.Singleton<SavesController>.I.SaveUserHealthData(_userHealthData);    
                 } catch (Exception e) {
                     if (userHealthDataDidLoaded != null)
                         userHealthDataDidLoaded(false, "Json parsing error: " + e.Message, null);

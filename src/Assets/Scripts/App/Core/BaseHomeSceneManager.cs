@@ -198,9 +198,9 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
     void StepsTrackerSceneManager_onUserSetTrackerDone()
     {
         SceneManager.UnloadSceneAsync("StepsTrackerScene");
-        if (User.I.SelectedStepTracker != StepTracker.None)
+        if (User.I.SelectedStepTracker == StepTracker.None)
         {
-            this.exercisePanelController.refreshData();
+            this.exercisePanelController.showDisconnectPanel(true);
         }
         else
         {
@@ -215,7 +215,7 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
                 trackEvent.AddField("name", User.I.SelectedValidicStepTracker.name);
                 NativePlugin.I.track("tracker_connected", trackEvent, null);
             }
-            this.exercisePanelController.showDisconnectPanel(true);
+            this.exercisePanelController.refreshData();
         }
     }
 

@@ -182,6 +182,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AnAppWithoutItsExcerptsHasNoneOfAnotherFieldsText()
+        {
+            var misfit = BackEnd.App.Store.ValidicApps.First(a => (string)a["subname"] == "misfit").AsObject();
+            var excerpt = (string)misfit["excerpt"];
+            misfit.Remove("excerpt");
+            misfit.Remove("extra_excerpt");
+            try
+            {
+                var app = OpenSettingsTrackers();
+                Device.Tap("manageButton");
+                app.RunUntil(() => Device.Find("SettingFitnessManageTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)") != null, 20, "the Validic trackers");
+                var cell = UnityEngine.Object.FindObjectsOfType<SettingTrackerCell>().First(c => c.tracker?.name == "Misfit");
+                Assert.True(string.IsNullOrEmpty(cell.description.text), cell.description.text);
+                Assert.Null(cell.tracker.extra_excerpt);
+            }
+            finally
+            {
+                misfit["excerpt"] = excerpt;
+                misfit["extra_excerpt"] = "";
+            }
+        }
+
+        [Fact]
         public void FitnessTrackerSceneShowsItsPanelAndItsButtonsDoNothing()
         {
             var app = HomeTests.OpenHome();

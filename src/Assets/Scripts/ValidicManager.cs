@@ -285,18 +285,21 @@ public class ValidicManager : MonoBehaviour
                                 }
                                 validicTracker.download_link = convertValue;
 
+                                convertValue = null;
                                 if (app.HasField("excerpt"))
                                 {
                                     app.GetField(ref convertValue, "excerpt");
                                 }
                                 validicTracker.excerpt = convertValue;
 
+                                convertValue = null;
                                 if (app.HasField("extra_excerpt"))
                                 {
                                     app.GetField(ref convertValue, "extra_excerpt");
                                 }
                                 validicTracker.extra_excerpt = convertValue;
 
+                                convertValue = null;
                                 if (app.HasField("first_sync"))
                                 {
                                     app.GetField(ref convertValue, "first_sync");
@@ -322,6 +325,7 @@ public class ValidicManager : MonoBehaviour
                                     }
                                 }
 
+                                convertValue = null;
                                 if (app.HasField("last_sync"))
                                 {
                                     app.GetField(ref convertValue, "last_sync");
@@ -331,12 +335,14 @@ public class ValidicManager : MonoBehaviour
                                     validicTracker.last_sync = System.Convert.ToDateTime(convertValue);
                                 }
 
+                                convertValue = null;
                                 if (app.HasField("logo_url"))
                                 {
                                     app.GetField(ref convertValue, "logo_url");
                                 }
                                 validicTracker.logo_url = convertValue;
 
+                                convertValue = null;
                                 if (app.HasField("name"))
                                 {
                                     app.GetField(ref convertValue, "name");
@@ -357,18 +363,21 @@ public class ValidicManager : MonoBehaviour
                                     }
                                 }
 
+                                convertValue = null;
                                 if (app.HasField("refresh_url"))
                                 {
                                     app.GetField(ref convertValue, "refresh_url");
                                 }
                                 validicTracker.refresh_url = convertValue;
 
+                                convertValue = null;
                                 if (app.HasField("subname"))
                                 {
                                     app.GetField(ref convertValue, "subname");
                                 }
                                 validicTracker.subname = convertValue;
 
+                                convertValue = null;
                                 if (app.HasField("sync_url"))
                                 {
                                     app.GetField(ref convertValue, "sync_url");
@@ -388,12 +397,14 @@ public class ValidicManager : MonoBehaviour
                                 }
                                 validicTracker.is_synced = convertSynced;
 
+                                convertValue = null;
                                 if (app.HasField("unsync_url"))
                                 {
                                     app.GetField(ref convertValue, "unsync_url");
                                 }
                                 validicTracker.unsync_url = convertValue;
 
+                                convertValue = null;
                                 if (app.HasField("validated_data_available"))
                                 {
                                     app.GetField(ref convertValue, "validated_data_available");

@@ -113,6 +113,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AValidicUserWithoutAnIdIsOnlyAFailure()
+        {
+            var app = HomeTests.OpenHome(HomeTests.FreshUser());
+            var uid = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+            BackEnd.App.Store.ValidicUsers[uid] = (null, uid, Store.NewToken(), new System.Collections.Generic.HashSet<string>(), Store.Now);
+            Device.Tap("exerciseTab");
+            app.Run(2);
+            Device.Tap("connectButton");
+            app.RunUntil(() => app.Screen.Contains("dialog: [alert] " + LocalizationManager.I.getVal("failGetValidicId")), 30, "the failure");
+            app.Run(2);
+            Assert.DoesNotContain(LocalizationManager.I.getVal("failCreateValidicAccount"), app.Screen);
+        }
+
+        [Fact]
         public void DisconnectingATrackerCallsItsUnsyncPage()
         {
             var app = OpenTrackers(out _);

@@ -129,6 +129,7 @@ public class ValidicManager : MonoBehaviour
                             {
                                 AlreDex.Logger.Log("getValidicUserId, " + response);
                                 if (callback != null) callback(false, null);
+                                return;
                             }
                             else
                             {

@@ -46,7 +46,8 @@ public class ProfileActivityTrackingPanelController : BasePanelController {
 		foreach(ProfileTrackerCell cell in trackerContainer.GetComponentsInChildren<ProfileTrackerCell>()) {
 			if (cell.name.ToLower().Contains("settingtrackerprefab")) {
 				cell.transform.SetParent(null);
-				Destroy(cell);
+				Destroy(cell.gameObject);
+				validicTrackerCells.Remove(cell);
 			}
 		}
 		connectedToTitle.text = string.Format(LocalizationManager.I.getVal("connectedTo"), string.Empty);

@@ -26,6 +26,8 @@ namespace Tests
             return app;
         }
 
+        static int Count(string screen, string path) => screen.Split('\n').Count(l => l.Contains(path));
+
         static bool TrackerSceneOpen => Enumerable.Range(0, SceneManager.sceneCount).Any(i => SceneManager.GetSceneAt(i).name == "StepsTrackerScene");
 
         /// <summary>A tap on a tracker's row (the rows are clones of one prefab, alike in name).</summary>
@@ -185,6 +187,15 @@ namespace Tests
             app.RunUntil(() => Device.Find("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)") != null, 60, "the connected tracker in the list");
             Assert.Contains(BackEnd.App.Store.ValidicUsers.Values, u => u.Id == User.I.ValidicUserId && u.Synced.Contains("fitbit"));
             Assert.Contains("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)/title  \"Fitbit\"", app.Screen);
+
+            // manage and back once more: each list shows its rows once
+            Device.Tap("manageButton");
+            app.RunUntil(() => Device.Find("SettingFitnessManageTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)") != null, 20, "the Validic trackers again");
+            Assert.Equal(3, Count(app.Screen, "SettingFitnessManageTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)/title"));
+            Device.Tap("SettingsSceneManager/backButton");
+            app.RunUntil(() => Device.Find("SettingFitnessTrackerPanel/loadingPanel") == null && Device.Find("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)") != null, 20, "the list again");
+            app.Run(1);
+            Assert.Equal(1, Count(app.Screen, "SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)/title"));
 
             // choosing Fitbit records it as the Validic tracker (the code stops there: Google Fit stays the source)
             Device.Tap("SettingFitnessTrackerPanel/trackerContainer/SettingTrackerPrefab(Clone)");

@@ -33,9 +33,9 @@ public class SettingFitnessManageTrackerPanel : BasePanelController
 		showLoadingPanel (false);
 
 		setObjectX (trackerContainer.gameObject, -canvasWidth);
-		foreach (var item in trackerContainer.GetComponentsInChildren<SettingTrackerCell>()) {
+		foreach (var item in trackerContainer.GetComponentsInChildren<SettingTrackerCell>(true)) {
 			item.transform.SetParent (null);
-			GameObject.Destroy (item);
+			GameObject.Destroy (item.gameObject);
 		}
 	}
 

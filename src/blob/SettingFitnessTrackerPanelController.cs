@@ -29,10 +29,11 @@ public class SettingFitnessTrackerPanelController : BasePanelController
 		defaultCell.title.text = Singleton<LocalizationManager>.I.getVal ("googleFit");
 
 		setObjectX (trackerContainer.gameObject, -canvasWidth);
-		foreach (var item in trackerContainer.GetComponentsInChildren<SettingTrackerCell>()) {
+		foreach (var item in trackerContainer.GetComponentsInChildren<SettingTrackerCell>(true)) {
 			if (item.name.ToLower ().Contains ("settingtrackerprefab")) {
 				item.transform.SetParent (null);
-				GameObject.Destroy (item);
+				GameObject.Destroy (item.gameObject);
+				validicTrackerCells.Remove (item);
 			}
 		}
 	}

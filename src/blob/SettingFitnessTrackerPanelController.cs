@@ -320,6 +320,7 @@ public class SettingFitnessTrackerPanelController : BasePanelController
 	private void getHealthPermission ()
 	{
 		showLoadingPanel (true);
+		gotCallback = false;
 		NativePlugin.I.getHealthKitStepsDataDay (getHealthKitStepsDataCallback);
 		Invoke ("timeOut", 30.0f);
 
@@ -328,7 +329,7 @@ public class SettingFitnessTrackerPanelController : BasePanelController
 	private void timeOut ()
 	{
 		if (!gotCallback) {
-			if (User.I.SelectedStepTracker.Equals (StepTracker.DefaultHealth)) {
+			if (!User.I.SelectedStepTracker.Equals (StepTracker.DefaultHealth)) {
 				getHealthKitStepsDataCallback ("timeOut", true);
 			} else if (User.I.SelectedStepTracker.Equals (StepTracker.Validic) && User.I.SelectedValidicStepTracker != null) {
 

@@ -351,6 +351,7 @@ public class ProfileActivityTrackingPanelController : BasePanelController {
 	void getHealthPermission() {
 
 		showLoadingPanel(true);
+		gotCallback = false;
 
 		NativePlugin.I.getHealthKitStepsDataDay(getHealthKitStepsDataCallback);
 
@@ -359,7 +360,7 @@ public class ProfileActivityTrackingPanelController : BasePanelController {
 
 	void timeOut() {
 		if (!gotCallback) {
-			if (User.I.SelectedStepTracker.Equals(StepTracker.DefaultHealth)) {
+			if (!User.I.SelectedStepTracker.Equals(StepTracker.DefaultHealth)) {
 				getHealthKitStepsDataCallback("timeOut", true);
 			} else if (User.I.SelectedStepTracker.Equals(StepTracker.Validic) && User.I.SelectedValidicStepTracker != null) {
 

@@ -226,6 +226,8 @@ namespace Tests
             app.Run(2);
             Assert.Contains("SettingAboutPanel/versionText  \"Version1.0.0\"", app.Screen);
             Assert.Contains("SettingAboutPanel/contactUsEmailText  \"care@support.example\"", app.Screen);
+            Device.Tap("Phone/button");
+            Assert.Equal("tel://6500000000", Application.openedURLs.Last());
             Device.Tap("FAQ/button");
             app.RunUntil(() => app.Screen.Contains("webView  [web view] \"Frequently asked questions"), 20, "the FAQ page");
             Device.Tap("closeButton");

@@ -76,7 +76,7 @@ public class SettingAboutPanelController : BasePanelController
         string topParentName = btn.GetComponent<RectTransform>().parent.name;
         if (topParentName.Equals("Phone"))
         {
-            Application.OpenURL("tel://");
+            Application.OpenURL("tel://" + supportTel);
         }
         else if (topParentName.Equals("Email"))
         {

@@ -93,6 +93,7 @@ public class SettingChangePwPanelController : BasePanelController
 
     public void didClickSaveButton()
     {
+        clearErrMsgText();
         var shouldReturn = false;
         var currPwInput = currentPassword.GetComponentInChildren<InputField>();
         if (currPwInput.text.Length == 0)

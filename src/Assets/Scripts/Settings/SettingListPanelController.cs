@@ -28,7 +28,7 @@ public class SettingListPanelController : BasePanelController
         if (SettingsSceneManager.showPanelWhenStart != null && SettingsSceneManager.showPanelWhenStart.Equals("SettingFitnessTrackerPanelController"))
         {
             _manager.panelWillChangeToFitnessTrackerPanel();
-            selectedIndex = 1;
+            selectedIndex = 2;
             fireOnActionDoneEvent();
         }
     }

@@ -183,6 +183,7 @@ public class ProfileSceneManager : BaseMenuSceneManager
         else
         {
             int startIndex = result.IndexOf("{");
+            if (startIndex < 0) return;
             result = result.Substring(startIndex);
 
             try

@@ -341,7 +341,7 @@ public class ExercisePanelController : BaseHomeDetailPanelController {
         showLoadingIndicator(false);
         if (!isSuccess) {
             showDisconnectPanel(true);
-          if (content == null) {
+          if (!"timeOut".Equals(content)) {
                 User.I.SelectedStepTracker = StepTracker.None;
                 NativePlugin.I.showAlertDialog(string.Empty,LocalizationManager.I.getVal("failGetValidicStepInstruction"),null,LocalizationManager.I.getVal("confirm") ,  (buttonPressed, dummy) => {
 

@@ -132,6 +132,7 @@ public class StepsTrackerSceneManager : BaseSceneManager {
 			closeWebViewEmptyResult ();
 		} else {
 			int position = result.IndexOf("{");
+			if (position < 0) return;
 			result = result.Substring (position);
 
 			JSONObject jsonData;

@@ -81,6 +81,7 @@ public class CameraPreviewPanelController : BasePanelController
 
     private void didGetPhoto(Texture2D picture)
     {
+        if (_photo != null) Destroy(_photo);
         _photo = picture;
         fireOnActionDoneEvent();
     }
@@ -107,5 +108,6 @@ public class CameraPreviewPanelController : BasePanelController
     public override void OnDestroy()
     {
         stopCamera();
+        if (_photo != null) Destroy(_photo);
     }
 }

@@ -49,6 +49,7 @@ public class SubmitProfilePicPanelController : BasePanelController
         Sequence seq = this.showSubmitButton(false);
         seq.OnComplete(delegate ()
         {
+            submitButton.interactable = false;
             Debug.Log("uploading profile pic");
 
             UserManager.I.updateProfilePic(rawImage.texture as Texture2D, delegate(bool success, string response) {

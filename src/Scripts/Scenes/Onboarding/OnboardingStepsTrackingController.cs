@@ -156,7 +156,7 @@ public class OnboardingStepsTrackingController : BasePanelController
 
         if (!gotCallback)
         {
-            if (User.I.SelectedStepTracker == StepTracker.DefaultHealth)
+            if (User.I.SelectedStepTracker != StepTracker.DefaultHealth)
                 getHealthKitStepsDataCallback("timeOut", true);
         }
         else

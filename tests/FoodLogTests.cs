@@ -107,7 +107,7 @@ namespace Tests
             Assert.Equal(Demo.FoodLogs.Count(f => f.HasUpdated && f.IsClosed), FoodLogManager.I.getUpdatedFoodlogCount());
             Open(app, "FoodHistoryScene");
             OpenDetail(app, "Tofu stir-fry");
-            Assert.False(meal.HasUpdated);   // read
+            app.RunUntil(() => !meal.HasUpdated, 20, "the meal marked read");
             var screen = app.Screen;
             Assert.Contains("upperScrollRect/content/FoodLogTag(Clone)/Text  \"Rich in fibre\"", screen);
             Assert.Contains("bottomScrollRect/content/FoodLogTag(Clone)/Text  \"High in fat\"", screen);

@@ -55,11 +55,16 @@ namespace Tests
         [Fact]
         public void DnaReportSceneShowsTheReportThroughASessionJwtAndBackHidesIt()
         {
+            var log = new System.Collections.Generic.List<string>();
+            UnityEngine.Application.LogCallback onLog = (text, stack, type) => { lock (log) log.Add(text); };
             var app = new AppSession();
             app.SignIn();
             app.WaitForScene("HomeScene");
+            UnityEngine.Application.logMessageReceived += onLog;
             Device.Call("HomeSceneManager", "BaseHomeSceneManager.didClickDNAReportButton", null);
             app.RunUntil(() => Device.Find("DNAReportSceneManager/webview") != null && WebPage(app).Contains("DNA report for Demo User"), 10, "the DNA report");
+            UnityEngine.Application.logMessageReceived -= onLog;
+            Assert.DoesNotContain(log, l => l.Contains("Fat metabolism"));   // the report's content stays out of the device log
             Device.Tap("DNAReportSceneManager/backButton");
             app.Run(0.5f);
             Assert.Contains("DNAReportSceneManager/webview  [web view, hidden]", app.Screen);

@@ -80,7 +80,7 @@ public class DNAReportSceneManager : BaseSceneManager
                     byte[] buffer = Convert.FromBase64String(temp);
                     string html = System.Text.Encoding.UTF8.GetString(buffer);
 
-                    Debug.Log("html: "+html);
+                    Debug.Log("html length: "+html.Length);
                     webview.LoadHTMLString(html, "https://report-assets.example/report/");
                 }
             }

@@ -29,6 +29,27 @@ namespace Tests
 
         static bool NextEnabled(string panel) => Device.Find(panel + "/nextButton").GetComponent<CustomButton>().IsInteractable();
 
+        /// <summary>Answers the retake's three pages from the first and confirms; without stress, the stress question is
+        /// optional, as a form may hold it, and left empty.</summary>
+        static void AnswerRetake(AppSession app, string weight, string stress = "stressLow")
+        {
+            Device.Tap("ethnicity/answers/ethnicityOther");
+            Device.Type("RetakeHScorePanelOne/weight/input", weight);
+            app.RunUntil(() => NextEnabled("RetakeHScorePanelOne"), 3, "Next enabled");
+            Device.Tap("RetakeHScorePanelOne/nextButton");
+            app.RunUntil(() => Device.Find("RetakeHScorePanelTwo/nextButton") != null && Device.Find("RetakeHScorePanelOne") == null, 5, "the second page");
+
+            Device.Tap("exercise/answers/exerciseActive");
+            app.RunUntil(() => NextEnabled("RetakeHScorePanelTwo"), 3, "Next enabled");
+            Device.Tap("RetakeHScorePanelTwo/nextButton");
+            app.RunUntil(() => Device.Find("RetakeHScorePanelThree/nextButton") != null && Device.Find("RetakeHScorePanelTwo") == null, 5, "the third page");
+
+            if (stress != null) Device.Tap("stress/answers/" + stress);
+            else Device.Find("RetakeHScorePanelThree/stress").GetComponent<RegisterOptionsFieldController>().isRequired = false;
+            app.RunUntil(() => NextEnabled("RetakeHScorePanelThree"), 3, "Next enabled");
+            Device.Tap("RetakeHScorePanelThree/nextButton");
+        }
+
         [Fact]
         public void KitStatusStepsFollowTheLabAndStartNowOpensOnboardingOnceTheReportIsComplete()
         {
@@ -117,20 +138,7 @@ namespace Tests
             Assert.Contains("RetakeHScorePanelOne/height/input  [input] \"175\"", app.Screen);
             Assert.False(NextEnabled("RetakeHScorePanelOne"));
 
-            Device.Tap("ethnicity/answers/ethnicityOther");
-            Device.Type("RetakeHScorePanelOne/weight/input", "70");
-            app.RunUntil(() => NextEnabled("RetakeHScorePanelOne"), 3, "Next enabled");
-            Device.Tap("RetakeHScorePanelOne/nextButton");
-            app.RunUntil(() => Device.Find("RetakeHScorePanelTwo/nextButton") != null && Device.Find("RetakeHScorePanelOne") == null, 5, "the second page");
-
-            Device.Tap("exercise/answers/exerciseActive");
-            app.RunUntil(() => NextEnabled("RetakeHScorePanelTwo"), 3, "Next enabled");
-            Device.Tap("RetakeHScorePanelTwo/nextButton");
-            app.RunUntil(() => Device.Find("RetakeHScorePanelThree/nextButton") != null && Device.Find("RetakeHScorePanelTwo") == null, 5, "the third page");
-
-            Device.Tap("stress/answers/stressLow");
-            app.RunUntil(() => NextEnabled("RetakeHScorePanelThree"), 3, "Next enabled");
-            Device.Tap("RetakeHScorePanelThree/nextButton");
+            AnswerRetake(app, "70");
             app.RunUntil(() => app.Screen.Contains("Your H score improved by"), 15, "the finish page");
 
             Assert.Equal(2, a.HScores.Count);
@@ -143,6 +151,24 @@ namespace Tests
             Device.Tap("doneButton");
             app.RunUntil(() => Device.Find("RetakeHScoreSceneManager") == null, 5, "RetakeHScoreScene closed");
             Assert.Contains("Your H score has been updated.", app.Screen);
+
+            // a second retake in the session, its stress question left empty: sent, and the profile updated once
+            var updates = 0;
+            UnityEngine.Application.LogCallback onLog = (text, stack, type) => { if (text.StartsWith("Put Request Done: ") && text.Contains("/UserProfile,")) updates++; };
+            Device.Tap("diaryButton");
+            Device.Tap("hScoreButton");
+            app.RunUntil(() => WebPage(app).Contains("Your H score: "), 10, "the H-score report");
+            Device.Link("Retake");
+            app.RunUntil(() => Device.Find("RetakeHScorePanelOne/nextButton") != null, 10, "the first page");
+            app.Run(1.5f);
+            UnityEngine.Application.logMessageReceived += onLog;
+            AnswerRetake(app, "72", null);
+            app.RunUntil(() => Device.Find("RetakeHScoreFinishPanel/doneButton") != null, 15, "the finish page");
+            app.Run(1);
+            UnityEngine.Application.logMessageReceived -= onLog;
+            Assert.Equal(3, a.HScores.Count);
+            Assert.Equal(72, a.Weight);
+            Assert.Equal(1, updates);
         }
     }
 }

@@ -106,6 +106,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 
 	public override void OnDestroy () {
 		base.OnDestroy ();
+		HScoreManager.I.HScoreHistoryDidLoaded -= HScoreManager_I_HScoreHistoryDidLoaded;
 	}
 
 
@@ -194,7 +195,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 				addValue (jsonValues [key], fieldKeys [1], controller.getValue ());
 
 			} else {
-				submitParameter.Add (controller.fieldName, controller.getValue ().ToString ());
+				submitParameter.Add (controller.fieldName, Convert.ToString (controller.getValue ()));
 			}
 		}
 
@@ -210,7 +211,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 				addValue (jsonValues [key], fieldKeys [1], controller.getValue ());
 
 			} else {
-				submitParameter.Add (controller.fieldName, controller.getValue ().ToString ());
+				submitParameter.Add (controller.fieldName, Convert.ToString (controller.getValue ()));
 			}
 		}
 
@@ -226,7 +227,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 				addValue (jsonValues [key], fieldKeys [1], controller.getValue ());
 
 			} else {
-				submitParameter.Add (controller.fieldName, controller.getValue ().ToString ());
+				submitParameter.Add (controller.fieldName, Convert.ToString (controller.getValue ()));
 			}
 		}
 
@@ -285,7 +286,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 		} else if (value is float) {
 			obj.AddField (key, (float)value);
 		} else {
-			obj.AddField (key, value.ToString ());
+			obj.AddField (key, Convert.ToString (value));
 		}
 	}
 

@@ -170,5 +170,33 @@ namespace Tests
             Assert.Equal(72, a.Weight);
             Assert.Equal(1, updates);
         }
+
+        [Fact]
+        public void ANewScoreThatCannotBeReadBackIsToldAndConfirmWorksAgain()
+        {
+            var (app, a) = SignedInAtHome("Registered", "SampleInLab", "SampleInTransit", "ReportComplete");
+            a.HScores[Store.Now - 86400] = 50;
+            Device.Tap("hScoreButton");
+            app.RunUntil(() => WebPage(app).Contains("Your H score: 50"), 10, "the H-score report");
+            Device.Link("Retake");
+            app.RunUntil(() => Device.Find("RetakeHScorePanelOne/nextButton") != null, 10, "the first page");
+            app.Run(1.5f);
+            AnswerRetake(app, "70");
+            // the network drops once the score is stored, before it is read back (checked before each frame: a frame sends the read)
+            for (int i = 0; a.HScores.Count < 2; i++)
+            {
+                Assert.True(i < 600, "the score stored");
+                UnityEngine.UnityLoop.Tick(1f / 30);
+                System.Threading.Thread.Sleep(3);
+            }
+            System.Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:9");
+            app.RunUntil(() => HomeTests.TextAt("RetakeHScorePanelThree/errMsgText") == "The H score service is busy. Please try again later.", 90, "the error after the app's retries");
+            app.ServerUp();
+            Assert.Null(Device.Find("RetakeHScoreFinishPanel/doneButton"));
+
+            Device.Tap("RetakeHScorePanelThree/nextButton");
+            app.RunUntil(() => app.Screen.Contains("Your H score improved by"), 15, "the finish page");
+            Assert.Equal(3, a.HScores.Count);
+        }
     }
 }

@@ -109,6 +109,10 @@ public class HScoreManager : Singleton<HScoreManager>
                     }
 
                 }
+                else if (this.HScoreHistoryLoadFail != null)
+                {
+                    this.HScoreHistoryLoadFail();
+                }
             },
             string.Format("HScore?product={0}&jwt={1}",
                 SystemConfigManager.I.currentConfiguration.productCode,

@@ -57,6 +57,12 @@ public class RetakeHScorePanelThree : BasePanelController {
 		base.Awake();
 		canvasGroup = GetComponent<CanvasGroup> ();
 		HScoreManager.I.HScoreHistoryDidLoaded += HScoreManager_I_HScoreHistoryDidLoaded;
+		HScoreManager.I.HScoreHistoryLoadFail += HScoreManager_I_HScoreHistoryLoadFail;
+	}
+
+	void HScoreManager_I_HScoreHistoryLoadFail () {
+		errMsgText.text = LocalizationManager.I.getVal ("hScoreTimeoutErrorMessage");
+		showLoadingIndicator (false);
 	}
 
 	void HScoreManager_I_HScoreHistoryDidLoaded (List<HScoreHistory> obj) {
@@ -107,6 +113,7 @@ public class RetakeHScorePanelThree : BasePanelController {
 	public override void OnDestroy () {
 		base.OnDestroy ();
 		HScoreManager.I.HScoreHistoryDidLoaded -= HScoreManager_I_HScoreHistoryDidLoaded;
+		HScoreManager.I.HScoreHistoryLoadFail -= HScoreManager_I_HScoreHistoryLoadFail;
 	}
 
 

@@ -86,6 +86,8 @@ namespace Tests
             app.RunUntil(() => Device.Find("DNAReportSceneManager/webview") != null && WebPage(app).Contains("DNA report for Demo User"), 10, "the DNA report");
             UnityEngine.Application.logMessageReceived -= onLog;
             Assert.DoesNotContain(log, l => l.Contains("Fat metabolism"));   // the report's content stays out of the device log
+            var top = Device.Find("DNAReportSceneManager/webview").GetComponent<UniWebView>().insets.top;
+            Assert.InRange(top, 1, UnityEngine.Screen.height / 10);   // below the top bar, not off the screen
             Device.Tap("DNAReportSceneManager/backButton");
             app.Run(0.5f);
             Assert.Contains("DNAReportSceneManager/webview  [web view, hidden]", app.Screen);

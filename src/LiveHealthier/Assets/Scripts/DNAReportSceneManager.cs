@@ -42,7 +42,7 @@ public class DNAReportSceneManager : BaseSceneManager
     {
         int offset = (int)((Screen.height / 1920f) * 150f);
         float dpiScale = Screen.dpi != 0 ? Screen.dpi : 1f;
-        offset = (int)((Screen.height / 1920f) * 150f * dpiScale);
+        offset = (int)((Screen.height / 1920f) * 150f);
 
         UniWebViewEdgeInsets insetts = webview.insets;
         insetts.top = offset;

@@ -213,6 +213,10 @@ namespace Tests
             app.Run(1);
             Assert.Null(Device.Find("info/info1"));
             Assert.NotNull(Device.Find("info/info2"));
+            Device.Tap("infoButton2");   // the one shown stays shown
+            app.Run(1);
+            Assert.NotNull(Device.Find("info/info2"));
+            Assert.Equal(UnityEngine.Vector3.one, Device.Find("info/info2/Text").transform.localScale);
             TapNext(app, 2);
             Assert.Equal("3", HomeTests.TextAt("topBar/currentPage"));
         }

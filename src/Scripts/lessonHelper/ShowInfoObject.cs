@@ -9,6 +9,10 @@ public class ShowInfoObject : MonoBehaviour {
     public GameObject[] showhideImmediate;
     public AnimationType animationType;
 	public void showObj () {
+        foreach (GameObject anObj in animateObjs)
+        {
+            anObj.transform.DOKill(true);
+        }
         if (!this.gameObject.activeSelf)
         {
             this.gameObject.SetActive(true);

@@ -1,5 +1,5 @@
 // Stand-in for DOTween's shortcut extensions (DG.Tweening.ShortcutExtensions and its UI module):
-// DOFade, DOColor, DOAnchorPosX, DOScale, DOShake..., DOText, DOValue and the others the app calls.
+// DOFade, DOColor, DOAnchorPosX, DOScale, DOShake..., DOText, DOValue, DOKill and the others the app calls.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -116,6 +116,15 @@ namespace DG.Tweening
                 int n = p >= 1f ? endValue.Length : Mathf.Clamp((int)Math.Round(endValue.Length * p), 0, endValue.Length);
                 target.text = endValue.Substring(0, n) + (p < 1f && from.Length > n ? from.Substring(n) : "");
             });
+        }
+
+        /// <summary>Kills the live tweens of this target; with complete, first brings each to its end (its OnComplete fires).</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            int n = 0;
+            foreach (var t in TweenManager.Live())
+                if (t is Tweener tw && tw.parent == null && ReferenceEquals(tw.target, target)) { tw.Kill(complete); n++; }
+            return n;
         }
     }
 }

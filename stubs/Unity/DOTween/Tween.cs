@@ -95,7 +95,7 @@ namespace DG.Tweening
     /// <summary>A tween of one value: captures its start when it starts, sets its target's value each frame.</summary>
     public class Tweener : Tween
     {
-        readonly UnityEngine.Object target;   // null for DOTween.To
+        internal readonly UnityEngine.Object target;   // null for DOTween.To
         readonly float length;
         readonly Action start;                 // captures the start value
         readonly Action<float> apply;          // sets the value at an eased progress

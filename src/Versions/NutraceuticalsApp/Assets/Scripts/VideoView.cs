@@ -13,7 +13,6 @@ namespace AlreDex.Unity
 
         public void playVideo(Dictionary<AppLanguage, string> languageLinks, Action onVideoFinished = null, AppLanguage defaultLanguage = AppLanguage.English)
         {
-            triedPlayVideo = true;
             this.onVideoFinished = onVideoFinished;
             Screen.autorotateToLandscapeRight = true;
             Screen.autorotateToLandscapeLeft = true;
@@ -27,6 +26,7 @@ namespace AlreDex.Unity
             }
             if (!string.IsNullOrEmpty(streamLink))
             {
+                triedPlayVideo = true;
                 StartCoroutine(PlayBackRoutine(streamLink));
             }
             else
@@ -63,10 +63,10 @@ namespace AlreDex.Unity
                 Screen.autorotateToPortrait = true;
                 Screen.autorotateToPortraitUpsideDown = true;
                 Screen.orientation = ScreenOrientation.AutoRotation;
-                InvokeOnVideoFinishedAction();
                 if (triedPlayVideo)
                 {
                     triedPlayVideo = false;
+                    InvokeOnVideoFinishedAction();
                 }
             }
         }

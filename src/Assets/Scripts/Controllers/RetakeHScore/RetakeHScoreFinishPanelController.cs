@@ -17,7 +17,7 @@ public class RetakeHScoreFinishPanelController : BasePanelController {
 		float diff = 0.0f;
 		isIncrease = true;
 		List<HScoreHistory> history = HScoreManager.I.lastLoadedHScoreHistory;
-		Debug.Log ("his: " + history.Count);
+		Debug.Log ("his: " + (history != null ? history.Count : 0));
 		if(history != null && history.Count > 0){
 			float previous = history[history.Count - 1].hScore;
 			diff = HScoreManager.I.currentHScore.hScore - previous;

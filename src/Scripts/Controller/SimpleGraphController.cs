@@ -190,7 +190,7 @@ public class SimpleGraphController : MonoBehaviour
 
             if (i % 30 == 4)
             {
-                float averageHScoreMonth = sumPointValue / 30;
+                float averageHScoreMonth = sumPointValue / Mathf.Min(i + 1, 30);
                 Debug.Log("averageHScoreMonth: " + averageHScoreMonth);
                 if (averageHScoreMonth < minValue)
                 {

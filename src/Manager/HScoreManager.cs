@@ -202,7 +202,7 @@ public class HScoreManager : Singleton<HScoreManager>
             else
             {
                 float f = -1;
-                float.TryParse(exercise.str, out f);
+                if (!float.TryParse(exercise.str, out f)) f = -1;
                 User.I.exerciseLevel = f;
             }
         }
@@ -217,7 +217,7 @@ public class HScoreManager : Singleton<HScoreManager>
             else
             {
                 int i = -1;
-                int.TryParse(ethnicity.str, out i);
+                if (!int.TryParse(ethnicity.str, out i)) i = -1;
                 User.I.ethnicity = i;
             }
         }

@@ -44,6 +44,19 @@ namespace Tests
         }
 
         [Fact]
+        public void HidingTheMenuKeepsTheSceneUnderIt()
+        {
+            var app = HomeTests.OpenHome();
+            Device.Tap("menuButton");
+            app.Run(1);
+            Device.Call("MenuPanel", "MenuPanelController.hidePanel", null);
+            app.Run(2);
+            Assert.True(SceneManager.GetSceneByName("HomeScene").isLoaded);
+            Assert.Null(Device.Find("MenuPanel"));
+            Assert.NotNull(Device.Find("menuButton"));
+        }
+
+        [Fact]
         public void SigningOutFromTheMenuReturnsToLogin()
         {
             var app = HomeTests.OpenHome();

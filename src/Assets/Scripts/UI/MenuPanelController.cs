@@ -254,7 +254,7 @@ public class MenuPanelController : BasePanelController {
 
     public void hidePanel()
     {
-        menuButtonDidClick(-1);
+        FindObjectOfType<BaseMenuSceneManager>().hideMenu();
     }
 
     public void menuButtonDidClick(int clickedIndex)

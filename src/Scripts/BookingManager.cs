@@ -362,7 +362,7 @@ public class BookingManager : MonoBehaviour
         DateTime toDate = date.AddDays(1);
         getItemIdFromSku(getSku(), (bool success, string _itemId) =>
         {
-            if (success)
+            if (success && _itemId != null)
             {
                 string param = string.Format("item/{0}?start_date={1}", _itemId, fromDate.ToString("yyyyMMdd"), toDate.ToString("yyyyMMdd"));
                 API.I.getRequest(new APICallback((bool _success, string msg) =>
@@ -408,6 +408,8 @@ public class BookingManager : MonoBehaviour
                     }
                 }), param, APIHost.CheckFront, credentials);
             }
+            else if (callback != null)
+                callback(false, new List<BookingTimeSlot>());
         });
     }
 
@@ -415,6 +417,11 @@ public class BookingManager : MonoBehaviour
     {
         getItemIdFromSku(getSku(), (bool success, string _itemId) =>
         {
+            if (!success || _itemId == null)
+            {
+                onGetBookingSlipDone(false, _itemId);
+                return;
+            }
             string param = "start_date=" + creatingBooking.startTime.ToString("yyyyMMdd");
             param += "&start_time=" + creatingBooking.startTime.ToString("HH:mm");
             param += "&end_time=" + creatingBooking.endTime.ToString("HH:mm");

@@ -156,6 +156,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ABookingThatCannotBeLookedUpIsNotTakenForNone()
+        {
+            var app = OpenConsultation(FreshAccount());
+            Environment.SetEnvironmentVariable("APP_SERVER", "http://127.0.0.1:9");
+            app.RunUntil(() => Shown("PhoneConsultationPanel/bookButton") || app.Screen.Contains("Cannot connect to the server."), 100, "the lookup's end (after the API's retries)");
+            app.ServerUp();
+            Assert.False(Shown("PhoneConsultationPanel/bookButton"), "offered a new booking");
+            Assert.Contains("LaunchPanel/Text  \"Cannot connect to the server.", app.Screen);
+        }
+
+        [Fact]
         public void CalendarOffersOnlyFreeDaysThreeDaysAheadAndTurnsMonths()
         {
             var app = OpenConsultation(FreshAccount());

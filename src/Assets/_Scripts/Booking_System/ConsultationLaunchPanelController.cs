@@ -56,7 +56,10 @@ public class ConsultationLaunchPanelController : BasePanelController {
 
     private void onBookingLoaded(bool succss, string msg, BookingManager.Booking reservedBooking){
 
-        if(reservedBooking == null){
+        if(!succss){
+            // the booking could not be looked up: say so, rather than offer a new booking
+            statusText.text = LocalizationManager.I.getVal("connectToServerFail");
+        }else if(reservedBooking == null){
             // no reserve
             manager.toOpenBookingPanels();
         }else{

@@ -120,7 +120,7 @@ namespace Tests
             var booking = new Booking
             {
                 Id = BackEnd.App.Store.NewBookingId(), Code = "DNA-TEST", ItemId = 11, Start = Store.Unix(start), End = Store.Unix(start.AddMinutes(30)),
-                Email = account, Phone = "+852 61234567", Language = "zh_CN",
+                Email = account, Phone = "+852 61234567", Notes = { "zh_CN" },   // the language in a staff note
             };
             BackEnd.App.Store.Bookings.Add(booking);
 

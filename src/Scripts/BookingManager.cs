@@ -233,7 +233,7 @@ public class BookingManager : MonoBehaviour
                                                 foreach (JSONObject it in notes)
                                                 {
                                                     if (it["body"] != null)
-                                                        booking.language += it["body"].ToString() + " ";
+                                                        booking.language = (booking.language + " " + it["body"].str).Trim();
                                                 }
                                             }
 

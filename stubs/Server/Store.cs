@@ -66,6 +66,7 @@ public class Booking
     public long Start, End;
     public string StatusId = "PEND", StatusName = "Pending";
     public string Email, Name, Phone, Language, Coach, Note;
+    public List<string> Notes = new();   // staff notes on the booking
 }
 
 public class Store

@@ -378,7 +378,9 @@ public class ThirdParty
     {
         var b = FindBooking(a["id"]);
         if (b == null) return CfError(404, "Booking not found");
-        return CfOk(new JsonObject { ["note"] = new JsonArray() });   // staff notes; none
+        var notes = new JsonArray();
+        foreach (var n in b.Notes) notes.Add(new JsonObject { ["body"] = n });
+        return CfOk(new JsonObject { ["note"] = notes });   // staff notes
     });
 
     IResult CfUpdate(Req q, Dictionary<string, string> a) => Guard(q, () =>

@@ -71,11 +71,11 @@ public class BookingDetailsPanelController : BasePanelController
             Toggle[] langTogs = GameObject.Find("Language").GetComponentsInChildren<Toggle>();
             if (langTogs[1].isOn)
             {
-                build.language = langTogs[0].name == "English" ? "English" : "中文";
+                build.language = langTogs[0].name == "English" ? "中文" : "English";
             }
             else if (langTogs[0].isOn)
             {
-                build.language = langTogs[0].name == "English" ? "中文" : "English";
+                build.language = langTogs[0].name == "English" ? "English" : "中文";
             }
             fireOnActionDoneEvent();
         }

@@ -102,6 +102,7 @@ namespace Tests
         public void MealDetailShowsTagsRatingAndCommentsTakesACommentAndDeletes()
         {
             var meal = RatedMeal("Tofu stir-fry");
+            meal.Comments.Add(("COACH099", "Ben", "Well done."));   // a former coach's: the server has no picture for it
             var app = SignedIn();
             LoadFoodLogs(app);
             Assert.Equal(Demo.FoodLogs.Count(f => f.HasUpdated && f.IsClosed), FoodLogManager.I.getUpdatedFoodlogCount());
@@ -114,10 +115,12 @@ namespace Tests
             Assert.Contains("CoachComment(Clone)/commentText  \"Try brown rice next time.\"", screen);
             var stars = Device.Find("FoodDetailSceneManager/FoodLog/stars").GetComponentsInChildren<UnityEngine.UI.Image>();
             Assert.Equal(3, stars.Count(i => i.color != Color.white));
+            var former = UnityEngine.Object.FindObjectsOfType<CoachCommentBox>().Single(c => c.commentText.text == "Well done.").profileImageLoader;
+            app.RunUntil(() => former.image.texture == former.errorPlaceHolder, 10, "the picture's placeholder");
 
             Device.Tap("sendButton");   // empty: not sent
             app.Run(2);
-            Assert.Single(meal.Comments);
+            Assert.Equal(2, meal.Comments.Count);
             Device.Type("commentInput", "Thanks, will do!");
             Device.Tap("sendButton");
             app.RunUntil(() => Device.Find("MyComment(Clone)/commentText") != null, 20, "my comment");

@@ -61,7 +61,7 @@ public class ImageLoader : MonoBehaviour {
 
                 if (image != null)
                 {
-                    if (request.State == HTTPRequestStates.Finished)
+                    if (request.State == HTTPRequestStates.Finished && response.StatusCode == 200)
                     {
                         image.texture = response.DataAsTexture2D;
                         success = true;

@@ -155,10 +155,17 @@ namespace Tests
         {
             var account = FreshAccount();
             var app = Open(account, "ProfileScene");
+            System.Threading.Monitor.Enter(BackEnd.App.Store.Lock);   // the server holds its answer
             Device.Tap("leaderboardToggle/toggleBtn");
+            app.Run(0.5f);
+            Device.Tap("personalInformationButton");   // another page slides in as the answer comes
+            System.Threading.Monitor.Exit(BackEnd.App.Store.Lock);
             app.Run(3);
             Assert.Equal(0, account.ParticipateLeaderboard);
             Assert.False(User.I.isParticipateLeaderboard);
+            Assert.Null(Device.Find("ProfileIndexPanel/personalInformationButton"));   // the slide ended
+            Device.Tap("ProfileSceneManager/backButton");
+            app.Run(1);
             Device.Tap("termsButton");
             Assert.Equal("https://www.dnaservice.example/terms", Application.openedURLs.Last());
         }

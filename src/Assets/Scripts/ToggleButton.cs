@@ -13,6 +13,8 @@ public class ToggleButton : MonoBehaviour {
 	public Color inactiveColor = new Color(0.85882354f, 0.85882354f, 0.85882354f);
 	public float toggleAnimationDuration = 0.2f;
 
+	Sequence toggleSeq;
+
 	void Start() {
 		updateButton(isSelected);
 	}
@@ -27,7 +29,7 @@ public class ToggleButton : MonoBehaviour {
 	public void didClickToggleButton(UnityEngine.Events.UnityAction<ToggleButton> action) {
 		this.toggleBtn.interactable = false;
 		this.isSelected = !this.isSelected;
-		Sequence seq = DOTween.Sequence ();
+		Sequence seq = toggleSeq = DOTween.Sequence ();
 		seq.Insert (0, dotImg.GetComponent<RectTransform> ().DOAnchorPosX (this.isSelected ? -20 : 20, this.toggleAnimationDuration));
 		seq.Insert (0, dotImg.GetComponent<RectTransform> ().DOScaleX (1.2f, this.toggleAnimationDuration));
 		seq.SetEase (Ease.InCubic);
@@ -39,7 +41,7 @@ public class ToggleButton : MonoBehaviour {
 	}
 
 	public void didFinishAction() {
-		DOTween.KillAll (false);
+		toggleSeq.Kill (false);
 		Sequence seq = DOTween.Sequence ();
 		seq.Insert (0, dotImg.GetComponent<RectTransform>().DOAnchorPosX(this.isSelected ? 30 : -30, this.toggleAnimationDuration));
 		seq.Insert (0, toggleBtn.GetComponent<Image>().DOColor(this.isSelected ? this.activeColor : this.inactiveColor, this.toggleAnimationDuration));

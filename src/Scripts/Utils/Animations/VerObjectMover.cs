@@ -63,9 +63,8 @@ public class VerObjectMover : MonoBehaviour
     {
         RectTransform rectTransform = GetComponent<RectTransform>();
         Vector3 position = rectTransform.position;
-        if (position.y == minY && triggerObjectMover.isAllowToRemoveDrag)
+        if (position.y == minY && triggerObjectMover.isAllowToRemoveDrag && triggerObjectMover.GetComponent<EventTrigger>() == null)
         {
-            triggerObjectMover.addEventTrigger();
             triggerObjectMover.addEventTrigger();
         }
         if (rectTransform.position.y == maxY && isAllowToRemoveDrag)

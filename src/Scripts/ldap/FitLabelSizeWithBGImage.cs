@@ -27,17 +27,19 @@ public class FitLabelSizeWithBGImage : MonoBehaviour {
         for (int i = 0; i < split.Length; ++i) {
 
             char[] chars = split[i].ToCharArray();
+            int wordWidth = 0;
             foreach (char c in chars) {
                 font.GetCharacterInfo(c, out characterInfo, textLabel.fontSize, textLabel.fontStyle);
-                totalWidth += characterInfo.advance;
-                if (totalWidth > maxWidth) {
-                    totalWidth = 0;
-                    break;
-                }
-
+                wordWidth += characterInfo.advance;
+            }
+            totalWidth += wordWidth;
+            bool isNewLine = totalWidth > maxWidth;
+            if (isNewLine) {
+                // the word starts the next line, which holds its width
+                totalWidth = wordWidth;
             }
 
-            result += ((totalWidth != 0 ? " " : "\n") + split[i]);
+            result += ((i == 0 ? string.Empty : isNewLine ? "\n" : " ") + split[i]);
 
         }
 

@@ -260,6 +260,8 @@ public class LocalizationManager : Singleton<LocalizationManager>
                 break;
             case AppLanguage.Thai:
                 return System.Globalization.CultureInfo.CreateSpecificCulture("th-TH");
+            case AppLanguage.Brazilian:
+                return System.Globalization.CultureInfo.CreateSpecificCulture("pt-BR");
             default:
                 return System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
         }

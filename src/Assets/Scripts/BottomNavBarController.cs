@@ -66,6 +66,7 @@ public class BottomNavBarController : MonoBehaviour
 		hScoreDidRetake = true;
 		selectedState = BottomNavBarState.Diary;
 		toSelectedPage ();
+		updateUIBySelected ();
 
 		toast.showText (Singleton<LocalizationManager>.I.getVal("hScoreDidRetakeToastMsg"));
 	}
@@ -148,6 +149,10 @@ public class BottomNavBarController : MonoBehaviour
 			&& !hScoreDidRetake && reportLoader != null) 
 		{
 			reportLoader.loadHScoreReport ();
+		}
+		else if(arg0.name.Equals("RetakeHScoreScene"))
+		{
+			hScoreDidRetake = false;
 		}
 	}
 

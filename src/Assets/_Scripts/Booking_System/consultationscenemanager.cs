@@ -107,7 +107,6 @@ public class ConsultationSceneManager : BaseMenuSceneManager
         }
 
         float duration = 0.50f;
-        seq = DOTween.Sequence();
         seq.Insert(0, topNavBar.GetComponent<RectTransform>().DOAnchorPosY(topInset, duration));
         menuBtn.gameObject.SetActive(toIndex <= 1);
     }

@@ -38,6 +38,7 @@ namespace AlreDex.OnDeviceDebug
 
             if (!allowDebug)
             {
+                Application.logMessageReceived -= HandleLog;
                 Destroy(this.gameObject);
             }
             else

@@ -18,6 +18,7 @@ public class CalendarPanelController : BasePanelController
     public CanvasGroup languageCanvas;
     public LoadingAnimation loadingIndicator;
     public LoadingAnimation timeslotLoadingIndicator;
+    Sequence loadingSeq;
 
     public override void init(BaseSceneManager manager)
     {
@@ -147,12 +148,12 @@ public class CalendarPanelController : BasePanelController
     private void showLoadingIndicator(bool isShow)
     {
         // reset since the loading indicator might be shown again
-        DOTween.KillAll(true);
+        loadingSeq.Kill(true);
 
         // this will prevent touch passing to the panelGameObject when loading indicator show
         GetComponent<CanvasGroup>().interactable = !isShow;
         float delaySeconds = 0.15f;
-        Sequence seq = DOTween.Sequence();
+        Sequence seq = loadingSeq = DOTween.Sequence();
         if (isShow){
             // set the scale to zero once only
             loadingIndicator.GetComponent<RectTransform>().localScale = Vector3.zero;

@@ -29,6 +29,7 @@ public class OnboardingBookConsultationController: BasePanelController
     public string language;
 
     BookingManager.Booking booking = new BookingManager.Booking();
+    Sequence loadingSeq;
 
     public override void init(BaseSceneManager manager)
     {
@@ -151,7 +152,7 @@ public class OnboardingBookConsultationController: BasePanelController
 
 	private void showLoadingIndicator()
 	{
-		Sequence mainSeq = DOTween.Sequence();
+		Sequence mainSeq = loadingSeq = DOTween.Sequence();
         this.loadingIndicator.GetComponent<RectTransform>().localScale = Vector3.zero;
 		this.loadingIndicator.gameObject.SetActive(true);
 
@@ -164,7 +165,7 @@ public class OnboardingBookConsultationController: BasePanelController
 
 	private void hideLoadingIndicator()
 	{
-		DOTween.KillAll(true);
+		loadingSeq.Kill(true);
         this.GetComponent<CanvasGroup>().interactable = true;
 
 		Sequence mainSeq = DOTween.Sequence();

@@ -127,8 +127,8 @@ namespace Tests
             app.RunUntil(() => Device.Find("RetakeHScoreSceneManager") == null && WebPage(app).Contains("Your H score: 64"), 10, "the report again");
         }
 
-        [Fact]
-        public void RetakeSendsEveryAnswerStoresTheNewScoreAndSaysHowMuchItImproved()
+        /// <summary>A user with a report and an H score of 50 yesterday, on the retake's first page.</summary>
+        static (AppSession app, Account account) AtRetakeFromAScoreOf50()
         {
             var (app, a) = SignedInAtHome("Registered", "SampleInLab", "SampleInTransit", "ReportComplete");
             a.HScores[Store.Now - 86400] = 50;
@@ -137,6 +137,13 @@ namespace Tests
             Device.Link("Retake");
             app.RunUntil(() => Device.Find("RetakeHScorePanelOne/nextButton") != null, 10, "the first page");
             app.Run(1.5f);
+            return (app, a);
+        }
+
+        [Fact]
+        public void RetakeSendsEveryAnswerStoresTheNewScoreAndSaysHowMuchItImproved()
+        {
+            var (app, a) = AtRetakeFromAScoreOf50();
             Assert.Contains("RetakeHScorePanelOne/height/input  [input] \"175\"", app.Screen);
             Assert.False(NextEnabled("RetakeHScorePanelOne"));
 
@@ -176,13 +183,7 @@ namespace Tests
         [Fact]
         public void ANewScoreThatCannotBeReadBackIsToldAndConfirmWorksAgain()
         {
-            var (app, a) = SignedInAtHome("Registered", "SampleInLab", "SampleInTransit", "ReportComplete");
-            a.HScores[Store.Now - 86400] = 50;
-            Device.Tap("hScoreButton");
-            app.RunUntil(() => WebPage(app).Contains("Your H score: 50"), 10, "the H-score report");
-            Device.Link("Retake");
-            app.RunUntil(() => Device.Find("RetakeHScorePanelOne/nextButton") != null, 10, "the first page");
-            app.Run(1.5f);
+            var (app, a) = AtRetakeFromAScoreOf50();
             AnswerRetake(app, "70");
             // the network drops once the score is stored, before it is read back (checked before each frame: a frame sends the read)
             for (int i = 0; a.HScores.Count < 2; i++)

@@ -38,12 +38,12 @@ public class RegisterOptionsFieldController : RegisterBaseFieldController
                     selectedItems.Add (item);
                 }
             }
-            string[] notSelectString = new string[selectedItems.Count];
+            string[] selectedTexts = new string[selectedItems.Count];
             for (int i = 0; i < selectedItems.Count; ++i) {
-                notSelectString [i] = LocalizationManager.I.getVal (selectedItems [i].displayKey);
+                selectedTexts [i] = LocalizationManager.I.getVal (selectedItems [i].displayKey);
             }
             displayLabel.color = new Color(50/255f, 50/255f, 50/255f);
-            displayLabel.text = string.Join (", ", notSelectString);
+            displayLabel.text = string.Join (", ", selectedTexts);
         }
         if (selectLabel != null) {
             selectLabel.text = LocalizationManager.I.getVal (isSelectedOption () ? "change" : "select");

@@ -35,11 +35,11 @@ public class LoginSceneManager : BaseSceneManager {
 		s.Play();
 	}
 
-	static TweenCallback wb;
+	static TweenCallback loadLoginSceneCallback;
 	void backToLoginScene () {
 		float time = 0.5f;
 		Sequence s = DOTween.Sequence();
-		s.OnComplete(wb ?? (wb = ()=>{SceneManager.LoadScene("LoginScene");}));
+		s.OnComplete(loadLoginSceneCallback ?? (loadLoginSceneCallback = ()=>{SceneManager.LoadScene("LoginScene");}));
 	}
 
 	 public override void backClicked() {

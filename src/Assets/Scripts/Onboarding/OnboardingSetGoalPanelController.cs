@@ -120,13 +120,13 @@ public class OnboardingSetGoalPanelController : BasePanelController
 
     public void onNextClicked()
     {
-        var steps = targets[selectedGoals];
+        var healthPoints = targets[selectedGoals];
         var meals = 300;
-        var exercise = steps - meals;
+        var exercise = healthPoints - meals;
         var stepsCount = exercise * 10;
         
         User.I.goalData.goalSteps = stepsCount;
-        User.I.goalData.goalHealthPoints = steps;
+        User.I.goalData.goalHealthPoints = healthPoints;
 
         showLoadingIndicator();
         if (User.I.extraData == null)

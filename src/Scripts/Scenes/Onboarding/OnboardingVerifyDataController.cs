@@ -100,10 +100,10 @@ public class OnboardingVerifyDataController : BasePanelController
 
         bool isTimeToTargetObjShow = days != 0;
 
-        bool isPassAgeConstrain = isUserPassAgeConstrain();
+        bool isBelowAgeConstrain = isUserBelowAgeConstrain();
 
         verifyDataView.updateUI(
-            isPassAgeConstrain,
+            isBelowAgeConstrain,
             targetWeightInKg,
             targetCaloriesStr,
             timeToTargetStr,
@@ -212,7 +212,7 @@ public class OnboardingVerifyDataController : BasePanelController
         _manager.redirectUserToNextPage();
     }
 
-    private bool isUserPassAgeConstrain()
+    private bool isUserBelowAgeConstrain()
     {
         DateTime today = DateTime.Today;
         int age = today.Year - selectedBirthDate.Year;

@@ -137,10 +137,10 @@ public class EditGoalSetGoalPanel : BasePanelController
     public void pointsGoalSliderDidChanged (float value)
     {
         // Number changes by 100
-        int num = ((int)value) * 100;
+        int pointGoal = ((int)value) * 100;
 
-        _pointGoal = num;
-        _targetStep = (int) (((num - (defaultMealCount * 100))) * 10);
+        _pointGoal = pointGoal;
+        _targetStep = (int) (((pointGoal - (defaultMealCount * 100))) * 10);
 
         pointGoalView.updateUI (_pointGoal, defaultMealCount);
     }

@@ -49,9 +49,9 @@ public class OldEditGoalLiveHealthierPanel : MonoBehaviour
 
     public void dailyMovementGoalSliderDidChanged(float value)
     {
-        int num = (int)value * 1000;   
-        dailyMovementGoalText.text = string.Format("{0:#,#} ", num) + LocalizationManager.I.getVal ("steps");
-        stepsCnt = num;
+        int stepsVal = (int)value * 1000;   
+        dailyMovementGoalText.text = string.Format("{0:#,#} ", stepsVal) + LocalizationManager.I.getVal ("steps");
+        stepsCnt = stepsVal;
     }
 
     public void didClickSaveButton()

@@ -13,8 +13,7 @@ public class RegisterNameController : RegisterInputFieldController
             }
             else
             {
-                bool test = validateString();
-                if (test)
+                if (validateString())
                 {
                     callback(this, true, null);
                 }else

@@ -16,7 +16,7 @@ public class LoginSceneManager : BaseSceneManager {
 
 	protected override void onPanelActionDone () {
 		if (activePanelController == emailSentPanelController) {
-			showPanel(1);
+			showPanel((int)ControllingScenePanels.LoginPanel);
 		} else {
 			base.onPanelActionDone();
 		}

@@ -123,7 +123,7 @@ public class OnboardingSearchCoachPanelController : BasePanelController
             if (success)
             {
                 Debug.Log("update alvedex coach done");
-                NativePlugin.I.track("coach_selected_on_sign_in", (Action<string, bool>)null);
+                NativePlugin.I.track("coach_selected_on_sign_in", null);
                 User.I.selectedCoach = selectedCoachStr;
                 Singleton<IntercomManager>.I.setDietianTag(User.I.selectedCoach);
                 toConsultation();

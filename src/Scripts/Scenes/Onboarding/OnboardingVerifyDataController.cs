@@ -83,7 +83,7 @@ public class OnboardingVerifyDataController : BasePanelController
             weightInKg,
             targetWeightInKg,
             heightInM,
-            (int) age,
+            age,
             (int) User.I.exerciseLevel,
             User.I.gender
             );
@@ -122,7 +122,7 @@ public class OnboardingVerifyDataController : BasePanelController
                weightInKg,
                targetWeightInKg,
                heightInM,
-               (int)User.I.age,
+               User.I.age,
                (int)User.I.exerciseLevel,
                User.I.gender
                );

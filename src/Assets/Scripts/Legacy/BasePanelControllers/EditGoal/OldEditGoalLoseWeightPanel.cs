@@ -75,8 +75,7 @@ public class OldEditGoalLoseWeightPanel : MonoBehaviour
             float tmpGoalWeight = goalWeight;
             float tmpWeight = User.I.goalData.weight;
 
-            WeightUnitType tmpWeightUnitType = User.I.SelectedWeightUnit;
-            if (tmpWeightUnitType.Equals(WeightUnitType.lbs))
+            if (User.I.SelectedWeightUnit.Equals(WeightUnitType.lbs))
             {
                 tmpGoalWeight = AlreDex.Helper.poundToKg(goalWeight);
             }
@@ -91,8 +90,7 @@ public class OldEditGoalLoseWeightPanel : MonoBehaviour
             if(weightPerWeek > 0) {
 
 
-                WeightUnitType w = User.I.SelectedWeightUnit;
-                if (w.Equals(WeightUnitType.lbs))
+                if (User.I.SelectedWeightUnit.Equals(WeightUnitType.lbs))
                 {
                     convertedWeightPerWeek = AlreDex.Helper.kgToPound(weightPerWeek);
                 }

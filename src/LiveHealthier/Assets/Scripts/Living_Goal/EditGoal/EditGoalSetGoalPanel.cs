@@ -140,7 +140,7 @@ public class EditGoalSetGoalPanel : BasePanelController
         int pointGoal = ((int)value) * 100;
 
         _pointGoal = pointGoal;
-        _targetStep = (int) (((pointGoal - (defaultMealCount * 100))) * 10);
+        _targetStep = ((pointGoal - (defaultMealCount * 100))) * 10;
 
         pointGoalView.updateUI (_pointGoal, defaultMealCount);
     }

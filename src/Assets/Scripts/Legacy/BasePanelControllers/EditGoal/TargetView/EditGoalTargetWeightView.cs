@@ -70,8 +70,7 @@ public class EditGoalTargetWeightView : BaseView
     }
 
     void updateCurrentWeightTag(float currentWeight){
-        Rect r = targetWeightSlider.GetComponent<RectTransform>().rect;
-        float sliderWidth = r.width;
+        float sliderWidth = targetWeightSlider.GetComponent<RectTransform>().rect.width;
         Debug.Log("currentWeight: " + currentWeight);
         float currentWeightKG = AlreDex.Helper.convertToSpecificWeightUnit(currentWeight, User.I.SelectedWeightUnit, WeightUnitType.kg);
         Debug.Log("currentWeightKG: " + currentWeightKG);

@@ -178,7 +178,7 @@ public class OnboardingStepsTrackingController : BasePanelController
             }else if ("googleFitNotInstalled".Equals(content))
             {
                 NativePlugin.I.showAlertDialog(string.Empty, Singleton<LocalizationManager>.I.getVal("googleFitNotInstalled"), Singleton<LocalizationManager>.I.getVal("goAndDownload"),
-                   Singleton<LocalizationManager>.I.getVal("cancel"), (button, pressed) =>
+                   Singleton<LocalizationManager>.I.getVal("cancel"), (button, isError) =>
                    {
                        if (Singleton<LocalizationManager>.I.getVal("goAndDownload").Equals(button))
                        {

@@ -48,7 +48,7 @@ public class OldEditGoalSceneManager : BaseSceneManager
 		}
 		else {
 			TaldeDor.NativePlugin.I.showAlertDialog(string.Empty, LocalizationManager.I.getVal(msg), 
-			                                                   LocalizationManager.I.getVal("backToHome"), LocalizationManager.I.getVal("retry"), (buttonClicked, isSuccess)=>{
+			                                                   LocalizationManager.I.getVal("backToHome"), LocalizationManager.I.getVal("retry"), (buttonClicked, isError)=>{
 				if(LocalizationManager.I.getVal("backToHome").Equals(buttonClicked)){
 					didClickBackButton();
 				}

@@ -1,4 +1,4 @@
-// The report a ReportController loads.
+// The report a ReportSceneManager loads.
 public enum ReportType
 {
     DNAReport,

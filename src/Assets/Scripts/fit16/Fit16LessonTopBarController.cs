@@ -54,7 +54,7 @@ public class Fit16LessonTopBarController : MonoBehaviour {
 			Singleton<LocalizationManager>.I.getVal ("FIT16_SURE_EXIT_CONTENT"),
 			Singleton<LocalizationManager>.I.getVal ("CANCEL"),
 			Singleton<LocalizationManager>.I.getVal ("EXIT"),
-			(string buttonPressed, bool b) => {
+			(string buttonPressed, bool isError) => {
 				if (Singleton<LocalizationManager>.I.getVal ("EXIT").Equals (buttonPressed)) {
 					Singleton<SavesController>.I.SaveLessonProgress (PlayerPrefs.GetInt ("theLessonUserHasChoosenNow", 1), currentPage);
 					FindObjectOfType<Fit16LessonSceneManager> ().unLoadLessonsScene ();

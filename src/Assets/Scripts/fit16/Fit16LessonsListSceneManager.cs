@@ -69,7 +69,7 @@ public class Fit16LessonsListSceneManager : MonoBehaviour {
 			loadingPage.SetActive (false);
 		} else {
 			TaldeDor.NativePlugin.I.showAlertDialog (string.Empty, Singleton<LocalizationManager>.I.getVal ("NETWORK_ERROR"), null, Singleton<LocalizationManager>.I.getVal ("OK"),
-				(string buttonPressed, bool cancelled) => {
+				(string buttonPressed, bool isError) => {
 					OnBackButtonClicked ();
 				});
 		}

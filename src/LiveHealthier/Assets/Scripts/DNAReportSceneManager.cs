@@ -75,9 +75,9 @@ public class DNAReportSceneManager : BaseSceneManager
 
                 if (j.HasField("report"))
                 {
-                    string temp = string.Empty;
-                    j.GetField(ref temp, "report");
-                    byte[] buffer = Convert.FromBase64String(temp);
+                    string reportString = string.Empty;
+                    j.GetField(ref reportString, "report");
+                    byte[] buffer = Convert.FromBase64String(reportString);
                     string html = System.Text.Encoding.UTF8.GetString(buffer);
 
                     Debug.Log("html length: "+html.Length);

@@ -89,8 +89,8 @@ public class ViewInsightsDetailPanelController : BasePanelController {
 
 		string lastDate = null;
 
-		foreach (GameObject goal in createdFoodLogStatGameObject) {
-			DestroyImmediate (goal);
+		foreach (GameObject createdObject in createdFoodLogStatGameObject) {
+			DestroyImmediate (createdObject);
 		}
 
 		createdFoodLogStatGameObject.Clear ();

@@ -69,7 +69,7 @@ public class ViewInsightsSceneManager : BaseSceneManager {
                         nowDateTime = lastFoodItem.createDate;
                     }
                     
-                    float nowDateInteractDuration = 0;
+                    float nowDateCalories = 0;
                     foreach (FoodLog item in listFoodLog) {
                         try
                         {
@@ -78,12 +78,12 @@ public class ViewInsightsSceneManager : BaseSceneManager {
                                     loggedCalories += item.calories;
                                 }
 
-                                nowDateInteractDuration += item.calories;
+                                nowDateCalories += item.calories;
                             }
                             else {
                                 nowDateTime = item.createDate;
 
-                                nowDateInteractDuration = item.calories;
+                                nowDateCalories = item.calories;
                             }
                         }
                         catch (Exception e)

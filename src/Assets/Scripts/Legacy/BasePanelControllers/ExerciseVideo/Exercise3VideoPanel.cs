@@ -23,11 +23,11 @@ public class Exercise3VideoPanel : ExerciseBasePanel
         var seq = leavePanelAnimation();
         seq.OnComplete(() =>
         {
-            var dir = new Dictionary<AppLanguage, string>();
-            dir.Add(AppLanguage.TraditionalChinese, _manager.currentSelectedExercise.tcStreamLink);
-            dir.Add(AppLanguage.SimplifiedChinese, _manager.currentSelectedExercise.scStreamLink);
-            dir.Add(AppLanguage.English, _manager.currentSelectedExercise.enStreamLink);
-            VideoView.I.playVideo(dir, () => {
+            var languageLinks = new Dictionary<AppLanguage, string>();
+            languageLinks.Add(AppLanguage.TraditionalChinese, _manager.currentSelectedExercise.tcStreamLink);
+            languageLinks.Add(AppLanguage.SimplifiedChinese, _manager.currentSelectedExercise.scStreamLink);
+            languageLinks.Add(AppLanguage.English, _manager.currentSelectedExercise.enStreamLink);
+            VideoView.I.playVideo(languageLinks, () => {
                 _manager.showPanel(2);
             }, AppLanguage.English);
         });

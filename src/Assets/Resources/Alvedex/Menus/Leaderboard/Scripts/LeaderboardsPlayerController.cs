@@ -161,12 +161,12 @@ public class LeaderboardsPlayerController : BasePanelController
                 this.myRankText.text = User.I.isParticipateLeaderboard ? this.myRank.ToString("N0") : "-";
                 this.myPointsText.text = this.myPoints.ToString("N0");
                 {
-                    LayoutElement x = this.transform.GetComponentInParent<LayoutElement>();
-                    x.preferredHeight = playerPrefab.GetComponent<LayoutElement>().preferredHeight * ranks.Count;
-                    x.minHeight = x.preferredHeight;
-                    Vector2 containerSize = x.GetComponent<RectTransform>().sizeDelta;
-                    containerSize.y = x.minHeight;
-                    x.GetComponent<RectTransform>().sizeDelta = containerSize;
+                    LayoutElement currentLayout = this.transform.GetComponentInParent<LayoutElement>();
+                    currentLayout.preferredHeight = playerPrefab.GetComponent<LayoutElement>().preferredHeight * ranks.Count;
+                    currentLayout.minHeight = currentLayout.preferredHeight;
+                    Vector2 containerSize = currentLayout.GetComponent<RectTransform>().sizeDelta;
+                    containerSize.y = currentLayout.minHeight;
+                    currentLayout.GetComponent<RectTransform>().sizeDelta = containerSize;
                 }
             }
             Debug.Log("get Username callback: " + response);

@@ -108,8 +108,8 @@ public class ReportLoader: MonoBehaviour {
 					}
 					var base64String = string.Empty;
 					r.GetField (ref base64String, "report");
-					byte[] b = System.Convert.FromBase64String (base64String);
-					string html = System.Text.Encoding.UTF8.GetString (b);
+					byte[] reportBytes = System.Convert.FromBase64String (base64String);
+					string html = System.Text.Encoding.UTF8.GetString (reportBytes);
 
 					if (string.IsNullOrEmpty (html)) {
 						html = Singleton<LocalizationManager>.I.getVal (notReadyPlaceHolder);

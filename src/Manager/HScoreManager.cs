@@ -123,47 +123,46 @@ public class HScoreManager : Singleton<HScoreManager>
 
     void updateMetaData(JSONObject metaData)
     {
-        var m = metaData;
-        if (m.HasField("weight"))
+        if (metaData.HasField("weight"))
         {
-            if (m["weight"].IsNumber)
+            if (metaData["weight"].IsNumber)
             {
-                User.I.weight = m["weight"].f;
+                User.I.weight = metaData["weight"].f;
             }
             else
             {
-                User.I.weight = float.Parse(m["weight"].str);
+                User.I.weight = float.Parse(metaData["weight"].str);
             }
         }
 
-        if (m.HasField("height"))
+        if (metaData.HasField("height"))
         {
-            if (m["height"].IsNumber)
+            if (metaData["height"].IsNumber)
             {
                 
-                User.I.height = m["height"].f;
+                User.I.height = metaData["height"].f;
             }
             else
             {
-                User.I.height = float.Parse(m["height"].str);
+                User.I.height = float.Parse(metaData["height"].str);
             }
         }
 
-        if (m.HasField("waistCircumference"))
+        if (metaData.HasField("waistCircumference"))
         {
-            if (m["waistCircumference"].IsNumber)
+            if (metaData["waistCircumference"].IsNumber)
             {
-                User.I.waistCircumference = m["waistCircumference"].f;
+                User.I.waistCircumference = metaData["waistCircumference"].f;
             }
             else
             {
-                User.I.waistCircumference = float.Parse(m["waistCircumference"].str);
+                User.I.waistCircumference = float.Parse(metaData["waistCircumference"].str);
             }
         }
 
-        if (m.HasField("birthday"))
+        if (metaData.HasField("birthday"))
         {
-            var bStr = m["birthday"].str;
+            var bStr = metaData["birthday"].str;
             var tokens = bStr.Split('-');
             try
             {
@@ -179,9 +178,9 @@ public class HScoreManager : Singleton<HScoreManager>
             }
         }
 
-        if (m.HasField("gender"))
+        if (metaData.HasField("gender"))
         {
-            var gStr = m["gender"].str;
+            var gStr = metaData["gender"].str;
             if (gStr.ToLower().StartsWith("m"))
             {
                 User.I.gender = GenderType.Male;
@@ -192,9 +191,9 @@ public class HScoreManager : Singleton<HScoreManager>
             }
         }
 
-        if (m.HasField("exercise"))
+        if (metaData.HasField("exercise"))
         {
-            var exercise = m["exercise"];
+            var exercise = metaData["exercise"];
             if (exercise.IsNumber)
             {
                 User.I.exerciseLevel = exercise.f;
@@ -207,9 +206,9 @@ public class HScoreManager : Singleton<HScoreManager>
             }
         }
 
-        if (m.HasField("ethnicity"))
+        if (metaData.HasField("ethnicity"))
         {
-            var ethnicity = m["ethnicity"];
+            var ethnicity = metaData["ethnicity"];
             if (ethnicity.IsNumber)
             {
                 User.I.ethnicity = (int)ethnicity.i;

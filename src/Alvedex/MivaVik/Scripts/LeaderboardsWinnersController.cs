@@ -53,7 +53,7 @@ public class LeaderboardsWinnersController : BasePanelController {
 	void refreshUI() {
 		for (var i = 1; i <= 10; i++) {
 
-			var newPlayer = Instantiate(playerPrefab) as GameObject;
+			var newPlayer = Instantiate(playerPrefab);
 			newPlayer.gameObject.SetActive(true);
 			
 			newPlayer.transform.SetParent(container, false);

@@ -116,7 +116,7 @@ public class ViewInsightsDetailPanelController : BasePanelController {
 				}
 
 				//show food log
-				GameObject foodLogStat = GameObject.Instantiate (foodLogPrefab) as GameObject;
+				GameObject foodLogStat = GameObject.Instantiate (foodLogPrefab);
 				foodLogStat.transform.parent = foodLogStatContainer;
 				foodLogStat.transform.localScale = Vector3.one;
 				foodLogStat.GetComponent<FoodLogHistoryUIController> ().foodLog = foodlog;

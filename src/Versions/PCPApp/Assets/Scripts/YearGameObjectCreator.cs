@@ -9,7 +9,7 @@ public class YearGameObjectCreator : MonoBehaviour {
 
     void Awake()
     {
-        int year = 1900;
+        int year = minValue;
 
         while (year <= System.DateTime.Now.Year)
         {

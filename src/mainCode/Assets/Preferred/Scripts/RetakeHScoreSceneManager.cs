@@ -52,7 +52,7 @@ public class RetakeHScoreSceneManager : BaseSceneManager
         float duration = 0.5f;
         Sequence seq;
         seq = DOTween.Sequence();
-        seq.Insert(0, ((Component)topNavbar).GetComponent<RectTransform>().DOAnchorPosY(index < panelControllers.Count - 1 ? 0 : topNavbar.sizeDelta.y, duration));
+        seq.Insert(0, topNavbar.GetComponent<RectTransform>().DOAnchorPosY(index < panelControllers.Count - 1 ? 0 : topNavbar.sizeDelta.y, duration));
         seq.SetEase(Ease.InOutCubic);
         seq.Play();
     }

@@ -99,15 +99,15 @@ namespace Tests
         {
             // signed in and at home: the widgets are built in HomeScene, which the sign-in's last reply loads
             var app = FoodLogTests.SignedIn();
-            var display = SceneBuilder.Create("DataDisplay", null, typeof(HomeSceneDataDisplayContorller)).GetComponent<HomeSceneDataDisplayContorller>();
-            var field = typeof(HomeSceneDataDisplayContorller).GetField("_listFoodLog", BindingFlags.Instance | BindingFlags.NonPublic);
+            var display = SceneBuilder.Create("DataDisplay", null, typeof(HomeSceneDataDisplayController)).GetComponent<HomeSceneDataDisplayController>();
+            var field = typeof(HomeSceneDataDisplayController).GetField("_listFoodLog", BindingFlags.Instance | BindingFlags.NonPublic);
             app.Run(1f / 30);   // Start: the loads are asked for
             // the food list changes (a meal deleted elsewhere) before the health data is in: no exception
             FoodLogManager.I.removeFoodLogFromCache(FoodLogManager.I.lastLoadedFoodlog.Last(), true);
             var loaded = field.GetValue(display);
             app.RunUntil(() => field.GetValue(display) != loaded, 10, "the food logs");
             app.Run(1);
-            var data = (UserHealthData)typeof(HomeSceneDataDisplayContorller).GetField("_homeSceneData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(display);
+            var data = (UserHealthData)typeof(HomeSceneDataDisplayController).GetField("_homeSceneData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(display);
             var demo = BackEnd.App.Store.Accounts["demo@example.com"];
             int today = demo.FoodLogs.Where(f => System.DateTimeOffset.FromUnixTimeSeconds(f.CreateDate).LocalDateTime.Date == System.DateTime.Today).Sum(f => f.Calories);
             Assert.Equal(today, data.caloriesConsumedToday);

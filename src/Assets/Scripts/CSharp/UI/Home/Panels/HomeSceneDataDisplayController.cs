@@ -8,7 +8,7 @@ using DG.Tweening;
 using AlreDex;
 using AlreDex.Utils;
 
-public class HomeSceneDataDisplayContorller : MonoBehaviour {
+public class HomeSceneDataDisplayController : MonoBehaviour {
 	private UserHealthData _homeSceneData;
 	private List<FoodLog> _listFoodLog = new List<FoodLog> ();
 	private List<GameObject> createdFoodLogGameObject = new List<GameObject> ();

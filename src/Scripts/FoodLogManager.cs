@@ -166,18 +166,18 @@ public class FoodLogManager : Singleton<FoodLogManager>
                                             {
                                                 if (comment.keys != null && comment.keys.Count >= 1)
                                                 {
-                                                    var dump = comment.GetField(comment.keys[0]);
+                                                    var commentData = comment.GetField(comment.keys[0]);
                                                     FoodLog.Comment customerCmt = new FoodLog.Comment();
-                                                    dump.GetField(ref customerCmt.comment, "comment");
+                                                    commentData.GetField(ref customerCmt.comment, "comment");
                                                     customerCmt.comment = customerCmt.comment.Replace("\\n", "\n");
                                                     customerCmt.comment = AlreDex.Helper.UnicodeToString(customerCmt.comment);
 
-                                                    dump.GetField(ref customerCmt.nickname, "nickname");
+                                                    commentData.GetField(ref customerCmt.nickname, "nickname");
                                                     imageUrl = null;
-                                                    dump.GetField(ref imageUrl, "profileImage");
+                                                    commentData.GetField(ref imageUrl, "profileImage");
                                                     if (imageUrl != null)
                                                         customerCmt.profileImageUrl = new System.Uri(imageUrl.Replace("\\/", "/") + string.Format("?serviceAccount={0}&uid={1}&tokenId={2}", User.I.serviceAccount, User.I.uid, User.I.tokenId));
-                                                    dump.GetField(ref customerCmt.serviceAccount, "serviceAccount");
+                                                    commentData.GetField(ref customerCmt.serviceAccount, "serviceAccount");
                                                     foodLog.comments.Add(customerCmt);
                                                 }
                                             }

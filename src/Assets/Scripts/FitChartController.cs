@@ -423,12 +423,12 @@ public class FitChartController : MonoBehaviour
 
     public void drawTestGraph()
     {
-        var testLock = new float[7];
+        var testValues = new float[7];
         var testDates = new DateTime[7];
 
         for (int i = 0; i < 7; i++)
         {
-            testLock[i] = i * 1000;
+            testValues[i] = i * 1000;
             testDates[i] = DateTime.Today.AddDays(-i);
         }
     }

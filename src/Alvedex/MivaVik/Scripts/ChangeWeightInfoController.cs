@@ -31,8 +31,8 @@ public class ChangeWeightInfoController : MonoBehaviour {
 			weightLineGraph.transform.localPosition = new Vector3(0, 100, 0);
 			changeWeightInfo.SetActive(true);
 
-			float weight1 = Helper.convertToSelectedWeightUnit(User.I.goalData.goalWeight,User.I.goalData.goalWeightUnit);
-			finalGoalText.text = "<size=60>" + ((Mathf.Round(weight1) != weight1) ? weight1.ToString("N1") : weight1.ToString("N0")) + "</size>" + unit;
+			float goalWeight = Helper.convertToSelectedWeightUnit(User.I.goalData.goalWeight,User.I.goalData.goalWeightUnit);
+			finalGoalText.text = "<size=60>" + ((Mathf.Round(goalWeight) != goalWeight) ? goalWeight.ToString("N1") : goalWeight.ToString("N0")) + "</size>" + unit;
 
 			UserHealthData healthData = HealthManager.I.userHealthData;
 			if (healthData.weightHistoryValues.Length == 0) {
@@ -43,24 +43,24 @@ public class ChangeWeightInfoController : MonoBehaviour {
 				changeSoFarTriangle.gameObject.SetActive(false);
 				changeWeekTriangle.gameObject.SetActive(false);
 			} else {
-				float weight2 = Helper.convertToSelectedWeightUnit(User.I.goalData.weight,User.I.goalData.weightUnit);
-				float weight3 = Helper.convertToSelectedWeightUnit(healthData.weightHistoryValues[healthData.weightHistoryValues.Length-1],WeightUnitType.kg);
+				float startWeight = Helper.convertToSelectedWeightUnit(User.I.goalData.weight,User.I.goalData.weightUnit);
+				float latestWeight = Helper.convertToSelectedWeightUnit(healthData.weightHistoryValues[healthData.weightHistoryValues.Length-1],WeightUnitType.kg);
 
-				float weightDiff = Mathf.Abs(weight2 - weight3);
+				float weightDiff = Mathf.Abs(startWeight - latestWeight);
 				weightChangeSoFarText.text = "<size=60>" + weightDiff.ToString("0.#") + "</size>" + unit;
-				if (weight2 > weight3) {
+				if (startWeight > latestWeight) {
 					changeSoFarTriangle.localRotation = Quaternion.Euler(Vector3.zero);
-				} else if (weight2 < weight3) {
+				} else if (startWeight < latestWeight) {
 					changeSoFarTriangle.localRotation = Quaternion.Euler(new Vector3(0, 0, 180));
 				} else {
 					changeSoFarTriangle.gameObject.SetActive(false);
 				}
 
-				DateTime now = DateTime.Today.Date.AddDays(-7);
+				DateTime weekAgo = DateTime.Today.Date.AddDays(-7);
 
 				List<float> selectedWeightValues = new List<float>();
 				for(int i = 0; i<healthData.weightHistoryValues.Length;i++) {
-					if (UnixTimeStampToDateTime(healthData.weightHistoryDates[i]).CompareTo(now) > 0) {
+					if (UnixTimeStampToDateTime(healthData.weightHistoryDates[i]).CompareTo(weekAgo) > 0) {
 						selectedWeightValues.Add(Helper.convertToSelectedWeightUnit(healthData.weightHistoryValues[i],WeightUnitType.kg));
 					}
 				}
@@ -70,13 +70,13 @@ public class ChangeWeightInfoController : MonoBehaviour {
 					weightChangeWeekText.text = "<size=60>--</size>" + unit;
 				} else {
 
-					float weight4 = selectedWeightValues[selectedWeightValues.Count-1];
-					float weight5 = selectedWeightValues[0];
-					float weightDiff2 = Mathf.Abs(weight4 - weight5);
-					weightChangeWeekText.text = "<size=60>" + weightDiff2.ToString("0.#") + "</size>" + unit;
-					if (weight5 > weight4) {
+					float weekLatestWeight = selectedWeightValues[selectedWeightValues.Count-1];
+					float weekFirstWeight = selectedWeightValues[0];
+					float weekWeightDiff = Mathf.Abs(weekLatestWeight - weekFirstWeight);
+					weightChangeWeekText.text = "<size=60>" + weekWeightDiff.ToString("0.#") + "</size>" + unit;
+					if (weekFirstWeight > weekLatestWeight) {
 						changeWeekTriangle.localRotation = Quaternion.Euler(Vector3.zero);
-					} else if (weight5 < weight4) {
+					} else if (weekFirstWeight < weekLatestWeight) {
 						changeWeekTriangle.localRotation = Quaternion.Euler(new Vector3(0, 0, 180));
 					} else {
 						changeWeekTriangle.gameObject.SetActive(false);

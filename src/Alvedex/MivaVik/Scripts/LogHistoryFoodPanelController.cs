@@ -171,9 +171,9 @@ public class LogHistoryFoodPanelController : BasePanelController {
 
 		List<FoodLog> foodlog = FoodLogManager.I.lastLoadedFoodlog;
 		
-		Dictionary<string, List<FoodLog>> tempDic = new Dictionary<string, List<FoodLog>>();
-		tempDic.Add("thisWeek", new List<FoodLog>());
-		tempDic.Add("lastWeek", new List<FoodLog>());
+		Dictionary<string, List<FoodLog>> logsByWeek = new Dictionary<string, List<FoodLog>>();
+		logsByWeek.Add("thisWeek", new List<FoodLog>());
+		logsByWeek.Add("lastWeek", new List<FoodLog>());
 		
 		if (foodlog == null) {
 			return;
@@ -205,23 +205,23 @@ public class LogHistoryFoodPanelController : BasePanelController {
 				}
 			}
 			
-			if (tempDic.ContainsKey(mealDate)) {
+			if (logsByWeek.ContainsKey(mealDate)) {
 				
 			} else {
-				tempDic.Add(mealDate, new List<FoodLog>());
+				logsByWeek.Add(mealDate, new List<FoodLog>());
 			}
 			
-			List<FoodLog> tmpL = tempDic[mealDate];
+			List<FoodLog> tmpL = logsByWeek[mealDate];
 			tmpL.Add(log);
 		}
 		
 		System.Globalization.CultureInfo culture = LocalizationManager.I.currentCulture;
-		foreach(string day in tempDic.Keys) {
+		foreach(string day in logsByWeek.Keys) {
 			
 			var groupGameObj = GameObject.Instantiate(groupHeaderPrefab) as GameObject;
 			groupGameObj.transform.SetParent(dataListingContainer, false);
 			
-			List<FoodLog> foodLogforDay = tempDic[day];
+			List<FoodLog> foodLogforDay = logsByWeek[day];
 
 			groupGameObj.transform.Find("description").GetComponent<Text>().text = LocalizationManager.I.getVal(day);
 			groupGameObj.transform.Find("value").GetComponent<Text>().text = foodLogforDay.Count.ToString();

@@ -153,8 +153,8 @@ public class HealthManager : MonoBehaviour {
                     JSONObject userData = jsonData.GetField("UserData");
                     if (userData.HasField("participate_in_leader_board"))
                     {
-                        long strPillars = userData["participate_in_leader_board"].i;
-                        User.I.isParticipateLeaderboard = (strPillars == 1);
+                        long participateInLeaderboard = userData["participate_in_leader_board"].i;
+                        User.I.isParticipateLeaderboard = (participateInLeaderboard == 1);
                     }
 
                     if (userHealthDataDidLoaded != null) {

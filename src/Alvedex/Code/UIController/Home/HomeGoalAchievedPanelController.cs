@@ -25,13 +25,13 @@ public class HomeGoalAchievedPanelController : BasePanelController
 
         var goalWeight = Helper.convertToSelectedWeightUnit(User.I.goalData.goalWeight, User.I.goalData.goalWeightUnit);
         var weight = Helper.convertToSelectedWeightUnit(User.I.goalData.weight, User.I.goalData.weightUnit);
-        var weightUnit = Mathf.Abs(goalWeight - weight);
+        var weightChange = Mathf.Abs(goalWeight - weight);
         var wk = User.I.goalData.reachWeek;
         var unit = Helper.getSelectedWeightUnitLocalizedText();
         if (goalWeight > weight)
-            this.goalAchievedText.text = string.Format(LocalizationManager.I.getVal("gainWeightUnitGoalAchieved"), weightUnit + unit, wk);
+            this.goalAchievedText.text = string.Format(LocalizationManager.I.getVal("gainWeightUnitGoalAchieved"), weightChange + unit, wk);
         else
-            this.goalAchievedText.text = string.Format(LocalizationManager.I.getVal("loseWeightUnitGoalAchieved"), weightUnit + unit, wk);
+            this.goalAchievedText.text = string.Format(LocalizationManager.I.getVal("loseWeightUnitGoalAchieved"), weightChange + unit, wk);
 
 
     }

@@ -233,7 +233,7 @@ public class HomePanelController : MonoBehaviour
         HealthManager.I.userHealthDataDidLoaded -= onUserHealthDataDidLoaded;
     }
 
-    public void onUserHealthDataDidLoaded(bool b, string sim, UserHealthData uhd)
+    public void onUserHealthDataDidLoaded(bool success, string msg, UserHealthData healthData)
     {
         UpdateGraph();
     }

@@ -343,21 +343,21 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
 
                 foodDateSourceList.Clear();
                 foodDataSourceList.Clear();
-                DateTime temp = DateTime.Today;
+                DateTime currentDay = DateTime.Today;
                 if (listFoodLog != null)
                 {
                     if (listFoodLog.Count > 0)
                     {
                         FoodLog first = listFoodLog[0];
 
-                        temp = first.createDate;
+                        currentDay = first.createDate;
                     }
                     float total = 0;
                     foreach (FoodLog log in listFoodLog)
                     {
                         try
                         {
-                            if (Helper.isSameDay(log.createDate, temp) && log.hasCalories)
+                            if (Helper.isSameDay(log.createDate, currentDay) && log.hasCalories)
                             {
                                 if (Helper.isToday(log.createDate))
                                 {
@@ -365,11 +365,11 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
                                 }
                                 total += log.calories;
                             }
-                            else if (!Helper.isSameDay(log.createDate, temp))
+                            else if (!Helper.isSameDay(log.createDate, currentDay))
                             {
-                                foodDateSourceList.Add(temp);
+                                foodDateSourceList.Add(currentDay);
                                 foodDataSourceList.Add(total);
-                                temp = log.createDate;
+                                currentDay = log.createDate;
                                 total = log.calories;
                             }
                         }
@@ -380,7 +380,7 @@ public class BaseHomeSceneManager : BaseMenuSceneManager
                     }
                     if (listFoodLog.Count > 0)
                     {
-                        foodDateSourceList.Add(temp);
+                        foodDateSourceList.Add(currentDay);
                         foodDataSourceList.Add(total);
                     }
                     this._homeSceneData.caloriesConsumedToday = totalCalories;

@@ -45,7 +45,7 @@ public class FoodDetailSceneManager : BaseSceneManager
     public void deleteFoodLogButtonClicked()
     {
 		this.canvasGroup.interactable = false;
-        NativePlugin.I.showAlertDialog(string.Empty, LocalizationManager.I.getVal("areYouSureDeleteFoodLog"), LocalizationManager.I.getVal("cancel"), LocalizationManager.I.getVal("confirm"), (buttonClicked, success) =>
+        NativePlugin.I.showAlertDialog(string.Empty, LocalizationManager.I.getVal("areYouSureDeleteFoodLog"), LocalizationManager.I.getVal("cancel"), LocalizationManager.I.getVal("confirm"), (buttonClicked, isError) =>
         {
             Debug.Log("renvivel unity: " + buttonClicked + " clicked");
             if (LocalizationManager.I.getVal("confirm").Equals(buttonClicked))

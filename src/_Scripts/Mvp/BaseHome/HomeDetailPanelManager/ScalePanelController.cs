@@ -240,13 +240,13 @@ public class ScalePanelController : BaseHomeDetailPanelController
             return;
         }
 
-        string dateFormat = "kgFormat";
+        string weightFormat = "kgFormat";
         if (User.I.SelectedWeightUnit == WeightUnitType.lbs)
         {
-            dateFormat = "lbsFormat";
+            weightFormat = "lbsFormat";
         }
 
-        updateRecordListView(statDefaultRecordCount, dateFormat,
+        updateRecordListView(statDefaultRecordCount, weightFormat,
                     ref createdStatDataListingObjects,
                     ref weightStepsStatLogContainer, weightStatLogTitlePrefab, weightStatLogContentPrefab,
                     _manager.getDataSourceList(HomeMainPage.Weight), _manager.getDateSourceList(HomeMainPage.Weight),
@@ -274,12 +274,12 @@ public class ScalePanelController : BaseHomeDetailPanelController
         {
             return;
         }
-        string dateFormat = "kgFormat";
+        string weightFormat = "kgFormat";
         if (User.I.SelectedWeightUnit == WeightUnitType.lbs)
         {
-            dateFormat = "lbsFormat";
+            weightFormat = "lbsFormat";
         }
-        updateRecordListView(dayCount, dateFormat,
+        updateRecordListView(dayCount, weightFormat,
                 ref createdHistoryDataListingObjects,
                 ref weightStepsHistoryLogContainer, weightHistoryLogTitlePrefab,
                 weightHistoryLogContentPrefab,

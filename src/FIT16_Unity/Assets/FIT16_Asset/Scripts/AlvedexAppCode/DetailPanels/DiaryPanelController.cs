@@ -87,8 +87,8 @@ public class DiaryPanelController : BaseHomeDetailPanelController
 			diaryStepsBottomText.text = string.Format(Singleton<LocalizationManager>.I.getVal ("stepsToGo"),string.Empty);
 			diaryStepsBottomText.color = stepNormalGoalColor;
 			diaryWeightCntText.text = "-";
-			string shownWeightUnit = Singleton<LocalizationManager>.I.getVal ("X_KG_TO_GO");
-			diaryWeightBottomText.text = string.Format (shownWeightUnit, string.Empty);
+			string weightToGoFormat = Singleton<LocalizationManager>.I.getVal ("X_KG_TO_GO");
+			diaryWeightBottomText.text = string.Format (weightToGoFormat, string.Empty);
 			diaryLessonsCntText.text = "-";
 
 		  	updateStatPanelStepBoxContent (true);
@@ -330,7 +330,7 @@ public class DiaryPanelController : BaseHomeDetailPanelController
         //<Weight Logic>
         float weight = Mathf.Abs(User.I.weight);
 
-        float goalWeightCalBurnLeft = User.I.goalData != null ? Mathf.Abs(User.I.goalData.goalWeight - weight) : 0;
+        float weightToGoal = User.I.goalData != null ? Mathf.Abs(User.I.goalData.goalWeight - weight) : 0;
 
         Debug.Log("User.I.goalData.goalWeight: " + (User.I.goalData != null ? User.I.goalData.goalWeight : 0) + ", weightThisDay: " + weight);
 
@@ -340,10 +340,10 @@ public class DiaryPanelController : BaseHomeDetailPanelController
 
 
         //<Weight Text Area>
-        var shownWeightUnit = Singleton<LocalizationManager>.I.getVal("X_KG_TO_GO");
+        var weightToGoFormat = Singleton<LocalizationManager>.I.getVal("X_KG_TO_GO");
         if (User.I.SelectedWeightUnit == WeightUnitType.lbs)
         {
-            shownWeightUnit = Singleton<LocalizationManager>.I.getVal("X_LBS_TO_GO");
+            weightToGoFormat = Singleton<LocalizationManager>.I.getVal("X_LBS_TO_GO");
         }
         //</Weight Text Area>
 
@@ -372,17 +372,17 @@ public class DiaryPanelController : BaseHomeDetailPanelController
             Debug.LogError("Goal Data is null");
         }
             
-        float[] perDay = _userHealthData.weightHistoryDates;
+        float[] weightDates = _userHealthData.weightHistoryDates;
         int index = 0;
 
-        foreach (float d in perDay)
+        foreach (float d in weightDates)
         {
             var dateTime = Helper.UnixTimeStampToDateTime(d);
 
             if (Helper.isSameDay(dateTime.ToLocalTime(), date))
             {
                 weight = _userHealthData.weightHistoryValues[index];
-                goalWeightCalBurnLeft = User.I.goalData != null ? Mathf.Abs(User.I.goalData.goalWeight - weight) : 0;
+                weightToGoal = User.I.goalData != null ? Mathf.Abs(User.I.goalData.goalWeight - weight) : 0;
             }
 
             index++;
@@ -390,7 +390,7 @@ public class DiaryPanelController : BaseHomeDetailPanelController
 
 
         diaryWeightCntText.text = weight.ToString("0.#") + " " + Helper.getSelectedWeightUnitLocalizedText();
-        diaryWeightBottomText.text = string.Format(shownWeightUnit, goalWeightCalBurnLeft.ToString("0.#"));
+        diaryWeightBottomText.text = string.Format(weightToGoFormat, weightToGoal.ToString("0.#"));
 
         //<Lesson Text Area>
         {

@@ -261,7 +261,7 @@ public class FoodLogManager : Singleton<FoodLogManager>
         SubmitFoodlogCommentParam param = new SubmitFoodlogCommentParam();
         param.comment = comment;
         param.foodLogId = foodlog.foodLogId;
-        API.I.postRequest(callback, "FoodLogComment", (BaseParam)param, APIHost.Alvedex, null, HTTPFormUsage.UrlEncoded);
+        API.I.postRequest(callback, "FoodLogComment", param, APIHost.Alvedex, null, HTTPFormUsage.UrlEncoded);
     }
     public void setFoodLogRead(int foodlogId, APICallback callback)
     {

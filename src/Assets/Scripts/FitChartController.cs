@@ -385,8 +385,7 @@ public class FitChartController : MonoBehaviour
 
             maxGameObject.transform.parent = images[images.Length - 1].transform;
             maxGameObject.transform.localPosition = new Vector3(0, -140, 0);
-            var loc = maxGameObject.GetComponentInChildren<UnityEngine.UI.Text>();
-            loc.text = defaultGoal.ToString("####0");
+            maxGameObject.GetComponentInChildren<UnityEngine.UI.Text>().text = defaultGoal.ToString("####0");
             maxGameObject.transform.parent = this.transform;
             maxGameObject.transform.localPosition = new Vector3(graph.GetComponent<RectTransform>().rect.width / 2, maxGameObject.transform.localPosition.y, 0);
         }
@@ -403,8 +402,7 @@ public class FitChartController : MonoBehaviour
                 goalGameObject.transform.parent = images[images.Length - 1].transform;
             }
             goalGameObject.transform.localPosition = new Vector3(0, -140, 0);
-            var loc = goalGameObject.GetComponentInChildren<UnityEngine.UI.Text>();
-            loc.text = defaultGoal.ToString("####0");
+            goalGameObject.GetComponentInChildren<UnityEngine.UI.Text>().text = defaultGoal.ToString("####0");
             goalGameObject.transform.parent = this.transform;
             goalGameObject.transform.localPosition = new Vector3(graph.GetComponent<RectTransform>().rect.width / 2 + 20, goalGameObject.transform.localPosition.y, 0);
         }

@@ -28,7 +28,7 @@ public class LogHistoryStepsPanelController : BasePanelController
 
         float originalX = 2000;
 
-        Vector2 pos = (Vector2)GetComponent<RectTransform>().anchoredPosition;
+        Vector2 pos = GetComponent<RectTransform>().anchoredPosition;
         pos.x = originalX;
         GetComponent<RectTransform>().anchoredPosition = pos;
 
@@ -54,7 +54,7 @@ public class LogHistoryStepsPanelController : BasePanelController
             startX = -canvas.GetComponent<RectTransform>().rect.width;
         }
 
-        Vector2 pos = (Vector2)GetComponent<RectTransform>().anchoredPosition;
+        Vector2 pos = GetComponent<RectTransform>().anchoredPosition;
         pos.x = startX;
         GetComponent<RectTransform>().anchoredPosition = pos;
 
@@ -153,7 +153,7 @@ public class LogHistoryStepsPanelController : BasePanelController
             }
             graph.groups.Add(dateString);
 
-            GameObject groupBody = Instantiate(groupBodyPrefab) as GameObject;
+            GameObject groupBody = Instantiate(groupBodyPrefab);
             groupBody.transform.SetParent(dataListingContainer, false);
             groupBody.transform.SetAsFirstSibling();
 

@@ -29,7 +29,7 @@ public class LogHistoryWeightPanelController : BasePanelController
 
         float originalX = 2000;
 
-        Vector2 pos = (Vector2)GetComponent<RectTransform>().anchoredPosition;
+        Vector2 pos = GetComponent<RectTransform>().anchoredPosition;
         pos.x = originalX;
         GetComponent<RectTransform>().anchoredPosition = pos;
 
@@ -91,7 +91,7 @@ public class LogHistoryWeightPanelController : BasePanelController
 
         DateTime dateToday = DateTime.Today;
 
-        ticksX =(int)Mathf.CeilToInt((float)dateToday.Subtract(startDateTime).TotalDays) + 1;
+        ticksX =Mathf.CeilToInt((float)dateToday.Subtract(startDateTime).TotalDays) + 1;
 
         for (int i = 0; i < ticksX; i++){
 
@@ -154,7 +154,7 @@ public class LogHistoryWeightPanelController : BasePanelController
                 if (includeDataList)
                 {
 
-                    GameObject groupBody = Instantiate(groupBodyPrefab) as GameObject;
+                    GameObject groupBody = Instantiate(groupBodyPrefab);
                     groupBody.transform.SetParent(dataListingContainer, false);
                     groupBody.transform.SetAsFirstSibling();
                     groupBody.transform.Find("date").GetComponent<Text>().text = dateString;

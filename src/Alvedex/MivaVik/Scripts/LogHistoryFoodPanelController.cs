@@ -211,14 +211,13 @@ public class LogHistoryFoodPanelController : BasePanelController {
 				logsByWeek.Add(mealDate, new List<FoodLog>());
 			}
 			
-			List<FoodLog> tmpL = logsByWeek[mealDate];
-			tmpL.Add(log);
+			logsByWeek[mealDate].Add(log);
 		}
 		
 		System.Globalization.CultureInfo culture = LocalizationManager.I.currentCulture;
 		foreach(string day in logsByWeek.Keys) {
 			
-			var groupGameObj = GameObject.Instantiate(groupHeaderPrefab) as GameObject;
+			var groupGameObj = GameObject.Instantiate(groupHeaderPrefab);
 			groupGameObj.transform.SetParent(dataListingContainer, false);
 			
 			List<FoodLog> foodLogforDay = logsByWeek[day];
@@ -245,7 +244,7 @@ public class LogHistoryFoodPanelController : BasePanelController {
 				
 				DateTime val = DateTime.Now.AddDays(-key);
 				
-				var gameObj = GameObject.Instantiate(groupBodyPrefab) as GameObject;
+				var gameObj = GameObject.Instantiate(groupBodyPrefab);
 				gameObj.transform.SetParent(dataListingContainer, false);
 				
 				string dateStr = LocalizationManager.I.getVal("today").ToUpper();

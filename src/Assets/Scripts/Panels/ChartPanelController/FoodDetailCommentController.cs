@@ -62,12 +62,12 @@ public class FoodDetailCommentController : MonoBehaviour
         CommentBox commentBox = null;
         if (comment.serviceAccount.Equals(User.I.serviceAccount))
         {
-            newCommentBoxParent = Instantiate(this.myCommentPrefab) as GameObject;
+            newCommentBoxParent = Instantiate(this.myCommentPrefab);
             commentBox = newCommentBoxParent.GetComponentInChildren<CommentBox>();
         }
         else 
         {
-			newCommentBoxParent = Instantiate (this.coachCommentPrefab) as GameObject;
+			newCommentBoxParent = Instantiate (this.coachCommentPrefab);
 			commentBox = newCommentBoxParent.GetComponentInChildren<CoachCommentBox>();
             if (comment.profileImageUrl != null)
             {

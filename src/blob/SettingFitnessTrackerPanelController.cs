@@ -353,7 +353,7 @@ public class SettingFitnessTrackerPanelController : BasePanelController
 				NativePlugin.I.showAlertDialog (string.Empty, Singleton<LocalizationManager>.I.getVal ("googleFitNotInstalled"), 
 					Singleton<LocalizationManager>.I.getVal ("goAndDownload"), 
 					Singleton<LocalizationManager>.I.getVal ("cancel"), 
-					(string button, bool pressed) => {
+					(string button, bool isError) => {
 						if(Singleton<LocalizationManager>.I.getVal ("goAndDownload").Equals(button)) 
 						{
 							Application.OpenURL ("https://play.google.com/store/apps/details?id=com.google.android.apps.fitness");
@@ -393,7 +393,7 @@ public class SettingFitnessTrackerPanelController : BasePanelController
 				NativePlugin.I.showAlertDialog (string.Empty, string.Format(Singleton<LocalizationManager>.I.getVal ("failGetValidicStepInstruction"), cell.tracker.name, cell.tracker.name), 
 					null,
 					Singleton<LocalizationManager>.I.getVal ("confirm"), 
-					(string button, bool pressed) => {
+					(string button, bool isError) => {
 						return;
 				});
 			}

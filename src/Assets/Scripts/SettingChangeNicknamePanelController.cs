@@ -100,13 +100,13 @@ public class SettingChangeNicknamePanelController : BasePanelController
         else
         {
             NativePlugin.I.showAlertDialog(string.Empty, LocalizationManager.I.getVal(msg),
-                LocalizationManager.I.getVal("back"), LocalizationManager.I.getVal("retry"), (x, y) =>
+                LocalizationManager.I.getVal("back"), LocalizationManager.I.getVal("retry"), (buttonPressed, isError) =>
             {
-                if (LocalizationManager.I.getVal("back").Equals(x))
+                if (LocalizationManager.I.getVal("back").Equals(buttonPressed))
                 {
                     _manager.backClicked();
                 }
-                else if (LocalizationManager.I.getVal("retry").Equals(x))
+                else if (LocalizationManager.I.getVal("retry").Equals(buttonPressed))
                 {
                     didClickSaveButton();
                 }

@@ -17,10 +17,10 @@ public class ValidicManager : MonoBehaviour
 		{
 			if(_instance == null)
 			{
-				var sr = new GameObject();
-				DontDestroyOnLoad(sr);
-				sr.name = "ValidicManager";
-				_instance = sr.AddComponent<ValidicManager>();
+				var go = new GameObject();
+				DontDestroyOnLoad(go);
+				go.name = "ValidicManager";
+				_instance = go.AddComponent<ValidicManager>();
 			}
 			return _instance;
 		}

@@ -23,9 +23,9 @@ public class FitnessTrackerSceneManager : BaseSceneManager
 		{
 			//first time load
 			float dur = 0.2f;
-			Sequence seq1 = DOTween.Sequence();
-			seq1.Insert(0f, topNavGroup.GetComponent<RectTransform>().DOAnchorPosY(0f, dur));
-			seq.Append(seq1);
+			Sequence topNavSeq = DOTween.Sequence();
+			topNavSeq.Insert(0f, topNavGroup.GetComponent<RectTransform>().DOAnchorPosY(0f, dur));
+			seq.Append(topNavSeq);
 		}
 	}
 }

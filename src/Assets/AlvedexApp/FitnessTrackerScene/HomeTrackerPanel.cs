@@ -39,14 +39,14 @@ public class HomeTrackerPanel : BasePanelController
 	private Sequence panelAnimation(float positionX)
 	{
 		float dur = 0.2f;
-		Sequence tmp = DOTween.Sequence();
+		Sequence seq = DOTween.Sequence();
 
 		List<GameObject> offXGos = new List<GameObject>();
 		offXGos.Add(connectToHealthBox);
 
 		horizontalOrderedSlidingAnimation(offXGos, positionX, dur);
 
-		return tmp;
+		return seq;
 	}
 
 	public void didClickHealthButton()

@@ -388,7 +388,7 @@ public class ProfileActivityTrackingPanelController : BasePanelController {
 				NativePlugin.I.showAlertDialog(string.Empty, LocalizationManager.I.getVal("googleFitNotInstalled"),
 								LocalizationManager.I.getVal("goAndDownload"),
 								LocalizationManager.I.getVal("cancel"),
-					(button, pressed) => {
+					(button, isError) => {
 						if (LocalizationManager.I.getVal("goAndDownload").Equals(button)) {
 							Application.OpenURL("https://play.google.com/store/apps/details?id=com.google.android.apps.fitness");
 						}
@@ -456,7 +456,7 @@ public class ProfileActivityTrackingPanelController : BasePanelController {
 			} else {
 				NativePlugin.I.showAlertDialog(string.Empty, string.Format(LocalizationManager.I.getVal("failGetValidicStepInstruction"), cell.tracker.name, cell.tracker.name), null,
 						LocalizationManager.I.getVal("confirm"),
-            				(button, pressed) => {
+            				(button, isError) => {
 				});
 			}
 		}

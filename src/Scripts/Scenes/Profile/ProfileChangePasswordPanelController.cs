@@ -197,7 +197,7 @@ public class ProfileChangePasswordPanelController : BasePanelController
         else
         {
             NativePlugin.I.showAlertDialog(string.Empty, Singleton<LocalizationManager>.I.getVal(msg), Singleton<LocalizationManager>.I.getVal("back"),
-                Singleton<LocalizationManager>.I.getVal("retry"), (buttonClicked, isSuccess) =>
+                Singleton<LocalizationManager>.I.getVal("retry"), (buttonClicked, isError) =>
                 {
                     if (Singleton<LocalizationManager>.I.getVal("back").Equals(buttonClicked))
                     {

@@ -83,7 +83,7 @@ public class StepsTrackerSceneManager : BaseSceneManager {
 	}
 
 	public void userDidClickSkip() {
-		NativePlugin.I.showAlertDialog(string.Empty, Singleton<LocalizationManager>.I.getVal("areYouSureYouWantToSkip"), Singleton<LocalizationManager>.I.getVal("cancel"), Singleton<LocalizationManager>.I.getVal("confirm"), (string button, bool pressed) => {
+		NativePlugin.I.showAlertDialog(string.Empty, Singleton<LocalizationManager>.I.getVal("areYouSureYouWantToSkip"), Singleton<LocalizationManager>.I.getVal("cancel"), Singleton<LocalizationManager>.I.getVal("confirm"), (string button, bool isError) => {
 			if( button.Equals(Singleton<LocalizationManager>.I.getVal("confirm"))) {
 				if( onUserSetTrackerDone!=null ) {
 					onUserSetTrackerDone();

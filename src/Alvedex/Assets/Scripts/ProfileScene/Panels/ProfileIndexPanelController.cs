@@ -179,9 +179,9 @@ public class ProfileIndexPanelController : BasePanelController
     
     public void updateLeaderboardStatus(ToggleButton btn)
     {
-        btn.didClickToggleButton(delegate (ToggleButton arg0)
+        btn.didClickToggleButton(delegate (ToggleButton toggle)
         {
-            UserManager.I.updateLeaderboardStatus(arg0.isSelected, new APICallback((bool success, string response) =>
+            UserManager.I.updateLeaderboardStatus(toggle.isSelected, new APICallback((bool success, string response) =>
             {
                 if (success)
                 {
@@ -189,10 +189,10 @@ public class ProfileIndexPanelController : BasePanelController
                 }
                 else
                 {
-                    arg0.isSelected = !arg0.isSelected;
+                    toggle.isSelected = !toggle.isSelected;
                 }
 
-                arg0.didFinishAction();
+                toggle.didFinishAction();
             }));
         });
     }

@@ -198,9 +198,9 @@ public class ProfileInformationPanelController : BasePanelController
 
     private void logWeight()
     {
-        HealthManager.I.SubmitWeight(User.I.weight, false, new APICallback((bool success1, string response1) =>
+        HealthManager.I.SubmitWeight(User.I.weight, false, new APICallback((bool success, string response) =>
         {
-            if (success1)
+            if (success)
             {
                 this._manager.showSuccessPanel();
             }

@@ -77,7 +77,7 @@ public class SettingFitnessManageTrackerPanel : BasePanelController
 		// setting validic trackers
 		foreach (var vt in User.I.ValidicFitnessTrackers) {
 			if (vt.kind.Contains (ValidicTrackerKind.Routine)) {
-				GameObject instance = (GameObject)GameObject.Instantiate (trakerPrefab);
+				GameObject instance = GameObject.Instantiate (trakerPrefab);
 				SettingTrackerCell cell = instance.GetComponentInChildren<SettingTrackerCell> ();
 				cell.tracker = vt;
 				cell.updateCell (true);

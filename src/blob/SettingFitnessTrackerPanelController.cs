@@ -208,7 +208,7 @@ public class SettingFitnessTrackerPanelController : BasePanelController
 		bool isSelectCell = false;
 		foreach (var vt in User.I.ValidicFitnessTrackers) {
 			if (vt.is_synced && vt.kind.Contains (ValidicTrackerKind.Routine)) {
-				GameObject instance = (GameObject)GameObject.Instantiate (trakerPrefab);
+				GameObject instance = GameObject.Instantiate (trakerPrefab);
 				SettingTrackerCell cell = instance.GetComponentInChildren<SettingTrackerCell> ();
 				cell.tracker = vt;
 				cell.updateCell ();

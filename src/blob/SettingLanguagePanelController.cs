@@ -103,7 +103,7 @@ public class SettingLanguagePanelController : BasePanelController {
 		Singleton<LocalizationManager>.I.currentLanguage = cell.language;
 
 		foreach (SettingToggleCell cell_ in createdCells) {
-			cell_.cellDidSelect (cell_ == (SettingToggleCell)cell);
+			cell_.cellDidSelect (cell_ == cell);
 		}
 
 

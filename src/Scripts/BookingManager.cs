@@ -317,14 +317,14 @@ public class BookingManager : MonoBehaviour
                                 JSONObject cal = result["item"]["cal"];
                                 foreach (string dt in cal.keys)
                                 {
-                                    DateTime tmp;
-                                    if (DateTime.TryParseExact(dt, "yyyyMMdd", LocalizationManager.I.currentCulture, System.Globalization.DateTimeStyles.None, out tmp))
+                                    DateTime date;
+                                    if (DateTime.TryParseExact(dt, "yyyyMMdd", LocalizationManager.I.currentCulture, System.Globalization.DateTimeStyles.None, out date))
                                     {
                                         if (cal[dt].IsNumber && cal[dt].i == 1)
                                         {
-                                            if ((tmp - DateTime.Now.Date).TotalDays >= 3)
+                                            if ((date - DateTime.Now.Date).TotalDays >= 3)
                                             {
-                                                availableDates.Add(tmp);
+                                                availableDates.Add(date);
                                             }
                                         }
                                     }

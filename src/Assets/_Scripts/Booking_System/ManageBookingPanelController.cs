@@ -25,10 +25,10 @@ public class ManageBookingPanelController : BasePanelController
         _manager = (ConsultationSceneManager)manager;
     }
     private void resetPanel(){
-        var language = LocalizationManager.I.currentCulture;
-        bookingDateText.text = consultationBooking.startTime.ToString("dd MMM", language);
+        var culture = LocalizationManager.I.currentCulture;
+        bookingDateText.text = consultationBooking.startTime.ToString("dd MMM", culture);
         // time
-        timeText.text = consultationBooking.startTime.ToString("HH:mm", language);
+        timeText.text = consultationBooking.startTime.ToString("HH:mm", culture);
         // language
         if (consultationBooking.language.Equals("zh_HK")){
             languageText.text = "廣東話";

@@ -22,15 +22,15 @@ public class NativeInputField : MonoBehaviour {
     public void OnPointerDown() {
 
         Sequence mySequence = DOTween.Sequence();
-        float weekDelay = 0.5f;
-        mySequence.Insert(0f, movingPanel.GetComponent<RectTransform>().DOAnchorPosY(moveOffset, weekDelay));
+        float moveDuration = 0.5f;
+        mySequence.Insert(0f, movingPanel.GetComponent<RectTransform>().DOAnchorPosY(moveOffset, moveDuration));
         mySequence.Play();
     }
 
     public void endEdit() {
         Sequence mySequence = DOTween.Sequence();
-        float weekDelay = 0.5f;
-        mySequence.Insert(0f, movingPanel.GetComponent<RectTransform>().DOAnchorPosY(originalMovingPanelPos.y, weekDelay));
+        float moveDuration = 0.5f;
+        mySequence.Insert(0f, movingPanel.GetComponent<RectTransform>().DOAnchorPosY(originalMovingPanelPos.y, moveDuration));
         mySequence.Play();
     }
 }

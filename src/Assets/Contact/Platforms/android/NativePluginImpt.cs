@@ -117,7 +117,7 @@ namespace TaldeDor.Android
 
         #region Intercom
 
-        public void connectIntercom(string requestId, string email, string androidAPIKey, string appID, string userID, string deviceLanguage)
+        public void connectIntercom(string requestId, string email, string userID, string androidAPIKey, string appID, string deviceLanguage)
         {
             if (Application.platform != RuntimePlatform.Android)
             {
@@ -127,7 +127,7 @@ namespace TaldeDor.Android
 
             using (AndroidJavaClass pluginClass = new AndroidJavaClass(PackageName + ".RealtimeChat"))
             {
-                pluginClass.CallStatic("connectIntercom", new object[6] { requestId, email, androidAPIKey, appID, userID, deviceLanguage });
+                pluginClass.CallStatic("connectIntercom", new object[6] { requestId, email, userID, androidAPIKey, appID, deviceLanguage });
             }
         }
 

@@ -87,8 +87,8 @@ public class KCalendar : MonoBehaviour
         }
 
         // prepare calendar data
-        DateTime firstDay1 = new DateTime(anyDateInChosenMonth.Year, anyDateInChosenMonth.Month, 1);
-        DateTime lastDay1 = firstDay1.AddMonths(1).AddDays(-1);
+        DateTime firstDayOfMonth = new DateTime(anyDateInChosenMonth.Year, anyDateInChosenMonth.Month, 1);
+        DateTime lastDayOfMonth = firstDayOfMonth.AddMonths(1).AddDays(-1);
         CultureInfo cultureInfo = LocalizationManager.I.currentCulture;
         string month = anyDateInChosenMonth.ToString("MMMMM", cultureInfo);
         string year = anyDateInChosenMonth.ToString("yyyy", cultureInfo);
@@ -116,7 +116,7 @@ public class KCalendar : MonoBehaviour
         }
 
         // request to update date
-        BookingManager.I.getAvaialableDates(firstDay1, lastDay1, (sucess, avaliableDates) =>
+        BookingManager.I.getAvaialableDates(firstDayOfMonth, lastDayOfMonth, (sucess, avaliableDates) =>
         {
 
             // hide loading indicator
@@ -151,13 +151,13 @@ public class KCalendar : MonoBehaviour
 
             foreach (KCalendarDate date in weekUI.dates)
             {
-                DateTime dayInconsistency = firstDayInWeek.AddDays(weekUI.dates.IndexOf(date));
+                DateTime dayDateTime = firstDayInWeek.AddDays(weekUI.dates.IndexOf(date));
                 // assgin DateTime propertu to a clone of object
-                date.dateTime = dayInconsistency;
+                date.dateTime = dayDateTime;
                 date.gameObject.SetActive(true);
-                date.name = dayInconsistency.ToString("yy-MM-dd") + dayInconsistency.DayOfWeek;
-                date.dateText.text = dayInconsistency.Day.ToString();
-                date.isDummy = !(dayInconsistency.Month == anyDateInChosenMonth.Month);
+                date.name = dayDateTime.ToString("yy-MM-dd") + dayDateTime.DayOfWeek;
+                date.dateText.text = dayDateTime.Day.ToString();
+                date.isDummy = !(dayDateTime.Month == anyDateInChosenMonth.Month);
 
 
                 date.dateUpperLineColor = this.dateUpperLineColor;
@@ -167,10 +167,10 @@ public class KCalendar : MonoBehaviour
                 date.selectedDateCircleColor = this.selectedDateCircleColor;
 
                 // custom available dates
-                date.isAvailable = avaliableDates != null && avaliableDates.Contains(dayInconsistency);
+                date.isAvailable = avaliableDates != null && avaliableDates.Contains(dayDateTime);
 
                 // set chosen date
-                if (DateTime.Compare(chosenDateTime, dayInconsistency) == 0) {
+                if (DateTime.Compare(chosenDateTime, dayDateTime) == 0) {
                     chosenDate = date;
                 }
 

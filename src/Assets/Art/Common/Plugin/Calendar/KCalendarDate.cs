@@ -74,14 +74,14 @@ public class KCalendarDate : MonoBehaviour
         Sequence mySequence = DOTween.Sequence();
 
         float scaleTime = 0.3f;
-        Sequence sequence1, sequence2;
-        sequence1 = DOTween.Sequence();
-        sequence1.Insert(0, selectedCircle.GetComponent<RectTransform>().DOScale(new Vector3(1.2f, 1.2f, 1.2f), scaleTime / 2.0f));
+        Sequence growSequence, shrinkSequence;
+        growSequence = DOTween.Sequence();
+        growSequence.Insert(0, selectedCircle.GetComponent<RectTransform>().DOScale(new Vector3(1.2f, 1.2f, 1.2f), scaleTime / 2.0f));
 
-        sequence2 = DOTween.Sequence();
-        sequence2.Insert(0, selectedCircle.GetComponent<RectTransform>().DOScale(Vector3.zero, scaleTime / 2.0f));
-        mySequence.Append(sequence1);
-        mySequence.Append(sequence2);
+        shrinkSequence = DOTween.Sequence();
+        shrinkSequence.Insert(0, selectedCircle.GetComponent<RectTransform>().DOScale(Vector3.zero, scaleTime / 2.0f));
+        mySequence.Append(growSequence);
+        mySequence.Append(shrinkSequence);
         mySequence.SetEase(Ease.InOutCubic);
         mySequence.Play();
     }

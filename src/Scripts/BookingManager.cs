@@ -389,8 +389,7 @@ public class BookingManager : MonoBehaviour
 
                                         Debug.Log("starttime: " + startTime + ", startUnixTime: " + startUnixTime + ", endUnixTime: " + endUnixTime);
 
-                                        BookingTimeSlot ts = new BookingTimeSlot(startUnixTime, endUnixTime, startTime);
-                                        availableTimeslots.Add(ts);
+                                        availableTimeslots.Add(new BookingTimeSlot(startUnixTime, endUnixTime, startTime));
                                     }
                                 }
                             }

@@ -33,7 +33,7 @@ public class VerObjectMover : MonoBehaviour
 
     public void addEventTrigger()
     {
-        EventTrigger trigger = gameObject.AddComponent<EventTrigger>() as EventTrigger;
+        EventTrigger trigger = gameObject.AddComponent<EventTrigger>();
 
         EventTrigger.Entry entryDrag = new EventTrigger.Entry();
         entryDrag.eventID = EventTriggerType.Drag;

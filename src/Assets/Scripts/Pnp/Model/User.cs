@@ -237,8 +237,7 @@ public class User
         }
         get
         {
-            string value = PlayerPrefs.GetString("user_selectedCoach", string.Empty);
-            return value;
+            return PlayerPrefs.GetString("user_selectedCoach", string.Empty);
         }
     }
 

@@ -59,7 +59,7 @@ public class SceneAssetManager : MonoBehaviour
             GameObject prefabTemplate = bundle.LoadAsset<GameObject>(this.prefabName);
 
             // instantiate this asset-prefab and parent it to our scene manager gameObject
-            prefab = (GameObject)Instantiate(prefabTemplate);
+            prefab = Instantiate(prefabTemplate);
         }
 
         if (prefab != null)

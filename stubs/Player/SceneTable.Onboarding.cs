@@ -1,5 +1,5 @@
-// The player's scene table, onboarding and goals: OnboardingScene, WalkthroughScene, SetGoalScene,
-// EditGoalScene — what each finished scene holds (managers, panels in order, wired buttons).
+// The player's scene table, onboarding: OnboardingScene — what the finished scene holds (manager, panels in
+// order, wired buttons), and the register family's numeric and single-choice fields its form is built from.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
